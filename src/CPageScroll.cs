@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CPageScroll : MonoBehaviour
+{
+    [SerializeField] private ScrollRect _scroll; 
+}

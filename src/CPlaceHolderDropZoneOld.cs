@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class CPlaceHolderDropZoneOld : MonoBehaviour
+{
+    public static CPlaceHolderDropZoneOld _instance;
+
+    /// <summary>
+    /// Check for a single instance.
+    /// </summary>
+    private void Awake()
+    {
+        if (_instance == null)
+        {
+            _instance = this;
+        }
+        else if (_instance != this)
+        {
+            Destroy(this.gameObject);
+        }
+    }
+}

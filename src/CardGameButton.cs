@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CardGameButton : MonoBehaviour
+{
+    public void Click()
+    {
+        MainMenu.Inst.LoadGame();
+    }
+}

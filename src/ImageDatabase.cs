@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Data/Image Database")]
+public class ImageDatabase : CacheDatabase<Sprite>
+{
+}
