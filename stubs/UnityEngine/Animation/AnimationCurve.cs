@@ -1,0 +1,57 @@
+// Stand-in for Unity's UnityEngine.AnimationCurve and Keyframe: Hermite interpolation between keys with
+// their tangents, clamped outside the first and last key.
+namespace UnityEngine
+{
+	public struct Keyframe
+	{
+		public float time { get; set; }
+		public float value { get; set; }
+		public float inTangent { get; set; }
+		public float outTangent { get; set; }
+
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+		}
+	}
+
+	[System.Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+
+		public AnimationCurve() : this(new Keyframe[0]) { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+
+		public float Evaluate(float time)
+		{
+			if (keys == null || keys.Length == 0)
+				return 0f;
+			if (time <= keys[0].time)
+				return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+			{
+				Keyframe a = keys[i - 1], b = keys[i];
+				if (time > b.time)
+					continue;
+				float dt = b.time - a.time;
+				if (dt <= 0f || float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent))
+					return a.value;
+				float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
+				return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * dt * a.outTangent
+					+ (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+}

@@ -1,0 +1,105 @@
+// Stand-in for Unity's UnityEngine.Component, Behaviour and MonoBehaviour: lifecycle messages, coroutines,
+// Invoke and SendMessage (which reach private and protected methods) run by EngineLoop.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		[NonSerialized] internal GameObject m_GameObject;
+
+		public Component() { m_Alive = false; }
+
+		public GameObject gameObject { get { return m_GameObject; } }
+		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.transform; } }
+		public override string name
+		{
+			get { return m_GameObject == null ? base.name : m_GameObject.name; }
+			set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
+		}
+		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+
+		public bool CompareTag(string aTag) { return m_GameObject.CompareTag(aTag); }
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+		public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
+		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
+		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
+		public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
+		public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
+	}
+
+	public class Behaviour : Component
+	{
+		[NonSerialized] internal bool m_Enabled = true;
+		[NonSerialized] internal bool m_Awoken;
+		[NonSerialized] internal bool m_Started;
+		[NonSerialized] internal bool m_OnEnableCalled;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (m_GameObject != null && m_GameObject.activeInHierarchy && m_Awoken)
+				{
+					EngineLoop.SetEnabled(this, value);
+				}
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return m_Alive && m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout { get; set; }
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (m_GameObject == null || !m_GameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return EngineLoop.StartCoroutine(this, routine);
+		}
+
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			object tResult = EngineLoop.Invoke(this, methodName, value);
+			Coroutine tRoutine = tResult is IEnumerator ? StartCoroutine((IEnumerator)tResult) : null;
+			if (tRoutine != null) tRoutine.m_MethodName = methodName;
+			return tRoutine;
+		}
+
+		public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
+		public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == routine); }
+		public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c.m_MethodName == methodName); }
+		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
+
+		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
+		public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
+		public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+}
