@@ -1,6 +1,3 @@
-using Doozy.Engine.UI;
-using Doozy.Engine;
-using ProjectData;
 using TMPro;
 using UnityEngine;
 

@@ -4,10 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
-using Doozy.Engine.UI;
-using ProjectData;
-using GartaLio;
-using GartaLio.Audio;
+using RhoTools.Audio;
 using UnityEngine.EventSystems;
 
 public class BasicContent : TemplateBase

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Networking;
-using UniGif;
+using static UniGif;
 
 using DoozyUI;
 

@@ -346,11 +346,11 @@ public class CCourseRetriever {
 
     public static List<string> GetAllImages(CCourse aCourse) {
         List<string> tRet = new List<string>();
-        for (int i = 0; i < aCourse.units.Count; i++) {
-            for (int j = 0; j < aCourse.units[i].pages.Count; j++) {
+        for (int i = 0; i < aCourse.units.Length; i++) {
+            for (int j = 0; j < aCourse.units[i].pages.Length; j++) {
                 GetImages(aCourse.units[i].pages[j].text, ref tRet);
             }
-            for (int j = 0; j < aCourse.units[i].games.Count; j++) {
+            for (int j = 0; j < aCourse.units[i].games.Length; j++) {
                 GetImages(aCourse.units[i].games[j], ref tRet);
             }
         }
@@ -368,10 +368,10 @@ public class CCourseRetriever {
 
     public static List<string> GetAllUnitImages(CCourse.Unit aUnit) {
         List<string> tRet = new List<string>();
-        for (int i = 0; i < aUnit.pages.Count; i++) {
+        for (int i = 0; i < aUnit.pages.Length; i++) {
             GetImages(aUnit.pages[i].text, ref tRet);
         }
-        for (int i = 0; i < aUnit.games.Count; i++) {
+        for (int i = 0; i < aUnit.games.Length; i++) {
             GetImages(aUnit.games[i], ref tRet);
         }
         return tRet;
@@ -379,7 +379,7 @@ public class CCourseRetriever {
 
     public static List<string> GetFirstImages(CCourse aCourse) {
         List<string> tRet = new List<string>();
-        for (int i = 0; i < aCourse.units.Count; i++) {
+        for (int i = 0; i < aCourse.units.Length; i++) {
             string tImage = GetFirstImageInUnit(aCourse.units[i]);
             if (tImage.Trim() != "") {
                 tRet.Add(tImage);
@@ -390,7 +390,7 @@ public class CCourseRetriever {
     
     private static string GetFirstImageInUnit(CCourse.Unit aUnit) {
         List<string> tList = new List<string>();
-        for (int i = 0; i < aUnit.pages.Count; i++) {
+        for (int i = 0; i < aUnit.pages.Length; i++) {
             GetImages(aUnit.pages[i].text, ref tList, true, false);
             if (tList.Count > 0) {
                 return tList[0];
@@ -401,7 +401,7 @@ public class CCourseRetriever {
 
     public static void GetImages(CCourse.Game aGame, ref List<string> aList) {
         bool bCanHaveText = aGame.type == "dnd2";
-        for (int i = 0; i < aGame.items.Count; i++) {
+        for (int i = 0; i < aGame.items.Length; i++) {
             if (aGame.items[i].image != null && aGame.items[i].image.Trim() != "") {
                 aList.Add(aGame.items[i].image);
             }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RotaryHeart.Lib.SerializableDictionary;
 using TMPro;
 
 public class CDragAndDropGame1 : GameManager

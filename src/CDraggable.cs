@@ -45,7 +45,7 @@ public class CDraggable : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
 		parentToReturn = this.transform.parent;
 		placeHolderParent = parentToReturn.GetComponent<CDropZone>();
 
-		transform.SetParent(CDragAndDropCanvas._instance.transform);
+		transform.SetParent(CDragAndDropCanvasOld._instance.transform);
 		GetComponent<CanvasGroup>().blocksRaycasts = false;
 
 		if(anim != null)

@@ -6,8 +6,6 @@
  * Update until APIUpdate is first called, after which the caller drives them.
  */
 using UnityEngine;
-using RhoTools.RhoInput.Linux;
-using RhoTools.RhoInput.Mac;
 using RhoTools.RhoInput;
 using System;
 using RhoTools;

@@ -7,7 +7,6 @@
  */
 using RhoTools;
 using RhoTools.RhoInput;
-using RhoTools.RhoInput.Mac;
 using UnityEngine;
 
 public class CInputTester : MonoBehaviour

@@ -5,7 +5,6 @@ using TMPro;
 using CollectionExtensions;
 using DG.Tweening;
 using System.Linq;
-using MyBox;
 using DoozyUI;
 using UnityEngine.UI;
 

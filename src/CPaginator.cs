@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ProjectData;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@
  * frame later, resizes the element from the images' widths. From then on slider release or wheel
  * rotation drives SetValue or WheelUpdateImage, and both repaint the pointers through OnPointerUp.
  */
-using GartaLio;
 
 using System;
 using System.Collections;

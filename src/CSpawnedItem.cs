@@ -41,7 +41,7 @@ public class CSpawnedItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 			transform.parent.GetComponent<CDNDSpawner>().Spawn();
 			_childImage.color = new Vector4(_childImage.color.r, _childImage.color.g, _childImage.color.b, 1);
 		}
-		transform.SetParent(CDragAndDropCanvas._instance.transform);
+		transform.SetParent(CDragAndDropCanvasOld._instance.transform);
 		GetComponent<CanvasGroup>().blocksRaycasts = false;
 	}
 

@@ -8,8 +8,7 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
-using GartaLio;
-using GartaLio.Audio;
+using RhoTools.Audio;
 using HtmlAgilityPack;
 
 public class CTouchElement : ImageElement {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using CCourse;
+using static CCourse;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -93,7 +93,7 @@ public class CatGameManager : GameManager
             GlobalValues.ExecuteAfterTime(() =>
             {
                 gameoverElement.Show(false);
-                GartaLio.Audio.AudioManager.PlayFX(clipPantallaGameOver);
+                RhoTools.Audio.AudioManager.PlayFX(clipPantallaGameOver);
             }, gameoverTime);
         }
         else if(state == CatGameState.Start)
@@ -170,7 +170,7 @@ public class CatGameManager : GameManager
 
         activeQuestion = -1;
         NextQuestion();
-        GartaLio.Audio.AudioManager.PlayFX(clipStart);
+        RhoTools.Audio.AudioManager.PlayFX(clipStart);
         SetCatGameState(CatGameState.Playing);
     }
 
@@ -212,7 +212,7 @@ public class CatGameManager : GameManager
         else
         {
             catAnim.SetTrigger("jump");
-            GartaLio.Audio.AudioManager.PlayFX(clipNextQuestion);
+            RhoTools.Audio.AudioManager.PlayFX(clipNextQuestion);
             CreateQuestion(questions[activeQuestion]);
         }
     }
@@ -260,7 +260,7 @@ public class CatGameManager : GameManager
             option.Wrong();
             RegisterWrongAnswer();
             GameUI.Inst.feedbackSystem.ShowCorrectFeedback(false);
-            GartaLio.Audio.AudioManager.PlayFX(clipWrong);
+            RhoTools.Audio.AudioManager.PlayFX(clipWrong);
             catAnim.SetTrigger("shake");
             StartCoroutine(ShakeCat());
         }
@@ -281,7 +281,7 @@ public class CatGameManager : GameManager
         if (catDangerValue + randomDanger >= 1)
         {
             SetCatGameState(CatGameState.EndGame);
-            GartaLio.Audio.AudioManager.PlayFX(clipCatFall);
+            RhoTools.Audio.AudioManager.PlayFX(clipCatFall);
         }
         else
         {

@@ -1,8 +1,6 @@
-using Doozy.Engine.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using ProjectData;
 
 public class ExtraContent : MonoBehaviour
 {

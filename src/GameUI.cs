@@ -5,8 +5,7 @@ using TMPro;
 using DoozyUI;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using GartaLio.Audio;
-using GartaLio.Sync;
+using RhoTools.Audio;
 
 public class GameUI : MonoBehaviour
 {

@@ -479,7 +479,7 @@ public class GlobalValues : MonoBehaviour
         return spr;
     }
 
-    public static IEnumerator GetImageRoutine(string aName, Action<Sprite> aCallback, bool aThumbnail = false)
+    public static IEnumerator GetImageRoutine(string aName, Action<Sprite> aCallback, bool aThumbnail = false, bool shouldSaveWebCache = true)
     {
         String remoteIP = "http://media.example/media/";
         if (aName.StartsWith(remoteIP))
@@ -1099,7 +1099,7 @@ public class GlobalValues : MonoBehaviour
         ReapplyFonts();
     }
 
-    public static void SetSmallCaps(bool aValue, bool allFonts)
+    public static void SetSmallCaps(bool aValue, bool allFonts = false)
     {
         SaveData.Inst.smallCaps = aValue;
         ReapplyFonts(allFonts);

@@ -17,7 +17,7 @@ public class ItemSelfdestruct : MonoBehaviour
     {
         if (selfdestruct)
         {
-            GartaLio.Audio.AudioManager.PlayFX(clipWrong);
+            RhoTools.Audio.AudioManager.PlayFX(clipWrong);
             Instantiate(particle, transform.position, Quaternion.identity);
             gameObject.SetActive(false);
         }

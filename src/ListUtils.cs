@@ -85,4 +85,14 @@ public static class ListUtils
 
         aList = newList;
     }
+
+    /// <summary>
+    /// Takes the element at aIndex out and puts it at the end; the ones after it move down one place.
+    /// </summary>
+    public static void MoveToLast<T>( this List<T> aList, int aIndex )
+    {
+        T tItem = aList[ aIndex ];
+        aList.RemoveAt( aIndex );
+        aList.Add( tItem );
+    }
 }

@@ -76,7 +76,7 @@ public class LoginFlow : MonoBehaviour
 
     private void OnButtonExit()
     {
-        var popUp = new OptionsPopUp("Cerrar aplicación", "¿Está seguro que desea cerrar Talnotec?", "No", "Si");
+        var popUp = new OptionsPopUp("Cerrar aplicación", "¿Está seguro que desea cerrar Talnotec?", "No", "Si", false);
         popUp.OnPopUpClose += OnExitPopUpClose;
         popUp.Open();
     }

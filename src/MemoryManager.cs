@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GartaLio.Geometry;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -205,7 +204,7 @@ public class MemoryManager : GameManager
 
         switch (_state)
         {
-            case State.Preview:
+            case State.Loading:
                 for (int i = 0; i < _corrects.Length; i++)
                 {
                     _corrects[i] = false;
@@ -256,7 +255,7 @@ public class MemoryManager : GameManager
     {
         switch (_state)
         {
-            case State.Preview:
+            case State.Loading:
                 if (_shuffle)
                 {
                     StartCoroutine(Shuffle());

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CollectionExtensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using MyBox;
 using Newtonsoft.Json;
 using RhoTools.Audio;
 

@@ -1,5 +1,4 @@
-using Doozy.Engine.UI;
-using GartaLio.Audio;
+using RhoTools.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using TMPro;
-using UILoaderComponents;
+using static UILoaderComponents;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -299,7 +299,7 @@ public class OptionsMenu : MonoBehaviour
         UIPopUp warningPopUp = new OptionsPopUp("Configuración por Defecto", "Se cerrará su sesión y se restaurará la aplicación a su estado original.\n ¿Está seguro que desea proceder?.", "No", "Si", false);
         warningPopUp.Open();
 
-        while (warningPopUp.CloseTrigger == UIPopUp.PopUpCloseTrigger.ButtonPressed)
+        while (warningPopUp.CloseTrigger == UIPopUp.PopUpCloseTrigger.Null)
         {
             yield return null;
         }

@@ -242,7 +242,7 @@ public class PDFCreator
 
     public void CreatePDF(string aFilename)
     {
-        var pdfRenderer = new PdfDocumentRenderer(false, PdfSharp.Pdf.PdfFontEmbedding.Default);
+        var pdfRenderer = new PdfDocumentRenderer();
         pdfRenderer.Document = _doc.Clone();
         pdfRenderer.RenderDocument();
         pdfRenderer.PdfDocument.Save(aFilename);

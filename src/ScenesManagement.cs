@@ -184,7 +184,7 @@ public class ScenesManagement : MonoBehaviour
             }
         }
 
-        if (UILoader.CurrentState == UILoader.LoaderState.End)
+        if (UILoader.CurrentState == UILoader.UILoaderState.Null)
         {
             SimpleLoadScene(scene);
         }

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using CCourse;
+using static CCourse;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -76,7 +76,7 @@ public class TrueFalseManager: GameManager
 
         switch (_state)
         {
-            case State.Idle:
+            case State.Loading:
                 GameUI.Inst.feedbackSystem.ShowTime(false);
                 break;
             case State.Start:
@@ -127,7 +127,7 @@ public class TrueFalseManager: GameManager
     {
         switch (_state)
         {
-            case State.Idle:
+            case State.Loading:
                 if (_loaded)
                 {
                     SetState(State.HelpScreen);

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CConnection;
-using ProfileManager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@
  * Clicks go to the owning UIUnitList, which decides what is selected and calls SetNewState. The
  * state only switches the highlight image on or off.
  */
-using CCourse;
+using static CCourse;
 using System.Collections.Generic;
 using TMPro;
 
@@ -117,7 +117,7 @@ public class UIUnitThumbnail : MonoBehaviour
 
         // Expects the first page to contain at least one image; with none, indexing the empty list
         // throws.
-        CCourseRetriever.GetImages(unit.GetPage(pageIndex: 0).text, ref images);
+        CCourseRetriever.GetImages(unit.GetPage(aIndex: 0).text, ref images);
 
         return images[0];
     }

@@ -13,6 +13,7 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
+		public int priority { get; set; } = 128;
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		private float Elapsed { get { return m_StartPosition + (Time.unscaledTime - m_StartTime) * pitch; } }
@@ -58,12 +59,6 @@ namespace UnityEngine
 		{
 			m_StartPosition = time;
 			m_Playing = false;
-		}
-
-		public void UnPause()
-		{
-			m_Playing = true;
-			time = m_StartPosition;
 		}
 
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }

@@ -18,6 +18,7 @@ namespace UnityEngine
 		public int order { get; set; }
 	}
 
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : PropertyAttribute
 	{
 		public readonly string header;

@@ -125,7 +125,7 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
+		public static void LoadScene(string sceneName, LoadSceneMode loadSceneMode) { LoadSceneAsync(sceneName, loadSceneMode); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
@@ -192,6 +192,14 @@ namespace UnityEngine.SceneManagement
 			}
 			if (aMode == LoadSceneMode.Single) SetActiveScene(s);
 			if (sceneLoaded != null) sceneLoaded(s, aMode);
+		}
+	}
+
+	public static class SceneUtility
+	{
+		public static string GetScenePathByBuildIndex(int buildIndex)
+		{
+			return buildIndex >= 0 && buildIndex < SceneManager.buildScenes.Count ? "Assets/Scenes/" + SceneManager.buildScenes[buildIndex] + ".unity" : "";
 		}
 	}
 }

@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; }
 		public Material sharedMaterial { get; set; }
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
@@ -93,7 +94,12 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
+		private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
+
 		public Material(Shader shader) { this.shader = shader; }
+
+		public void SetFloat(string name, float value) { m_Properties[name] = value; }
+		public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
 	}
 
 	public class Shader : Object

@@ -65,12 +65,6 @@ namespace UnityEngine.Networking
 			return m_Headers.TryGetValue(name, out v) ? v : null;
 		}
 
-		public string GetResponseHeader(string name)
-		{
-			string v;
-			return m_Transport != null && m_Transport.done && m_Transport.responseHeaders.TryGetValue(name, out v) ? v : null;
-		}
-
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (m_Transport != null)
@@ -104,19 +98,18 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; private set; }
+		private readonly UnityWebRequest m_Request;
 
-		internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+		internal UnityWebRequestAsyncOperation(UnityWebRequest request) { m_Request = request; }
 
-		protected override bool IsDoneNow() { return webRequest.isDone; }
-		protected override float ProgressNow() { return webRequest.isDone ? 1f : 0f; }
+		protected override bool IsDoneNow() { return m_Request.isDone; }
+		protected override float ProgressNow() { return m_Request.isDone ? 1f : 0f; }
 	}
 
 	public class DownloadHandler : IDisposable
 	{
 		internal byte[] m_Data;
 
-		public byte[] data { get { return m_Data; } }
 		public string text { get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); } }
 
 		public void Dispose() { }

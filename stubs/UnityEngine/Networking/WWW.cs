@@ -23,7 +23,6 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !isDone; } }
 		public bool isDone { get { return m_Transport.done; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 
 		public string error
 		{
@@ -38,7 +37,6 @@ namespace UnityEngine
 		}
 
 		public byte[] bytes { get { return isDone && m_Transport.data != null ? m_Transport.data : new byte[0]; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Dictionary<string, string> responseHeaders { get { return isDone ? m_Transport.responseHeaders : new Dictionary<string, string>(); } }
 
 		public Texture2D texture

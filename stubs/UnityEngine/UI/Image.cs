@@ -1,0 +1,32 @@
+// Stand-in for Unity's UnityEngine.UI.Image: a sprite with fill amount; SetNativeSize sizes the rect to the sprite.
+namespace UnityEngine.UI
+{
+	public class Image : MaskableGraphic
+	{
+		[SerializeField] private Sprite m_Sprite;
+		[SerializeField] private float m_FillAmount = 1f;
+		public bool preserveAspect;
+
+		public Sprite sprite
+		{
+			get { return m_Sprite; }
+			set { m_Sprite = value; }
+		}
+
+		public float fillAmount
+		{
+			get { return m_FillAmount; }
+			set { m_FillAmount = Mathf.Clamp01(value); }
+		}
+
+		public override void SetNativeSize()
+		{
+			if (m_Sprite == null || rectTransform == null)
+			{
+				return;
+			}
+			rectTransform.anchorMax = rectTransform.anchorMin;
+			rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for Unity's UnityEngine.UI.InputField: the text typed into it.
+namespace UnityEngine.UI
+{
+	public class InputField : Selectable
+	{
+		[SerializeField] private string m_Text = "";
+
+		public string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; }
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in for Unity's UnityEngine.UI.Toggle: isOn, and onValueChanged fired when it changes.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class Toggle : Selectable
+	{
+		[System.Serializable]
+		public class ToggleEvent : UnityEvent<bool>
+		{
+		}
+
+		[SerializeField] private bool m_IsOn;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+
+		public bool isOn
+		{
+			get { return m_IsOn; }
+			set
+			{
+				if (m_IsOn == value)
+				{
+					return;
+				}
+				m_IsOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+	}
+}
