@@ -37,6 +37,7 @@ public class COptions
 		{
 			COptions._inst.usernames = new List<string>();
 		}
+		COptions._inst.InitDataPath();
 		COptions._inst.ApplySettingsFile();
 		GlobalValues.ExecuteNextFrame(delegate
 		{
@@ -54,7 +55,6 @@ public class COptions
 			}
 			COptions.Save();
 		}, 1);
-		COptions._inst.InitDataPath();
 	}
 
 	public static void Save()
