@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
@@ -28,13 +29,13 @@ namespace UnityEngine
 				return tFields;
 			}
 
-			private static bool Supported(Type t)
+			internal static bool Supported(Type t)
 			{
 				if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
 				if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
 				if (t.IsArray) return Supported(t.GetElementType());
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Supported(t.GetGenericArguments()[0]);
-				if (t.IsGenericType && t.Namespace == "System.Collections.Generic") return false;
+				if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
 				return t.IsDefined(typeof(SerializableAttribute), false);
 			}
 
@@ -58,9 +59,39 @@ namespace UnityEngine
 			}
 		}
 
+		private static readonly UnityRules s_Rules = new UnityRules();
+
+		// Unity writes a null string as "", a null array or list as [] and a null nested class with its defaults,
+		// down to ten levels.
+		private static JToken ToToken(object aValue, Type aType, int aDepth)
+		{
+			if (aType == typeof(string)) return new JValue((string)aValue ?? "");
+			if (aType.IsEnum) return new JValue(Convert.ToInt64(aValue));
+			if (aType.IsPrimitive) return new JValue(aValue);
+			Type tElement = aType.IsArray ? aType.GetElementType() : aType.IsGenericType && aType.GetGenericTypeDefinition() == typeof(List<>) ? aType.GetGenericArguments()[0] : null;
+			if (tElement != null)
+			{
+				JArray tArray = new JArray();
+				if (aValue != null && aDepth < 10)
+				{
+					foreach (object o in (System.Collections.IEnumerable)aValue) tArray.Add(ToToken(o, tElement, aDepth + 1));
+				}
+				return tArray;
+			}
+			JObject tObject = new JObject();
+			if (aDepth >= 10) return tObject;
+			if (aValue == null) aValue = RuntimeHelpers.GetUninitializedObject(aType);
+			JsonObjectContract tContract = (JsonObjectContract)s_Rules.ResolveContract(aType);
+			foreach (JsonProperty p in tContract.Properties)
+			{
+				tObject[p.PropertyName] = ToToken(p.ValueProvider.GetValue(aValue), p.PropertyType, aDepth + 1);
+			}
+			return tObject;
+		}
+
 		private static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings
 		{
-			ContractResolver = new UnityRules(),
+			ContractResolver = s_Rules,
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
 			NullValueHandling = NullValueHandling.Include,
 			MissingMemberHandling = MissingMemberHandling.Ignore,
@@ -71,7 +102,7 @@ namespace UnityEngine
 		public static string ToJson(object obj, bool prettyPrint)
 		{
 			if (obj == null) return "";
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
+			return ToToken(obj, obj.GetType(), 0).ToString(prettyPrint ? Formatting.Indented : Formatting.None);
 		}
 
 		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
