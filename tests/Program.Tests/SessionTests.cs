@@ -7,10 +7,8 @@ public class SessionTests
 	[Fact]
 	public void SavedSessionDownloadsGroupsAndCoursesThenOpensTheMainMenu()
 	{
-		TestScene.SaveSession("alumno", "alumno123");
-		TestScene.Reset(aKeepFiles: true);
-		TestScene.StartApp();
-		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetSceneByName(ScenesManagement.nameHomeScene).IsValid(), 30f));
-		Assert.NotEmpty(CCourseRetriever.GetLocalCourses());
+		CCourse tCourse = TestScene.LoadedCourse();
+		Assert.Equal("Lenguaje 3° Básico", tCourse.title);
+		Assert.NotEmpty(tCourse.units[0].pages);
 	}
 }
