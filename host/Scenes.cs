@@ -37,6 +37,8 @@ public static class Scenes
 		T tAsset = ScriptableObject.CreateInstance<T>();
 		JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(Application.dataPath, "Data", aName + ".json")), tAsset);
 		tAsset.name = aName;
+		// Unity runs OnEnable once the asset's data is in.
+		typeof(T).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.Invoke(tAsset, null);
 		return tAsset;
 	}
 
@@ -66,9 +68,9 @@ public static class Scenes
 		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
 
 		GlobalValues tValues = new GameObject("GlobalValues").AddComponent<GlobalValues>();
-		tValues.transform.SetParent(tRoot.transform);
+		// A root object of the scene, as DontDestroyOnLoad needs.
 		IntVariable tDifficulty = Asset<IntVariable>("GradeDifficulty");
-		tValues.Set("gradeDifficulty", tDifficulty).Set("_scenesList", Asset<ScenesList>("ScenesList"));
+		tValues.Set("gradeDifficulty", tDifficulty).Set("_scenesList", Asset<ScenesList>("ScenesList")).Set("_cardData", Asset<CardData>("CardData"));
 		tValues.unitVariableShower = ScriptableObject.CreateInstance<UnitVariable>();
 		GameObject tLoading = Ui("LoadingScreen", tValues.transform, typeof(Canvas));
 		tValues.Set("_loadingScreen", tLoading.AddComponent<LoadingScreen>().Set("_progressBar", Ui("ProgressBar", tLoading.transform, typeof(Image)).GetComponent<Image>()));

@@ -153,6 +153,8 @@ public class TTGame : MonoBehaviour
             IsPaused = true;
             players[currentPlayer].Pause();
             players[otherPlayer].Pause();
+            SaveData.Inst.ttGameTutorialSeen = true;
+            SaveData.Save();
         }
         for (int i = 0; i < Scores.Length; i++)
         {
@@ -401,7 +403,7 @@ public class TTGame : MonoBehaviour
             CGameSave.Inst.ttData.UnlockedCardIndex[tBoss.cardGift] = true;
             tUnlockedBoss = true;
         }
-        if (!CGameSave.Inst.ttData.UnlockedCardIndex[tBoss.cardGift])
+        if (tUnlockedBoss)
         {
             SaveData.Inst.newCardNotificationSeen = false;
         }
