@@ -77,7 +77,7 @@ public static class Scenes
 
 		CConnectionData tConnection = Asset<CConnectionData>("ConnectionData");
 		new GameObject("CConnection").AddComponent<CConnection>().Set("_connectionData", tConnection).transform.SetParent(tRoot.transform);
-		new GameObject("ProfileManager", typeof(ProfileManager)).transform.SetParent(tRoot.transform);
+		new GameObject("ProfileManager", typeof(ProfileManager));
 		new GameObject("VersionManager", typeof(VersionManager)).transform.SetParent(tRoot.transform);
 
 		Transform tCanvas = Ui("LoginCanvas", tRoot.transform, typeof(Canvas)).transform;

@@ -51,6 +51,7 @@ public class CardGameTests
 	{
 		GameObject tRoot = Scenes.Ui(aName, null, typeof(Canvas));
 		tRoot.SetActive(false);
+		s_Prefabs = null;
 		return tRoot;
 	}
 
@@ -187,6 +188,7 @@ public class CardGameTests
 	public void PickingABossOnTheMapPlaysAMatchToVictoryAndUnlocksTheNextBossAndItsCard()
 	{
 		TestScene.LoadedCourse();
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
 		Register();
 		LoadingScreen.Load(ScenesManagement.nameCardsGameMapScene);
 		Assert.True(Loaded("Map"));
@@ -210,8 +212,8 @@ public class CardGameTests
 			Assert.Same(TTGame.Inst.Deck1, tSlot.Card.Owner);
 			EngineLoop.StepUntil(() => TTGame.Inst.boardSlots.Count(s => s.Card != null) % 2 == 0, 30f);
 		}
-		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("Game/EndGame/WinSign").activeSelf, 30f));
-		Assert.False(GameObject.Find("Game/EndGame/LoseSign").activeSelf);
+		Assert.True(EngineLoop.StepUntil(() => Shown("Game", "EndGame/WinSign"), 30f));
+		Assert.False(Shown("Game", "EndGame/LoseSign"));
 		Assert.Equal(1, CGameSave.Inst.ttData.UnlockedBoss);
 		Assert.True(CGameSave.Inst.ttData.UnlockedCardIndex[9]);
 		Assert.NotNull(GameObject.Find("Game/EndGame/CardHolder").GetComponentInChildren<TTCard>());
