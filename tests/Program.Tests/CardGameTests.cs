@@ -197,6 +197,7 @@ public class CardGameTests
 		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("Map/Boss1/CantPlay/Notification").GetComponent<TextMeshProUGUI>().text == "¡Debes ganarle al jefe anterior!"));
 
 		CGameSave.Inst.ttData.Deck = new[] { 11, 12, 13, 14, 15 };
+		UnityEngine.Random.InitState(1);
 		Click("Map/Boss0/ButtonPlay");
 		Assert.True(Loaded("Game"));
 		Assert.Equal("Bufón", TTGame.Inst.BossName.text);
