@@ -243,7 +243,7 @@ public class CInputManager : MonoBehaviour
                 {
                     // Names containing an Xbox fragment get a null slot here, because the XInput
                     // slots stand for them.
-                    if (upperName.Contains(_inputConfig.xboxNames[j]))
+                    if (upperName.Contains(_inputConfig.xboxNames[j].ToUpper()))
                     {
                         _joysticks[index + i] = null;
                         handled = true;

@@ -398,6 +398,7 @@ public class CJoystickMap : ScriptableObject
             // non-null. spritesList keeps its current contents, and CacheData reads it as is.
             if ( name != null )
             {
+                this.mapName = name;
                 this.axisList = axesList.ToArray();
                 this.buttonList = buttonsList.ToArray();
                 this.axisMultiplierList = axisMultipliersList.ToArray();

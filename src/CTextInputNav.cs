@@ -16,7 +16,7 @@ public class CTextInputNav : MonoBehaviour
         {
             int tmpIndex = GetCurrentIndex();
 
-            if (tmpShift)
+            if (!tmpShift)
             {
                 tmpIndex++;
             }

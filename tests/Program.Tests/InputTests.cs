@@ -1,0 +1,103 @@
+using System.IO;
+using RhoTools.RhoInput;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Axis = RhoTools.RhoInput.CJoystick.Axis;
+
+public class InputTests
+{
+	private static CJoystickMap SavedAndLoadedMap(string aFile)
+	{
+		CJoystickMap tSaved = ScriptableObject.CreateInstance<CJoystickMap>();
+		tSaved.mapName = "Generic pad";
+		tSaved.buttonList = new[] { new CJoystickMap.AxisAssign { axis = Axis.A, button = 1 } };
+		tSaved.axisList = new[] { new CJoystickMap.AxisAssign { axis = Axis.LeftStickY, button = 1 } };
+		tSaved.axisMultiplierList = new[] { new CJoystickMap.AxisMultiplier { axis = Axis.LeftStickY, multiplier = -1f } };
+		tSaved.namesList = new[] { new CJoystickMap.AxisName { axis = Axis.A, name = "Cross" } };
+		tSaved.SaveAsJSON(aFile);
+		CJoystickMap tMap = ScriptableObject.CreateInstance<CJoystickMap>();
+		tMap.LoadJSON(aFile);
+		return tMap;
+	}
+
+	[Fact]
+	public void JoystickButtonsAndAxesReachTheManagersJoysticksThroughASavedMap()
+	{
+		TestScene.Reset();
+		CInputConfig tConfig = ScriptableObject.CreateInstance<CInputConfig>();
+		tConfig.xboxNames = new[] { "Xbox" };
+		tConfig.maps = new[] { new CInputConfig.JoystickMap { names = new[] { "usb gamepad" }, map = SavedAndLoadedMap(Path.Combine(Application.persistentDataPath, "maps", "generic.json")) } };
+		tConfig.defaultMap = tConfig.xboxMap = ScriptableObject.CreateInstance<CJoystickMap>();
+		Input.SetJoystickNames("Xbox 360 Controller", "Generic USB Gamepad");
+		GameObject tGo = TestScene.Inactive("Input");
+		CInputManager tManager = tGo.AddComponent<CInputManager>().Set("_inputConfig", tConfig);
+		tGo.AddComponent<CInputTester>().Set("_joystickNum", 1);
+		tGo.AddComponent<CRawInputTester>();
+		tGo.SetActive(true);
+		EngineLoop.Step(1);
+
+		Input.SetKey(KeyCode.Joystick2Button1, true);
+		Input.SetAxis("Joystick2Axis1", 0.75f);
+		EngineLoop.Step(1);
+		tGo.SendMessage("OnGUI");
+		Assert.Null(tManager.GetJoystick(0));
+		CJoystick tPad = tManager.GetJoystick(1);
+		Assert.Equal("Generic pad", tPad.mapName);
+		Assert.True(tPad.GetButton(Axis.A));
+		Assert.False(tPad.GetButton(Axis.B));
+		Assert.Equal(-0.75f, tPad.GetAxis(Axis.LeftStickY));
+		Assert.Equal("Cross", tPad.GetAxisHumanName(Axis.A));
+
+		bool tChanged = false;
+		tManager.SetJoystickChangeCallback(() => tChanged = true);
+		Input.SetJoystickNames("Generic USB Gamepad");
+		EngineLoop.Step(1);
+		Assert.True(tChanged);
+		Assert.Single(CInputManager.joysticks);
+		Assert.Equal(KeyCode.Joystick1Button1, CInputManager.joysticks[0].GetButtonKey(Axis.A));
+		Assert.False(CInputManager.joysticks[0].GetButton(Axis.A));
+		Input.SetKey(KeyCode.Joystick2Button1, false);
+		Input.SetAxis("Joystick2Axis1", 0f);
+		Input.SetJoystickNames();
+	}
+
+	[Fact]
+	public void AMapFileKeepsKnownInputsAndAMissingFileLeavesTheMap()
+	{
+		TestScene.Reset();
+		string tFile = Path.Combine(Application.persistentDataPath, "pad.json");
+		CJoystickMap tMap = SavedAndLoadedMap(tFile);
+		File.WriteAllText(tFile, "{\"name\": \"Other\", \"buttons\": [{\"input\": \"Turbo\", \"button\": 4}, {\"input\": \"3\", \"button\": 5}, {\"input\": \"B\", \"button\": 2}]}");
+		tMap.LoadJSON(tFile);
+		Assert.Equal("Other", tMap.mapName);
+		Assert.Equal(new[] { Axis.B }, tMap.GetButtonList());
+		Assert.Equal(-1, tMap.GetAxis(Axis.LeftStickY));
+		tMap.LoadJSON(tFile + ".missing");
+		Assert.Equal(2, tMap.GetButton(Axis.B));
+	}
+
+	[Fact]
+	public void TabSelectsTheNextFieldAndShiftTabThePreviousOne()
+	{
+		TestScene.Reset();
+		new GameObject("EventSystem", typeof(EventSystem));
+		GameObject tForm = TestScene.Inactive("Form");
+		Selectable[] tList = { Scenes.Ui("User", tForm.transform, typeof(InputField)).GetComponent<InputField>(),
+			Scenes.Ui("Password", tForm.transform, typeof(InputField)).GetComponent<InputField>(), Scenes.Button("Enter", tForm.transform, null) };
+		tForm.AddComponent<CTextInputNav>().Set("_list", tList);
+		tForm.SetActive(true);
+		string tSeen = "";
+		foreach (bool tShift in new[] { false, false, true, true })
+		{
+			Input.SetKey(KeyCode.LeftShift, tShift);
+			Input.SetKey(KeyCode.Tab, true);
+			EngineLoop.Step(1);
+			Input.SetKey(KeyCode.Tab, false);
+			tSeen += EventSystem.current.currentSelectedGameObject.name + " ";
+		}
+		Input.SetKey(KeyCode.LeftShift, false);
+		Assert.Equal("User Password User Enter ", tSeen);
+	}
+}
