@@ -117,6 +117,12 @@ public static class Scenes
 		tGroups.TextStudentListHeader = Text("TextStudentListHeader", tStudentPanel.transform);
 		Button("ButtonReturnToLogin", tGroupCanvas.transform, tGroups.ButtonReturnToLogin);
 
+		// The audio manager, kept across scenes, with its mixer's exposed volumes (the voice group's is custom 0).
+		GameObject tAudio = new GameObject("AudioManager");
+		tAudio.SetActive(false);
+		tAudio.AddComponent<RhoTools.Audio.AudioManager>().Set("_audioMixer", new UnityEngine.Audio.AudioMixer()).Set("_customVolParams", new[] { "VoiceVol" });
+		tAudio.SetActive(true);
+
 		tRoot.SetActive(true);
 	}
 
