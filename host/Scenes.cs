@@ -29,6 +29,7 @@ public static class Scenes
 		SceneManager.builders[ScenesManagement.nameLoginScene] = Login;
 		SceneManager.builders[ScenesManagement.nameLoadingScene] = Loader;
 		SceneManager.builders["UIPopUp"] = PopUp;
+		PdfFonts.Register();
 	}
 
 	// A ScriptableObject asset kept as JSON of its fields in Assets/Data.

@@ -1,0 +1,37 @@
+using System.IO;
+using System.Linq;
+using TMPro;
+using UglyToad.PdfPig;
+using UnityEngine;
+using Xunit;
+
+public class PdfTests
+{
+	[Fact]
+	public void TheCurrentPageIsExportedToAPdfWhereTheSavePanelSays()
+	{
+		CCourse.Page tData = TestScene.LoadedCourse().units[0].pages[0];
+		GameObject tPrefab = TestScene.Inactive("TextElement");
+		tPrefab.AddComponent<TextElement>().Set("_tmp", tPrefab.AddComponent<TextMeshProUGUI>());
+		XMLTagData tTags = ScriptableObject.CreateInstance<XMLTagData>();
+		tTags.textTags = new[] { "h1", "p" };
+		tTags.textPrefab = new[] { tPrefab, tPrefab };
+
+		// The page as the book loads it: its interpreter reads the page's HTML into elements.
+		XMLInterpreter tInterpreter = Scenes.Ui("Page", null).AddComponent<XMLInterpreter>().Set("_xmlData", tTags);
+		BasicContent tPage = TestScene.Inactive("BasicContent", tInterpreter.transform).AddComponent<BasicContent>().Set("_interpreter", tInterpreter);
+		tPage.pageTitle = tData.title;
+		tInterpreter.ReadText(tData.text, Scenes.Ui("Text", tPage.transform).transform, tPage);
+
+		SFB.StandaloneFileBrowser.savePath = Path.Combine(TestScene.Folder, "page.pdf");
+		TestScene.Inactive("BookUI").AddComponent<CBook>().Set("_currentPage", tPage).CreateCurrentPagePDF();
+
+		using (PdfDocument tPdf = PdfDocument.Open(SFB.StandaloneFileBrowser.savePath))
+		{
+			Assert.Equal(1, tPdf.NumberOfPages);
+			string tText = string.Join(" ", tPdf.GetPage(1).GetWords().Select(w => w.Text));
+			Assert.Equal("Los animales de la granja Los animales de la granja En la granja viven muchos animales. El gato duerme al sol y la vaca da leche. Lee más en este enlace y busca la palabra granja.", tText);
+			Assert.Equal(new[] { "Segoe WP", "Segoe WP,Bold" }, new[] { "viven", "muchos" }.Select(t => tPdf.GetPage(1).GetWords().First(w => w.Text == t).Letters[0].FontName.Split('+').Last()));
+		}
+	}
+}
