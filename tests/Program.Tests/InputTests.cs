@@ -100,4 +100,38 @@ public class InputTests
 		Input.SetKey(KeyCode.LeftShift, false);
 		Assert.Equal("User Password User Enter ", tSeen);
 	}
+
+	[Fact]
+	public void AScreenTurnedToPortraitRescalesTheCanvasAndRelaysOutItsTexts()
+	{
+		TestScene.Reset();
+		TestScene.StartApp();
+		GlobalValues.Inst.Set("_bookData", ScriptableObject.CreateInstance<BookData>());
+		Screen.width = 1280;
+		Screen.height = 720;
+		FontData tLandscape = ScriptableObject.CreateInstance<FontData>(), tPortrait = ScriptableObject.CreateInstance<FontData>();
+		tLandscape.applyFontSize = tPortrait.applyFontSize = true;
+		tLandscape.fontSize = 30;
+		tPortrait.fontSize = 20;
+		GameObject tCanvas = Scenes.Ui("Canvas", null, typeof(Canvas), typeof(CanvasScaler));
+		tCanvas.SetActive(false);
+		CCanvasScalerCorrector tCorrector = tCanvas.AddComponent<CCanvasScalerCorrector>();
+		Text tText = Scenes.Ui("Title", tCanvas.transform, typeof(Text)).GetComponent<Text>();
+		tText.gameObject.AddComponent<OrientationDependentFont>().Set("_landscapeData", tLandscape).Set("_portraitData", tPortrait);
+		tCanvas.SetActive(true);
+		Assert.True(EngineLoop.StepUntil(() => !tCorrector.Adjusting));
+		Assert.Equal(30, tText.fontSize);
+
+		Screen.width = 500;
+		Screen.height = 1000;
+		EngineLoop.Step(1);
+		Assert.True(tCorrector.Adjusting);
+		Assert.True(EngineLoop.StepUntil(() => !tCorrector.Adjusting));
+		Assert.Equal(20, tText.fontSize);
+		CanvasScaler tScaler = tCanvas.GetComponent<CanvasScaler>();
+		Assert.Equal(CanvasScaler.ScaleMode.ScaleWithScreenSize, tScaler.uiScaleMode);
+		Assert.Equal(new Vector2(600, 1200), tScaler.referenceResolution);
+		Screen.width = 1280;
+		Screen.height = 720;
+	}
 }
