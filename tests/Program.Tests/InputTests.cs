@@ -134,4 +134,33 @@ public class InputTests
 		Screen.width = 1280;
 		Screen.height = 720;
 	}
+
+	[Fact]
+	public void ARatingSliderFollowsTheMouseOrASingleTouch()
+	{
+		TestScene.Reset();
+		GameObject tCanvas = Scenes.Ui("RatingCanvas", null, typeof(Canvas));
+		tCanvas.SetActive(false);
+		RectTransform tArea = (RectTransform)Scenes.Ui("FillArea", tCanvas.transform).transform;
+		tArea.sizeDelta = new Vector2(400, 40);
+		tArea.position = new Vector3(640, 360, 0);
+		Image tFill = Scenes.Ui("Fill", tArea, typeof(Image)).GetComponent<Image>();
+		FillSlider tSlider = tCanvas.AddComponent<FillSlider>().Set("_fillArea", tArea).Set("_fillImage", tFill).Set("_discrete", true);
+		tCanvas.SetActive(true);
+
+		Input.mousePosition = new Vector3(540, 360, 0);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(1);
+		Assert.Equal(1f, tSlider.value);
+		Input.SetMouseButton(0, false);
+		Input.touches = new[] { new Touch { position = new Vector2(780, 350), phase = TouchPhase.Moved } };
+		EngineLoop.Step(1);
+		Assert.Equal(0.75f, tFill.fillAmount);
+		Input.touches = new[] { new Touch { position = new Vector2(450, 350) }, new Touch { position = new Vector2(460, 350) } };
+		EngineLoop.Step(1);
+		Input.touches = new[] { new Touch { position = new Vector2(450, 350), phase = TouchPhase.Ended } };
+		EngineLoop.Step(1);
+		Assert.Equal(3f, tSlider.value);
+		Input.touches = new Touch[0];
+	}
 }
