@@ -163,4 +163,33 @@ public class InputTests
 		Assert.Equal(3f, tSlider.value);
 		Input.touches = new Touch[0];
 	}
+
+	[Fact]
+	public void AFocusedUnitIsScrolledIntoViewUntilTheUserScrolls()
+	{
+		TestScene.Reset();
+		RectTransform tView = (RectTransform)Scenes.Ui("UnitList", null).transform;
+		tView.sizeDelta = new Vector2(400, 100);
+		RectTransform tContent = (RectTransform)Scenes.Ui("Content", tView).transform;
+		tContent.sizeDelta = new Vector2(1600, 100);
+		RectTransform tUnit = (RectTransform)Scenes.Ui("Unit5", tContent).transform;
+		tUnit.anchoredPosition = new Vector2(1400, 0);
+		ScrollRect tScroll = tView.gameObject.AddComponent<ScrollRect>();
+		tScroll.content = tContent;
+		tScroll.viewport = tView;
+		tScroll.vertical = false;
+		UIFocusScroll tFocus = tView.gameObject.AddComponent<UIFocusScroll>();
+		tFocus.scrollTarget = tScroll;
+		tFocus.rectContainer = tContent;
+		tFocus.focusSpeed = 10;
+		EngineLoop.Step(1);
+
+		tFocus.FocusOnElement(tUnit);
+		EngineLoop.Step(60);
+		Assert.InRange(tScroll.horizontalNormalizedPosition, 0.87f, 0.88f);
+		tFocus.OnScroll();
+		tScroll.horizontalNormalizedPosition = 0.1f;
+		EngineLoop.Step(5);
+		Assert.Equal(0.1f, tScroll.horizontalNormalizedPosition, 2);
+	}
 }
