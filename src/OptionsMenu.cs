@@ -247,6 +247,7 @@ public class OptionsMenu : MonoBehaviour
         {
             SaveData.Inst.fxVolume = value;
         }
+        GlobalValues.SetVolumes();
 
         EvaluateMuteButtonState(slider, buttonMute);
         Save();

@@ -27,8 +27,24 @@ public class AudioTests
 		return tButton;
 	}
 
+	// The options screen's controls, as the main menu scene holds them.
+	private static OptionsMenu OptionsMenu()
+	{
+		GameObject tGo = TestScene.Inactive("OptionsMenu");
+		OptionsMenu tOptions = tGo.AddComponent<OptionsMenu>();
+		foreach (FieldInfo f in typeof(OptionsMenu).GetFields().Where(f => f.FieldType == typeof(Button) || f.FieldType == typeof(Slider)))
+		{
+			Selectable tControl = (Selectable)Scenes.Ui(f.Name, tGo.transform, typeof(Image), f.FieldType).GetComponent(f.FieldType);
+			tControl.targetGraphic = tControl.GetComponent<Image>();
+			f.SetValue(tOptions, tControl);
+		}
+		tOptions.Version = Scenes.Text("Version", tGo.transform);
+		tGo.SetActive(true);
+		return tOptions;
+	}
+
 	[Fact]
-	public void MuteButtonsAndVolumeSettersReachTheMixerAndTheSavedVolumesComeBackOnTheNextStart()
+	public void MuteButtonsAndOptionsSlidersReachTheMixerAndTheSavedVolumesComeBackOnTheNextStart()
 	{
 		TestScene.Reset();
 		TestScene.StartApp();
@@ -48,11 +64,12 @@ public class AudioTests
 		tMaster.onClick.Invoke();
 		EngineLoop.Step(1);
 		Assert.True(tMusic.interactable);
-		GlobalValues.SetFXVolume(0.1f);
+		OptionsMenu tOptions = OptionsMenu();
+		tOptions.SetUp();
+		tOptions.sliderSFX.value = 0.1f;
 		GlobalValues.SetVoiceVolume(0.01f);
 		Assert.Equal(-20f, Db("FXVol"));
 		Assert.Equal(-40f, Db("VoiceVol"));
-		SaveData.Save();
 
 		TestScene.Reset(aKeepFiles: true);
 		TestScene.StartApp();
