@@ -118,6 +118,9 @@ public static class Scenes
 		Button("ButtonReturnToLogin", tGroupCanvas.transform, tGroups.ButtonReturnToLogin);
 
 		tRoot.SetActive(true);
+		// GlobalValues is a root object of the scene in Unity, so its DontDestroyOnLoad keeps it alone.
+		tValues.transform.SetParent(null);
+		UnityEngine.Object.DontDestroyOnLoad(tValues.gameObject);
 	}
 
 	// The additive loader scene: UILoaderComponents with its panels, animators and text.

@@ -1,0 +1,159 @@
+// The book's mini-games with scores and card rewards (true/false, classification, fill, multiple choice 1
+// and 2, memory, word complete): each game's scene is built here with GameUI and the game's prefabs, loads
+// the downloaded course's game data, and a play through to EndGame leaves the stars in CGameSave, queued for
+// the server, and the card reward in the end-game menu.
+using System;
+using System.Linq;
+using DoozyUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class GamesTests
+{
+	// GameUI as the activity scenes hold it: the feedback system, the end-game menu with its stars, victory
+	// text, card messages and card holder, the help root and the summary and card menus.
+	private static GameUI BuildUi(Transform aCanvas)
+	{
+		GameUI tUi = Scenes.Ui("GameUI", aCanvas).AddComponent<GameUI>();
+		Transform tEnd = Scenes.Ui("EndGameMenu", tUi.transform, typeof(UIElement)).transform;
+		FeedbackSystem tFeedback = Scenes.Ui("Feedback", tUi.transform, typeof(Animator)).AddComponent<FeedbackSystem>();
+		tFeedback.Set("_timeText", Scenes.Text("Time", tFeedback.transform)).Set("_timeObject", Scenes.Ui("TimeObject", tFeedback.transform))
+			.Set("_feedbackAnimator", tFeedback.GetComponent<Animator>()).Set("_progress", Scenes.Ui("Progress", tFeedback.transform, typeof(Image)).GetComponent<Image>())
+			.Set("_positiveParticles", Scenes.Ui("Positive", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
+			.Set("_negativeParticles", Scenes.Ui("Negative", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
+			.Set("_audioPositive", ScriptableObject.CreateInstance<SimpleAudioEvent>()).Set("_audioNegative", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+		GameObject tCard = TestScene.Inactive("CardPrefab");
+		tCard.AddComponent<RectTransform>();
+		tCard.AddComponent<Animator>();
+		tCard.AddComponent<Drag>();
+		TTCard tTTCard = tCard.AddComponent<TTCard>();
+		foreach (string tSide in new[] { "_topCounters", "_rightCounters", "_bottomCounters", "_leftCounters" })
+		{
+			GameObject tCounters = Scenes.Ui(tSide, tCard.transform);
+			for (int i = 0; i < 9; i++) Scenes.Ui("Point", tCounters.transform, typeof(Image));
+			tTTCard.Set(tSide, tCounters);
+		}
+		tTTCard.Set("_background", Scenes.Ui("Background", tCard.transform, typeof(Image)).GetComponent<Image>()).Set("_cardImage", Scenes.Ui("Image", tCard.transform, typeof(Image)).GetComponent<Image>());
+		tCard.SetActive(true);
+		tUi.Set("_stars", new[] { 0, 1, 2 }.Select(i => Scenes.Ui("Star" + i, tEnd, typeof(Image)).GetComponent<Image>()).ToArray())
+			.Set("_victoryStrings", new[] { "Bien", "Muy bien", "Excelente" }).Set("_victoryText", Scenes.Text("Victory", tEnd))
+			.Set("_feedbackSystem", tFeedback).Set("_endGameMenu", tEnd.GetComponent<UIElement>()).Set("_gameRoot", Scenes.Ui("GameRoot", tUi.transform).transform)
+			.Set("_helpRoot", Scenes.Ui("HelpRoot", tUi.transform, typeof(UIElement)).transform).Set("cardPrefab", tCard).Set("cardHolder", Scenes.Ui("CardHolder", tEnd).transform)
+			.Set("_summaryMenu", Scenes.Ui("Summary", tUi.transform, typeof(UIElement)).GetComponent<UIElement>())
+			.Set("_cardMenu", Scenes.Ui("CardMenu", tUi.transform, typeof(UIElement)).GetComponent<UIElement>());
+		tUi.CardUnlocked = Scenes.Ui("CardUnlocked", tEnd);
+		tUi._noCardUnlocked = Scenes.Ui("NoCardUnlocked", tEnd);
+		tUi.AllCardsUnlocked = Scenes.Ui("AllCardsUnlocked", tEnd);
+		return tUi;
+	}
+
+	// The activity scene: the camera over the game's bounds, the canvas with GameUI, and the game's manager that
+	// aBuild gives its prefabs; the scene's StartSequencer starts GameUI and then the manager.
+	private static void Scene<T>(Action<T, Transform> aBuild) where T : GameManager
+	{
+		GameObject tRoot = TestScene.Inactive("Game");
+		Camera tCamera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.GetComponent<Camera>();
+		tCamera.orthographic = true;
+		tCamera.transform.SetParent(tRoot.transform);
+		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
+		Transform tCanvas = Scenes.Ui("Canvas", tRoot.transform, typeof(Canvas)).transform;
+		GameUI tUi = BuildUi(tCanvas);
+		T tGame = new GameObject("Manager").AddComponent<T>();
+		tGame.transform.SetParent(tRoot.transform);
+		BoxCollider2D tBounds = new GameObject("Bounds").AddComponent<BoxCollider2D>();
+		tBounds.size = new Vector2(16, 9);
+		tBounds.transform.SetParent(tRoot.transform);
+		tGame.Set("_helpPrefab", Scenes.Ui("Help", null)).Set("_camera", tCamera).Set("_cameraBounds", tBounds);
+		aBuild(tGame, tCanvas);
+		tRoot.AddComponent<StartSequencer>().Set("_objects", new[] { tUi.gameObject, tGame.gameObject });
+		tRoot.SetActive(true);
+	}
+
+	// The book's game list starts the course's game of aType: its scene loads, the data loads, the help
+	// screen is tapped away and the game plays. Cards 2 and 3 of the card data are for activities.
+	private static T Play<T>(string aType, Action<T, Transform> aBuild, string aScene = null) where T : GameManager
+	{
+		TestScene.LoadedCourse();
+		CardData tCards = ScriptableObject.CreateInstance<CardData>();
+		tCards.types = new[] { new CardData.CardType() };
+		tCards.pool = new[] { 1, 2, 3 }.Select(i => new CardData.Card { id = i, value = i, activityUnlockable = i > 1, cardType = tCards.types[0] }).ToArray();
+		GlobalValues.Inst.Set("_cardData", tCards);
+		GlobalValues.currentGame = Array.FindIndex(GlobalValues.currentUnit.games, g => g.type == aType);
+		GlobalValues.loadGames = true;
+		string tScene = ScenesManagement.GetActivitySceneName(aType);
+		Assert.Equal(aScene ?? tScene, tScene);
+		SceneManager.builders[tScene] = () => Scene(aBuild);
+		LoadingScreen.Load(tScene, true, null);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.Inst is T && State() == "HelpScreen"), State());
+		Tap(new Vector2(Screen.width / 2, Screen.height / 2));
+		Assert.True(EngineLoop.StepUntil(() => GameManager.Inst.IsPlaying()), State());
+		return (T)GameManager.Inst;
+	}
+
+	private static string State() { return GameManager.Inst == null ? "no game" : GameManager.Inst.Get("_state").ToString(); }
+
+	private static void Tap(Vector2 aScreen)
+	{
+		Input.mousePosition = aScreen;
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step();
+	}
+
+	// The game reached EndGame: the stars saved and queued for the server, and the card message shown.
+	private static int EndStars(GameObject aCardMessage)
+	{
+		Assert.True(EngineLoop.StepUntil(() => State() == "EndGame"), State());
+		int tGame = GlobalValues.GameData.id;
+		Assert.Contains(CGameSave.Inst.saves[CConnection.UserProfile.id].pendingGameStatsSend, s => s.Unit == GlobalValues.currentUnit.id && s.Game == tGame);
+		Assert.True(aCardMessage.activeSelf);
+		return CGameSave.Inst.GameScore(GlobalValues.currentUnit.id, tGame);
+	}
+
+	private static void TrueFalseScene(TrueFalseManager aGame, Transform aCanvas)
+	{
+		GameObject tCard = new GameObject("Card", typeof(BoxCollider2D), typeof(SpriteRenderer));
+		tCard.GetComponent<BoxCollider2D>().size = new Vector2(3, 4);
+		tCard.AddComponent<LateralSwipeController>().Set("_trueGraphic", Child<TextMeshPro>("True", tCard)).Set("_falseGraphic", Child<TextMeshPro>("False", tCard));
+		tCard.AddComponent<CardObject>().Set("_frontCard", Child<Transform>("Front", tCard)).Set("_backCard", Child<Transform>("Back", tCard)).Set("_halfFlipTime", 0.1f);
+		tCard.AddComponent<TrueFalseCard>().Set("_text", Child<TextMeshPro>("Text", tCard)).Set("_image", tCard.GetComponent<SpriteRenderer>());
+		aGame.Set("_cardPrefab", tCard).Set("_cardsRoot", aGame.transform).Set("_cardsStartPosition", new GameObject("CardsStart").transform)
+			.Set("_leftText", new GameObject("Left").AddComponent<TextMeshPro>()).Set("_rightText", new GameObject("Right").AddComponent<TextMeshPro>());
+		tCard.transform.position = Vector3.right * 100;
+	}
+
+	private static T Child<T>(string aName, GameObject aParent) where T : Component
+	{
+		GameObject tGo = new GameObject(aName);
+		tGo.transform.SetParent(aParent.transform, false);
+		return tGo.GetComponent<T>() ?? tGo.AddComponent<T>();
+	}
+
+	// Swipes the card on top to the side of its value (right is true), or to the other side.
+	private static void Swipe(TrueFalseManager aGame, bool aRight)
+	{
+		Assert.True(EngineLoop.StepUntil(() => aGame.Get("_currentCard").Get("_state").ToString() == "Idle"));
+		Input.mousePosition = new Vector2(Screen.width / 2, Screen.height / 2);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.mousePosition = new Vector2(Screen.width / 2 + (aRight ? 500 : -500), Screen.height / 2);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step(2);
+	}
+
+	[Fact]
+	public void TrueFalseSwipedRightToTheEndGivesThreeStarsAndANewCard()
+	{
+		TrueFalseManager tGame = Play<TrueFalseManager>("truefalse", TrueFalseScene);
+		for (int i = 0; i < 3; i++) Swipe(tGame, (bool)tGame.Get("_currentCard").Get("_value"));
+		Assert.Equal(3, EndStars(GameUI.Inst.CardUnlocked));
+		Assert.Equal("Excelente", ((TextMeshProUGUI)GameUI.Inst.Get("_victoryText")).text);
+		Assert.NotNull(GameObject.Find("CardHolder").GetComponentInChildren<TTCard>());
+	}
+}
