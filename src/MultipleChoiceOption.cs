@@ -28,6 +28,7 @@ public class MultipleChoiceOption : MonoBehaviour {
         #endregion
         public void Highlight(Color aColor) {
             image.sprite = SelectedSprite;
+            image.color = aColor;
         }
 
     public void Restore() {

@@ -134,10 +134,11 @@ public class GamesTests
 		return tGo.GetComponent<T>() ?? tGo.AddComponent<T>();
 	}
 
-	// Swipes the card on top to the side of its value (right is true), or to the other side.
+	// Swipes the card on top, once the card before has left, to the side of its value (right is true) or the other.
 	private static void Swipe(TrueFalseManager aGame, bool aRight)
 	{
-		Assert.True(EngineLoop.StepUntil(() => aGame.Get("_currentCard").Get("_state").ToString() == "Idle"));
+		Assert.True(EngineLoop.StepUntil(() => aGame.Get("_currentCard").Get("_state").ToString() == "Idle"
+			&& aGame.GetComponentsInChildren<LateralSwipeController>().All(c => c.Get("_state").ToString() != "LEAVING")));
 		Input.mousePosition = new Vector2(Screen.width / 2, Screen.height / 2);
 		Input.SetMouseButton(0, true);
 		EngineLoop.Step();
@@ -155,5 +156,43 @@ public class GamesTests
 		Assert.Equal(3, EndStars(GameUI.Inst.CardUnlocked));
 		Assert.Equal("Excelente", ((TextMeshProUGUI)GameUI.Inst.Get("_victoryText")).text);
 		Assert.NotNull(GameObject.Find("CardHolder").GetComponentInChildren<TTCard>());
+	}
+
+	[Fact]
+	public void ClassificationSortsByTheCourseLabelsAndARetryCostsAStar()
+	{
+		TrueFalseManager tGame = Play<TrueFalseManager>("classification", TrueFalseScene, "Classification");
+		TrueFalseCard tFirst = (TrueFalseCard)tGame.Get("_currentCard");
+		Swipe(tGame, !(bool)tFirst.Get("_value"));
+		for (int i = 0; i < 2; i++) Swipe(tGame, (bool)tGame.Get("_currentCard").Get("_value"));
+		Assert.Equal("Granja", ((TextMeshPro)tFirst.GetComponent<LateralSwipeController>().Get("_trueGraphic")).text);
+		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// The options light up in turn; the scene's button takes the lit one, marked in the right or wrong colour.
+	[Fact]
+	public void MultipleChoiceTakesTheLitOptionAndARetryCostsAStar()
+	{
+		MultipleChoiceGame tGame = Play<MultipleChoiceGame>("multiplechoice", (g, c) =>
+		{
+			g.Text = Scenes.Text("Question", c);
+			g.Options = new[] { 0, 1, 2, 3 }.Select(i => Scenes.Ui("Option" + i, c, typeof(Image)).AddComponent<MultipleChoiceOption>()).ToArray();
+			foreach (MultipleChoiceOption o in g.Options) o.TextHolder = Scenes.Text("Text", o.transform);
+			g.Set("_onClickAudio", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+			Scenes.Button("Choose", c, g.OnClick);
+		});
+		Button tChoose = GameObject.Find("Choose").GetComponent<Button>();
+		bool tWrong = true;
+		while (State() == "Playing")
+		{
+			MultipleChoiceGame.ItemData tItem = (MultipleChoiceGame.ItemData)tGame.Get("currentItem");
+			Assert.True(EngineLoop.StepUntil(() => ((int)tGame.Get("currentChoice") == tItem.Correct) != tWrong));
+			MultipleChoiceOption tOption = tGame.Options[(int)tGame.Get("currentChoice")];
+			tChoose.onClick.Invoke();
+			Assert.Equal(tWrong ? Color.red : Color.green, tOption.GetComponent<Image>().color);
+			tWrong = false;
+			EngineLoop.StepUntil(() => tGame.Get("currentItem") != tItem || State() != "Playing");
+		}
+		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 }
