@@ -62,8 +62,7 @@ public class GamesTests
 		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
 		Transform tCanvas = Scenes.Ui("Canvas", tRoot.transform, typeof(Canvas)).transform;
 		GameUI tUi = BuildUi(tCanvas);
-		T tGame = new GameObject("Manager").AddComponent<T>();
-		tGame.transform.SetParent(tRoot.transform);
+		T tGame = Scenes.Ui("Manager", tRoot.transform).AddComponent<T>();
 		BoxCollider2D tBounds = new GameObject("Bounds").AddComponent<BoxCollider2D>();
 		tBounds.size = new Vector2(16, 9);
 		tBounds.transform.SetParent(tRoot.transform);
@@ -194,5 +193,47 @@ public class GamesTests
 			EngineLoop.StepUntil(() => tGame.Get("currentItem") != tItem || State() != "Playing");
 		}
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// Two cards turned that differ turn back; each pair found asks the question of its item, answered on the
+	// question card. The flow runs Loading (the preview of the first commit) → HelpScreen → Start → Playing.
+	[Fact]
+	public void MemoryPairsFoundAndAnsweredGiveThreeStars()
+	{
+		MemoryManager tGame = Play<MemoryManager>("memory", (g, c) =>
+		{
+			GameObject tCard = TestScene.Inactive("MemoryCard");
+			tCard.AddComponent<BoxCollider2D>().size = new Vector2(2.5f, 2.5f);
+			tCard.AddComponent<CardObject>().Set("_frontCard", Child<Transform>("Front", tCard)).Set("_backCard", Child<Transform>("Back", tCard)).Set("_halfFlipTime", 0.1f);
+			tCard.AddComponent<MemoryCard>().Set("_image", Child<SpriteRenderer>("Image", tCard)).Set("_matchFront", Child<Transform>("Match", tCard).gameObject);
+			tCard.SetActive(true);
+			GameObject tQuestion = new GameObject("QuestionCard");
+			tQuestion.transform.SetParent(g.transform.parent);
+			OptionButton tOption = Child<OptionButton>("Option", tQuestion);
+			tOption.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4, 1);
+			tOption.gameObject.AddComponent<Animator>();
+			tOption.Set("_text", Child<TextMeshPro>("Text", tOption.gameObject)).transform.position = new Vector3(0, -2, 0);
+			tQuestion.AddComponent<QuestionCard>().Set("_frontCard", Child<Transform>("Front", tQuestion)).Set("_backCard", Child<Transform>("Back", tQuestion)).Set("_halfFlipTime", 0.1f)
+				.Set("_image", Child<SpriteRenderer>("Image", tQuestion)).Set("_options", new[] { tOption }).Set("_question", Child<TextMeshPro>("Question", tQuestion));
+			g.Set("_cardPrefab", tCard).Set("_cardsRoot", g.transform).Set("_gameArea", g.Get("_cameraBounds")).Set("_questionCard", tQuestion.GetComponent<QuestionCard>());
+		});
+		MemoryCard[] tCards = (MemoryCard[])tGame.Get("_cards");
+		int[] tPairs = (int[])tGame.Get("_cardsIndex");
+		Func<string> tGameState = () => tGame.Get("_gameState").ToString();
+		Action<int> tTurn = i => Tap(Camera.main.WorldToScreenPoint(tCards[i].transform.position));
+		int tOther = Array.FindIndex(tPairs, p => p != tPairs[0]);
+		tTurn(0);
+		tTurn(tOther);
+		Assert.True(EngineLoop.StepUntil(() => tCards[0].IsHidden() && tCards[tOther].IsHidden() && tGameState() == "Chosing"));
+		foreach (int tPair in tPairs.Distinct())
+		{
+			tTurn(Array.IndexOf(tPairs, tPair));
+			tTurn(Array.LastIndexOf(tPairs, tPair));
+			Assert.True(EngineLoop.StepUntil(() => tGameState() == "Question"));
+			Assert.Equal(GlobalValues.GameData.items[tPair].options[0], ((TextMeshPro)GameObject.Find("Option").GetComponent<OptionButton>().Get("_text")).text);
+			Tap(Camera.main.WorldToScreenPoint(new Vector3(0, -2, 0)));
+			Assert.True(EngineLoop.StepUntil(() => tGameState() == "Chosing" || State() == "EndGame"));
+		}
+		Assert.Equal(3, EndStars(GameUI.Inst.CardUnlocked));
 	}
 }
