@@ -127,6 +127,9 @@ public static class Scenes
 		tAudio.SetActive(true);
 
 		tRoot.SetActive(true);
+		// GlobalValues is a root object of the scene in Unity, so its DontDestroyOnLoad keeps it alone.
+		tValues.transform.SetParent(null);
+		UnityEngine.Object.DontDestroyOnLoad(tValues.gameObject);
 	}
 
 	// The additive loader scene: UILoaderComponents with its panels, animators and text.
