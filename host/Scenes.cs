@@ -68,8 +68,10 @@ public static class Scenes
 		tRoot.SetActive(false);
 		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
 
-		GlobalValues tValues = new GameObject("GlobalValues").AddComponent<GlobalValues>();
-		// A root object of the scene, as DontDestroyOnLoad needs.
+		// GlobalValues and ProfileManager are root objects of the scene, as their DontDestroyOnLoad needs.
+		GameObject tGlobal = new GameObject("GlobalValues");
+		tGlobal.SetActive(false);
+		GlobalValues tValues = tGlobal.AddComponent<GlobalValues>();
 		IntVariable tDifficulty = Asset<IntVariable>("GradeDifficulty");
 		tValues.Set("gradeDifficulty", tDifficulty).Set("_scenesList", Asset<ScenesList>("ScenesList")).Set("_cardData", Asset<CardData>("CardData"));
 		tValues.unitVariableShower = ScriptableObject.CreateInstance<UnitVariable>();
@@ -126,10 +128,8 @@ public static class Scenes
 		tAudio.AddComponent<RhoTools.Audio.AudioManager>().Set("_audioMixer", new UnityEngine.Audio.AudioMixer()).Set("_customVolParams", new[] { "VoiceVol" });
 		tAudio.SetActive(true);
 
+		tGlobal.SetActive(true);
 		tRoot.SetActive(true);
-		// GlobalValues is a root object of the scene in Unity, so its DontDestroyOnLoad keeps it alone.
-		tValues.transform.SetParent(null);
-		UnityEngine.Object.DontDestroyOnLoad(tValues.gameObject);
 	}
 
 	// The additive loader scene: UILoaderComponents with its panels, animators and text.
