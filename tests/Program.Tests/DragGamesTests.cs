@@ -1,0 +1,105 @@
+// The mini-games that the book's game list starts by type (drag and drop, balloons, puzzle, cat): each runs on
+// the downloaded course's game data in a scene built here with its GameUI and prefabs, and a play through to
+// EndGame leaves the score in CGameSave, queued for the server.
+using System;
+using System.Linq;
+using DoozyUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class DragGamesTests
+{
+	// The activity scene of a game type: a camera, the canvas with GameUI and its feedback system, and the
+	// game's manager that aBuild fills with its prefabs; StartSequencer starts GameUI and then the manager.
+	private static void Scene<T>(Action<T, Transform> aBuild) where T : GameManager
+	{
+		GameObject tRoot = TestScene.Inactive("Game");
+		new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" }.transform.SetParent(tRoot.transform);
+		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
+		Transform tCanvas = Scenes.Ui("Canvas", tRoot.transform, typeof(Canvas), typeof(CanvasScaler)).transform;
+		tCanvas.gameObject.AddComponent<CDragAndDropCanvasOld>();
+
+		GameUI tUi = Scenes.Ui("GameUI", tCanvas).AddComponent<GameUI>();
+		Transform tEnd = Scenes.Ui("EndGameMenu", tUi.transform, typeof(UIElement)).transform;
+		FeedbackSystem tFeedback = Scenes.Ui("Feedback", tUi.transform, typeof(Animator)).AddComponent<FeedbackSystem>();
+		tFeedback.Set("_timeText", Scenes.Text("Time", tFeedback.transform)).Set("_timeObject", tFeedback.gameObject)
+			.Set("_feedbackAnimator", tFeedback.GetComponent<Animator>()).Set("_progress", Scenes.Ui("Progress", tFeedback.transform, typeof(Image)).GetComponent<Image>())
+			.Set("_positiveParticles", new GameObject("Positive").AddComponent<ParticleSystem>()).Set("_negativeParticles", new GameObject("Negative").AddComponent<ParticleSystem>())
+			.Set("_audioPositive", ScriptableObject.CreateInstance<SimpleAudioEvent>()).Set("_audioNegative", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+		tUi.Set("_stars", new[] { 0, 1, 2 }.Select(i => Scenes.Ui("Star" + i, tEnd, typeof(Image)).GetComponent<Image>()).ToArray())
+			.Set("_victoryStrings", new[] { "Bien", "Muy bien", "Excelente" }).Set("_victoryText", Scenes.Text("Victory", tEnd))
+			.Set("_feedbackSystem", tFeedback).Set("_endGameMenu", tEnd.GetComponent<UIElement>())
+			.Set("_gameRoot", Scenes.Ui("GameRoot", tUi.transform).transform).Set("_helpRoot", Scenes.Ui("HelpRoot", tUi.transform, typeof(UIElement)).transform)
+			.Set("_summaryMenu", Scenes.Ui("Summary", tUi.transform, typeof(UIElement)).GetComponent<UIElement>())
+			.Set("_cardMenu", Scenes.Ui("CardMenu", tUi.transform, typeof(UIElement)).GetComponent<UIElement>());
+		tUi.CardUnlocked = Scenes.Ui("CardUnlocked", tEnd);
+		tUi._noCardUnlocked = Scenes.Ui("NoCardUnlocked", tEnd);
+		tUi.AllCardsUnlocked = Scenes.Ui("AllCardsUnlocked", tEnd);
+
+		T tGame = Scenes.Ui("Game", tCanvas).AddComponent<T>();
+		tGame.Set("_helpPrefab", Scenes.Ui("Help", null));
+		aBuild(tGame, tCanvas);
+		tRoot.AddComponent<StartSequencer>().Set("_objects", new[] { tUi.gameObject, tGame.gameObject });
+		tRoot.SetActive(true);
+	}
+
+	// The book's game button for aType on the downloaded course: the game's scene loads, its data loads and
+	// the help screen is tapped away; the game is then playing.
+	private static T Start<T>(string aType, Action<T, Transform> aBuild) where T : GameManager
+	{
+		TestScene.LoadedCourse();
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
+		CardData tCards = ScriptableObject.CreateInstance<CardData>();
+		tCards.pool = new[] { new CardData.Card { id = 1, activityUnlockable = false } };
+		GlobalValues.Inst.Set("_cardData", tCards);
+		string tScene = ScenesManagement.GetActivitySceneName(aType);
+		UnityEngine.SceneManagement.SceneManager.builders[tScene] = () => Scene(aBuild);
+		GlobalValues.currentGame = Array.FindIndex(GlobalValues.currentUnit.games, g => g.type == aType);
+		GlobalValues.loadGames = true;
+		LoadingScreen.Load(tScene, true, null);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.Inst is T && State(GameManager.Inst) == "HelpScreen"));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step();
+		Input.SetMouseButton(0, false);
+		Assert.True(EngineLoop.StepUntil(() => GameManager.Inst.IsPlaying()));
+		return (T)GameManager.Inst;
+	}
+
+	private static string State(GameManager aGame) { return aGame.Get("_state").ToString(); }
+
+	// EndGame reached: the stars the end menu shows, which CGameSave keeps and queues for the server.
+	private static int EndStars()
+	{
+		Assert.True(EngineLoop.StepUntil(() => State(GameManager.Inst) == "EndGame"));
+		CCourse.Game tGame = GlobalValues.GameData;
+		Assert.Contains(CGameSave.Inst.saves.Values.SelectMany(p => p.pendingGameStatsSend), s => s.Unit == GlobalValues.currentUnit.id && s.Game == tGame.id);
+		Assert.True(GameUI.Inst.AllCardsUnlocked.activeSelf);
+		return CGameSave.Inst.GameScore(GlobalValues.currentUnit.id, tGame.id);
+	}
+
+	[Fact]
+	public void CatGameAnsweredRightToTheEndGivesThreeStars()
+	{
+		CatGameManager tGame = Start<CatGameManager>("cat", (g, c) =>
+		{
+			CatGameOption tOption = Scenes.Button("Option", null, null).gameObject.AddComponent<CatGameOption>();
+			tOption.Set("_text", tOption.GetComponentInChildren<TextMeshProUGUI>()).Set("particleCorrect", new GameObject("Right")).Set("particleWrong", new GameObject("Wrong"));
+			GameObject tCat = Scenes.Ui("Cat", c, typeof(Animator), typeof(Image));
+			g.Set("questionText", Scenes.Text("Question", c)).Set("answerParent", (RectTransform)Scenes.Ui("Answers", c).transform).Set("answerPrefab", tOption)
+				.Set("catObject", tCat).Set("catAnim", tCat.GetComponent<Animator>()).Set("catImage", tCat.GetComponent<Image>())
+				.Set("catSprites", new Sprite[1]).Set("gameoverElement", Scenes.Ui("GameOver", c, typeof(UIElement)).GetComponent<UIElement>());
+		});
+		for (int i = 0; i < 2; i++)
+		{
+			string tQuestion = ((TextMeshProUGUI)tGame.Get("questionText")).text;
+			CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, q => q.text == tQuestion);
+			CatGameOption tRight = Array.Find(((RectTransform)tGame.Get("answerParent")).GetComponentsInChildren<CatGameOption>(), o => o.GetComponentInChildren<TextMeshProUGUI>().text == tItem.options[tItem.correct[0]]);
+			tRight.Click();
+			EngineLoop.StepUntil(() => ((TextMeshProUGUI)tGame.Get("questionText")).text != tQuestion || State(tGame) == "EndGame");
+		}
+		Assert.Equal(3, EndStars());
+	}
+}
