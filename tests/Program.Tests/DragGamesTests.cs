@@ -102,4 +102,29 @@ public class DragGamesTests
 		}
 		Assert.Equal(3, EndStars());
 	}
+
+	[Fact]
+	public void BalloonsOfTheCategoryPoppedEndTheGameWithThreeStars()
+	{
+		BalloonsManager tGame = Start<BalloonsManager>("balloons", (g, c) =>
+		{
+			c.parent.Find("Main Camera").GetComponent<Camera>().orthographic = true;
+			GameObject tBalloon = new GameObject("Balloon", typeof(Animator), typeof(BoxCollider2D), typeof(SpriteRenderer));
+			GameObject tItem = new GameObject("Item", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(PolygonCollider2D), typeof(ItemSelfdestruct));
+			tItem.transform.SetParent(tBalloon.transform);
+			tBalloon.SetActive(false);
+			tBalloon.AddComponent<BalloonObject>().Set("horizontalSpeeds", new[] { 1f }).Set("possibleColors", new[] { Color.red })
+				.Set("image", tBalloon.GetComponent<SpriteRenderer>()).Set("carriedItem", tItem);
+			tBalloon.SetActive(true);
+			tBalloon.transform.SetParent(null);
+			g.Set("balloonPrefab", tBalloon).Set("balloonsParent", Scenes.Ui("Balloons", c).transform).Set("categoryText", Scenes.Text("Category", c))
+				.Set("zDistances", new[] { 0f, 1f }).Set("leftEdge", -5f).Set("rightEdge", 5f);
+		});
+		Assert.Equal("Pincha los globos que no sean de: Animales de granja", ((TextMeshProUGUI)tGame.Get("categoryText")).text);
+		foreach (BalloonObject b in ((System.Collections.Generic.List<BalloonObject>)tGame.Get("balloons")).Where(b => b.Belongs).ToArray())
+		{
+			b.SendMessage("OnMouseDown");
+		}
+		Assert.Equal(3, EndStars());
+	}
 }
