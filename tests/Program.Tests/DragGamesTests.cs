@@ -127,4 +127,32 @@ public class DragGamesTests
 		}
 		Assert.Equal(3, EndStars());
 	}
+
+	[Fact]
+	public void PuzzleTurnedWholeThenAnsweredRightGivesThreeStars()
+	{
+		PuzzleGameManager tGame = Start<PuzzleGameManager>("puzzle", (g, c) =>
+		{
+			PuzzlePiece tPiece = Scenes.Ui("Piece", null, typeof(Animator)).AddComponent<PuzzlePiece>();
+			tPiece.Set("image", Scenes.Ui("Image", tPiece.transform, typeof(Image)).GetComponent<Image>()).Set("rotatingTransforms", new[] { tPiece.transform })
+				.Set("fx_rotatePiece", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+			PuzzleOption tOption = Scenes.Button("Option", null, null).gameObject.AddComponent<PuzzleOption>();
+			tOption.Set("text", tOption.GetComponentInChildren<TextMeshProUGUI>());
+			g.Set("puzzlePiecePrefab", tPiece).Set("puzzlePieceParent", Scenes.Ui("Pieces", c, typeof(GridLayoutGroup)).transform).Set("anim", g.gameObject.AddComponent<Animator>())
+				.Set("questionPopup", Scenes.Ui("Question", c, typeof(UIElement)).GetComponent<UIElement>()).Set("questionText", Scenes.Text("QuestionText", c))
+				.Set("optionPrefab", tOption).Set("optionParent", Scenes.Ui("Options", c).transform);
+		});
+		foreach (PuzzlePiece p in ((Transform)tGame.Get("puzzlePieceParent")).GetComponentsInChildren<PuzzlePiece>())
+		{
+			while (p.Position != 0)
+			{
+				p.ClickRotate();
+				Assert.True(EngineLoop.StepUntil(() => !(bool)p.Get("isRotating")));
+			}
+		}
+		Assert.True(EngineLoop.StepUntil(() => ((UIElement)tGame.Get("questionPopup")).isVisible));
+		Assert.Equal("¿Qué animal es?", ((TextMeshProUGUI)tGame.Get("questionText")).text);
+		((Transform)tGame.Get("optionParent")).GetComponentsInChildren<PuzzleOption>().First(o => o.GetComponentInChildren<TextMeshProUGUI>().text == "Caballo").TryOption();
+		Assert.Equal(3, EndStars());
+	}
 }
