@@ -155,4 +155,39 @@ public class DragGamesTests
 		((Transform)tGame.Get("optionParent")).GetComponentsInChildren<PuzzleOption>().First(o => o.GetComponentInChildren<TextMeshProUGUI>().text == "Caballo").TryOption();
 		Assert.Equal(3, EndStars());
 	}
+
+	[Fact]
+	public void DragAndDropOneWithEachAnimalOnItsSlotGivesThreeStars()
+	{
+		CDragAndDropGame1 tGame = Start<CDragAndDropGame1>("dnd1", (g, c) =>
+		{
+			Transform tPrefabs = TestScene.Inactive("Prefabs", c).transform;
+			GameObject tOption = Scenes.Ui("Option", tPrefabs, typeof(LayoutElement), typeof(CanvasGroup));
+			Image tImage = Scenes.Ui("Image", tOption.transform, typeof(Image)).GetComponent<Image>();
+			tOption.AddComponent<ShakeImageUI>().go = tImage.gameObject;
+			tOption.AddComponent<CDraggable>();
+			CDropZone tDrop = Scenes.Ui("Drop", tPrefabs).AddComponent<CDropZone>();
+			Scenes.Ui("Image", tDrop.transform, typeof(Image));
+			g.Set("_optionsRoot", Scenes.Ui("Options", c, typeof(CDropZone)).transform).Set("_optionPref", tOption.AddComponent<CTargetedDraggable>().Set("_image", tImage))
+				.Set("_dropPref", tDrop).Set("_background", Scenes.Ui("Background", c, typeof(Image), typeof(AspectRatioFitter)).GetComponent<Image>())
+				.Set("_helpText", Scenes.Text("Help", c));
+		});
+		Assert.Equal("Ubica cada animal.", ((TextMeshProUGUI)tGame.Get("_helpText")).text);
+		foreach (CTargetedDraggable d in ((System.Collections.Generic.List<CTargetedDraggable>)tGame.Get("_gItems")))
+		{
+			DragTo(d.gameObject, (CDropZone)d.Get("_targetDrop"));
+		}
+		tGame.CheckState();
+		Assert.Equal(3, EndStars());
+	}
+
+	// A drag as the event system sends it: begin on the item, enter the target zone, drop on it, end.
+	private static void DragTo(GameObject aItem, IPointerEnterHandler aZone)
+	{
+		PointerEventData tEvent = new PointerEventData(EventSystem.current) { pointerDrag = aItem };
+		aItem.GetComponent<IBeginDragHandler>().OnBeginDrag(tEvent);
+		aZone.OnPointerEnter(tEvent);
+		((IDropHandler)aZone).OnDrop(tEvent);
+		aItem.GetComponent<IEndDragHandler>().OnEndDrag(tEvent);
+	}
 }
