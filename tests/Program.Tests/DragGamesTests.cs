@@ -80,10 +80,9 @@ public class DragGamesTests
 		return CGameSave.Inst.GameScore(GlobalValues.currentUnit.id, tGame.id);
 	}
 
-	[Fact]
-	public void CatGameAnsweredRightToTheEndGivesThreeStars()
+	private static CatGameManager StartCat()
 	{
-		CatGameManager tGame = Start<CatGameManager>("cat", (g, c) =>
+		return Start<CatGameManager>("cat", (g, c) =>
 		{
 			CatGameOption tOption = Scenes.Button("Option", null, null).gameObject.AddComponent<CatGameOption>();
 			tOption.Set("_text", tOption.GetComponentInChildren<TextMeshProUGUI>()).Set("particleCorrect", new GameObject("Right")).Set("particleWrong", new GameObject("Wrong"));
@@ -92,15 +91,38 @@ public class DragGamesTests
 				.Set("catObject", tCat).Set("catAnim", tCat.GetComponent<Animator>()).Set("catImage", tCat.GetComponent<Image>())
 				.Set("catSprites", new Sprite[1]).Set("gameoverElement", Scenes.Ui("GameOver", c, typeof(UIElement)).GetComponent<UIElement>());
 		});
-		for (int i = 0; i < 2; i++)
-		{
-			string tQuestion = ((TextMeshProUGUI)tGame.Get("questionText")).text;
-			CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, q => q.text == tQuestion);
-			CatGameOption tRight = Array.Find(((RectTransform)tGame.Get("answerParent")).GetComponentsInChildren<CatGameOption>(), o => o.GetComponentInChildren<TextMeshProUGUI>().text == tItem.options[tItem.correct[0]]);
-			tRight.Click();
-			EngineLoop.StepUntil(() => ((TextMeshProUGUI)tGame.Get("questionText")).text != tQuestion || State(tGame) == "EndGame");
-		}
+	}
+
+	// Taps the right or a wrong option of the question shown and waits for the next one (or the end).
+	private static void Answer(CatGameManager aGame, bool aRight)
+	{
+		TextMeshProUGUI tQuestion = (TextMeshProUGUI)aGame.Get("questionText");
+		string tShown = tQuestion.text;
+		CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, q => q.text == tShown);
+		Array.Find(((RectTransform)aGame.Get("answerParent")).GetComponentsInChildren<CatGameOption>(), o => (o.GetComponentInChildren<TextMeshProUGUI>().text == tItem.options[tItem.correct[0]]) == aRight).Click();
+		Assert.True(EngineLoop.StepUntil(() => tQuestion.text != tShown || State(aGame) == "EndGame"));
+	}
+
+	[Fact]
+	public void CatGameAnsweredRightToTheEndGivesThreeStars()
+	{
+		CatGameManager tGame = StartCat();
+		Answer(tGame, true);
+		Answer(tGame, true);
 		Assert.Equal(3, EndStars());
+	}
+
+	// A wrong answer shakes the cat, asks that question again last and costs its points: one star of three.
+	[Fact]
+	public void CatGameWithOneWrongAnswerAsksItAgainAndGivesOneStar()
+	{
+		CatGameManager tGame = StartCat();
+		string tFirst = ((TextMeshProUGUI)tGame.Get("questionText")).text;
+		Answer(tGame, false);
+		Answer(tGame, true);
+		Assert.Equal(tFirst, ((TextMeshProUGUI)tGame.Get("questionText")).text);
+		Answer(tGame, true);
+		Assert.Equal(1, EndStars());
 	}
 
 	[Fact]
