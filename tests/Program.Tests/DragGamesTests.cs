@@ -1,4 +1,4 @@
-// The mini-games that the book's game list starts by type (drag and drop, balloons, puzzle, cat): each runs on
+// The mini-games that the book's game list starts by type (dnd1 drag and drop, balloons, puzzle, cat): each runs on
 // the downloaded course's game data in a scene built here with its GameUI and prefabs, and a play through to
 // EndGame leaves the score in CGameSave, queued for the server.
 using System;
@@ -52,6 +52,7 @@ public class DragGamesTests
 	{
 		TestScene.LoadedCourse();
 		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
+		// A card pool with no card that games unlock: EndGame takes the collection-full branch, not TTCard's.
 		CardData tCards = ScriptableObject.CreateInstance<CardData>();
 		tCards.pool = new[] { new CardData.Card { id = 1, activityUnlockable = false } };
 		GlobalValues.Inst.Set("_cardData", tCards);
@@ -70,7 +71,7 @@ public class DragGamesTests
 
 	private static string State(GameManager aGame) { return aGame.Get("_state").ToString(); }
 
-	// EndGame reached: the stars the end menu shows, which CGameSave keeps and queues for the server.
+	// EndGame reached: the stars that CGameSave keeps for the game, queued for the server.
 	private static int EndStars()
 	{
 		Assert.True(EngineLoop.StepUntil(() => State(GameManager.Inst) == "EndGame"));
