@@ -3,6 +3,7 @@
 // the downloaded course's game data, and a play through to EndGame leaves the stars in CGameSave, queued for
 // the server, and the card reward in the end-game menu.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DoozyUI;
 using TMPro;
@@ -235,5 +236,143 @@ public class GamesTests
 			Assert.True(EngineLoop.StepUntil(() => tGameState() == "Chosing" || State() == "EndGame"));
 		}
 		Assert.Equal(3, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// The big right and wrong effects that fill and multiple choice 2 play over the answer.
+	private static void Vfx(Transform aCanvas)
+	{
+		UIFeedbackVFX tVfx = Scenes.Ui("FeedbackVFX", aCanvas).AddComponent<UIFeedbackVFX>();
+		tVfx.vfxOkBig = Scenes.Ui("OkBig", null);
+		tVfx.vfxFailBig = Scenes.Ui("FailBig", null);
+	}
+
+	// The keys are tapped in the word's order; a word spelled wrong comes back after the others, at retry points.
+	[Fact]
+	public void FillSpelledWrongComesBackLastAndCostsAStar()
+	{
+		FillGame tGame = Play<FillGame>("fill", (g, c) =>
+		{
+			Vfx(c);
+			GameObject tLetter = Scenes.Ui("FillLetter", null);
+			FillLetter tFillLetter = tLetter.AddComponent<FillLetter>();
+			tFillLetter.Text = Scenes.Text("Text", tLetter.transform);
+			tFillLetter.background = Scenes.Ui("Background", tLetter.transform, typeof(Image)).GetComponent<Image>();
+			GameObject tKey = Scenes.Ui("FillKey", null);
+			FillKey tFillKey = tKey.AddComponent<FillKey>().Set("_onClickAudio", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+			tFillKey.Text = Scenes.Text("Text", tKey.transform);
+			tFillKey.background = tKey.AddComponent<Image>();
+			g.Set("_clueButton", Scenes.Button("Clue", g.transform, g.UseClue)).Set("_cluesCounter", Scenes.Text("Clues", g.transform));
+			g.LetterContainer = Scenes.Ui("Letters", g.transform).GetComponent<RectTransform>();
+			g.Keyboard = Scenes.Ui("Keyboard", g.transform).GetComponent<RectTransform>();
+			g.KeyboardTop = Scenes.Ui("Top", g.Keyboard).GetComponent<RectTransform>();
+			g.KeyboardBottom = Scenes.Ui("Bottom", g.Keyboard).GetComponent<RectTransform>();
+			g.LetterPrefab = tLetter;
+			g.KeyPrefab = tKey;
+			g.Image = Scenes.Ui("Image", g.transform, typeof(Image)).GetComponent<Image>();
+			g.Text = Scenes.Text("Clue", g.transform);
+		});
+		List<string> tWords = new List<string>();
+		while (State() == "Playing")
+		{
+			string tWord = ((FillGame.BaseData)tGame.Get("currentCard")).word.ToUpper();
+			tWords.Add(tWord);
+			foreach (char tChar in tWords.Count == 1 ? tWord.Reverse() : tWord)
+			{
+				((List<FillKey>)tGame.Get("keys")).First(k => k.Enabled && k.Letter == tChar.ToString()).OnClick();
+			}
+			Assert.True(tGame.Stopped());
+			Assert.True(EngineLoop.StepUntil(() => !tGame.Stopped() || State() != "Playing"));
+		}
+		Assert.Equal(new[] { "GATO", "VACA", "GATO" }, tWords);
+		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// Each option of the question shows in turn and is marked right or not; one marked wrong comes round again.
+	[Fact]
+	public void MultipleChoice2MarksEachOptionAndAWrongMarkCostsAStar()
+	{
+		CMultipleChoice2Manager tGame = Play<CMultipleChoice2Manager>("multiplechoice2", (g, c) =>
+		{
+			Vfx(c);
+			GameObject tOption = Scenes.Ui("Option", null, typeof(Animator), typeof(CanvasGroup));
+			CMultipleChoiceOption tChoice = tOption.AddComponent<CMultipleChoiceOption>();
+			tChoice._text = Scenes.Text("Text", tOption.transform);
+			tChoice.textIndex = Scenes.Text("Index", tOption.transform);
+			tChoice.textSuccessCard = Scenes.Text("SuccessText", tOption.transform);
+			tChoice.textIndexSuccessCard = Scenes.Text("SuccessIndex", tOption.transform);
+			tChoice.canvasGroup = tOption.GetComponent<CanvasGroup>();
+			tChoice.backgroundSuccess = Scenes.Ui("Success", tOption.transform, typeof(Image)).GetComponent<Image>();
+			GameObject tAnswer = Scenes.Ui("Answer", null, typeof(Image));
+			tAnswer.AddComponent<CAnswerObj>().Set("_selectedObj", Scenes.Ui("Selected", tAnswer.transform)).Set("_num", Scenes.Text("Num", tAnswer.transform))
+				.Set("_image", tAnswer.GetComponent<Image>()).Set("_coloredObjs", new Graphic[] { tAnswer.GetComponent<Image>() });
+			g.Set("_optionsRoot", Scenes.Ui("Options", c).transform).Set("_optionPref", tChoice).Set("_questionTexts", new[] { Scenes.Text("Question", c) })
+				.Set("_images", new[] { Scenes.Ui("Image", c, typeof(Image)).GetComponent<Image>() }).Set("_answerPref", tAnswer.GetComponent<CAnswerObj>())
+				.Set("_answersRoot", Scenes.Ui("Answers", c).transform).Set("_loadingPanel", Scenes.Ui("Loading", c, typeof(UIElement)).GetComponent<UIElement>());
+		});
+		CMultipleChoiceOption[] tOptions = (CMultipleChoiceOption[])tGame.Get("_options");
+		Assert.Equal(new[] { "Gallina", "Pato" }, tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
+		bool tWrong = true;
+		while (EngineLoop.StepUntil(() => tGame.buttonsEnabled || State() != "Playing") && State() == "Playing")
+		{
+			CMultipleChoiceOption tOption = tOptions[(int)tGame.Get("_currentOption")];
+			tGame.ButtonOption(tOption.IsCorrect() != tWrong);
+			tWrong = false;
+			Assert.True(EngineLoop.StepUntil(() => !tGame.buttonsEnabled));
+		}
+		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// The pointer's drag of a label onto a zone, as the event system sends it.
+	private static void Drag(CTextDraggable aLabel, CDropZone aZone)
+	{
+		PointerEventData tEvent = new PointerEventData(EventSystem.current) { pointerDrag = aLabel.gameObject, position = Camera.main.WorldToScreenPoint(aZone.transform.position) };
+		aLabel.OnBeginDrag(tEvent);
+		aLabel.OnDrag(tEvent);
+		aZone.OnDrop(tEvent);
+		aLabel.OnEndDrag(tEvent);
+		EngineLoop.Step();
+	}
+
+	// The bracketed word is a gap among the labels; a wrong label checked, then swapped for the right one, scores as a retry.
+	[Fact]
+	public void WordCompleteCheckedWrongThenSwappedScoresARetry()
+	{
+		CWordComplete tGame = Play<CWordComplete>("wordcomplete", (g, c) =>
+		{
+			c.gameObject.AddComponent<CanvasScaler>();
+			c.GetComponent<Canvas>().worldCamera = (Camera)g.Get("_camera");
+			Scenes.Ui("DragCanvas", c).AddComponent<CDragAndDropCanvasOld>();
+			GameObject tLabel = Scenes.Ui("Label", null, typeof(CanvasGroup), typeof(LayoutElement));
+			Scenes.Ui("Background", tLabel.transform, typeof(Image));
+			Scenes.Ui("FailOutline", tLabel.transform);
+			CTextDraggable tDraggable = tLabel.AddComponent<CTextDraggable>().Set("_text", Scenes.Text("Text", tLabel.transform));
+			CTextDropZone tGap = Scenes.Ui("Gap", null, typeof(Animator)).AddComponent<CTextDropZone>().Set("_limit", true);
+			CDropZone tStart = Scenes.Ui("Start", null).AddComponent<CDropZone>().Set("_limit", true);
+			GameObject tExercise = Scenes.Ui("Exercise", c, typeof(AudioSource));
+			CDNDExercise tVocabulary = tExercise.AddComponent<CDNDExercise>();
+			tVocabulary.checkButton = Scenes.Button("Check", c, g.Verify).gameObject;
+			tVocabulary.Set("_text", Scenes.Text("Text", tExercise.transform)).Set("_textContainer", tExercise.GetComponent<RectTransform>())
+				.Set("_description", Scenes.Text("Description", tExercise.transform)).Set("_descriptionContainer", Scenes.Ui("DescriptionBox", tExercise.transform))
+				.Set("_audioSource", tExercise.GetComponent<AudioSource>()).Set("_audioButton", Scenes.Ui("Audio", tExercise.transform))
+				.Set("_optionsRoot", Scenes.Ui("Labels", tExercise.transform, typeof(GridLayoutGroup)).transform).Set("_draggablePref", tDraggable)
+				.Set("_dropZonePref", tGap).Set("_startDropZonePref", tStart);
+			g.Set("_vocabulary", tVocabulary).Set("_continuePanel", Scenes.Ui("Continue", c, typeof(CanvasGroup), typeof(Animator)))
+				.Set("_loadingPanel", Scenes.Ui("Loading", c, typeof(UIElement)).GetComponent<UIElement>());
+		});
+		CTextDraggable[] tLabels = (CTextDraggable[])CDNDExercise.Inst.Get("_draggables");
+		CTextDropZone tGap = ((List<CTextDropZone>)CDNDExercise.Inst.Get("_dropzones")).Single();
+		Assert.Equal(new[] { "gallina", "gallo", "galleta" }, tLabels.Select(l => l.ItemText));
+		Button tCheck = CDNDExercise.Inst.checkButton.GetComponent<Button>();
+		Assert.False(tCheck.gameObject.activeSelf);
+		Drag(tLabels[1], tGap);
+		tCheck.onClick.Invoke();
+		Assert.True(tLabels[1].transform.Find("FailOutline").gameObject.activeSelf);
+		Drag(tLabels[0], tGap);
+		Assert.Same(tGap.transform, tLabels[0].transform.parent);
+		Assert.False(tLabels[1].transform.Find("FailOutline").gameObject.activeSelf);
+		tCheck.onClick.Invoke();
+		Assert.True(((GameObject)tGame.Get("_continuePanel")).activeSelf);
+		tGame.Continue();
+		Assert.Equal(1, EndStars(GameUI.Inst.CardUnlocked));
 	}
 }
