@@ -250,6 +250,7 @@ public class ScenesManagement : MonoBehaviour
 
     void FinishedUnloading(Scene scene)
     {
+        SceneManager.sceneUnloaded -= FinishedUnloading;
         StartCoroutine(EndLoadingScreen());
     }
 
