@@ -36,6 +36,7 @@ public class TextElement : MonoBehaviour {
             }
         }
         _transform = transform as RectTransform;
+        _canvas = GetComponentInParent<Canvas>();
     }
 
     protected virtual void Start() {

@@ -15,6 +15,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Waiting;
 		internal float m_WakeTime;
+		internal int m_Frame;
 		internal bool m_Done;
 	}
 

@@ -293,7 +293,7 @@ namespace UnityEngine
 		{
 			object w = c.m_Waiting;
 			if (w is WaitForEndOfFrame) return aEndOfFrame;
-			if (aEndOfFrame) return false;
+			if (aEndOfFrame || c.m_Frame == Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= c.m_WakeTime;
 			if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
 			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
@@ -344,6 +344,7 @@ namespace UnityEngine
 					continue;
 				}
 				c.m_Waiting = w;
+				c.m_Frame = Time.frameCount;
 				if (w is WaitForSeconds) c.m_WakeTime = Time.time + ((WaitForSeconds)w).m_Seconds;
 				return;
 			}

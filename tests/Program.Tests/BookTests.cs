@@ -1,0 +1,183 @@
+using System;
+using DoozyUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class BookTests
+{
+	// The "Book" scene: the book with its paginator and page scroll, the menus, the narration player, and the
+	// page prefabs with the page elements that XMLTagData maps the page HTML's tags to.
+	public static void BookScene()
+	{
+		GameObject tRoot = Scenes.Ui("Book", null, typeof(Canvas), typeof(CanvasScaler));
+		tRoot.SetActive(false);
+		Transform tPrefabs = Scenes.Ui("Prefabs", tRoot.transform).transform;
+		tPrefabs.gameObject.SetActive(false);
+		if (GlobalValues.BookData == null) GlobalValues.Inst.Set("_bookData", BookData());
+
+		CPaginator tPaginator = Scenes.Ui("Paginator", tRoot.transform).AddComponent<CPaginator>();
+		tPaginator.isSparkActive = ScriptableObject.CreateInstance<BoolVariable>();
+		tPaginator.sparkBackground = Scenes.Ui("SparkBackground", tRoot.transform);
+		Scenes.Ui("Blocker", tPaginator.sparkBackground.transform);
+		Scenes.Button("Close", tPaginator.sparkBackground.transform, null);
+		tPaginator.Set("_content", (RectTransform)Scenes.Ui("Content", tPaginator.transform).transform);
+
+		ScrollControl tScroll = Scenes.Ui("PageScroll", tRoot.transform).AddComponent<ScrollControl>();
+		ScrollRect tScrollRect = tScroll.gameObject.AddComponent<ScrollRect>();
+		tScrollRect.content = (RectTransform)Scenes.Ui("Icons", tScroll.transform).transform;
+		tScrollRect.viewport = (RectTransform)tScroll.transform;
+		tScroll.Set("_scaleCurve", new AnimationCurve()).Set("_scroll", tScrollRect).Set("_grid", tScrollRect.content.gameObject.AddComponent<GridLayoutGroup>());
+		CPageScrollController tPageScroll = tScroll.gameObject.AddComponent<CPageScrollController>();
+		tPageScroll.Set("_control", tScroll).Set("_pageIconPref", Scenes.Button("PageIcon", tPrefabs, null).gameObject);
+
+		CBookMenu tMenu = Scenes.Ui("BookMenu", tRoot.transform).AddComponent<CBookMenu>();
+		tMenu.Set("_menuButton", Scenes.Button("MenuButton", tMenu.transform, null));
+		string[] tTypes = { "teacher_guide", "curiosity", "deepen", "dialogue" };
+		tMenu.Set("_buttons", Array.ConvertAll(tTypes, t => new CBookMenu.TypeButton { type = t, button = Scenes.Ui(t, tMenu.transform).AddComponent<CBookMenuButton>() }));
+		ActivityButtons tActivity = Scenes.Ui("ActivityButtons", tRoot.transform).AddComponent<ActivityButtons>();
+		tActivity.Set("_helpElement", Scenes.Ui("Help", tActivity.transform).AddComponent<UIElement>()).Set("_vocabUI", Scenes.Ui("Vocabulary", tActivity.transform).AddComponent<UIElement>());
+		((UIElement)tActivity.Get("_vocabUI")).Hide(true);
+		tActivity.Set("_buttonData", Array.ConvertAll(tTypes, t => new ActivityButtons.ButtonData { tag = t, type = ActivityButtons.Type.PopupText }));
+
+		DropMenu tDrop = Scenes.Ui("DropMenu", tRoot.transform).AddComponent<DropMenu>();
+		CBookSectionButton tSection = Scenes.Ui("Section", tPrefabs, typeof(Image)).AddComponent<CBookSectionButton>();
+		tSection.Set("_text", Scenes.Text("Text", tSection.transform)).Set("_image", tSection.GetComponent<Image>());
+		tSection.Set("_currentProgressFont", ScriptableObject.CreateInstance<FontData>()).Set("_disabledProgressFont", ScriptableObject.CreateInstance<FontData>());
+		tDrop.Set("_sectionButtonPref", tSection).Set("_sectionsRoot", Scenes.Ui("Sections", tDrop.transform).transform).Set("_infoTexts", new[] { Scenes.Text("Info", tDrop.transform) });
+		tDrop.Set("_index", Scenes.Ui("Index", tDrop.transform));
+
+		NarrationPlayer tNarration = Scenes.Ui("NarrationPlayer", tRoot.transform, typeof(Animator), typeof(UIElement)).AddComponent<NarrationPlayer>();
+		Scenes.Ui("Source", tNarration.transform, typeof(AudioSource));
+		tNarration.playBtn = Scenes.Button("Play", tNarration.transform, null);
+		tNarration.stopBtn = Scenes.Button("Stop", tNarration.transform, null);
+		tNarration.BGAnimator = tNarration.GetComponent<Animator>();
+		tNarration.buttonsUIElement = tNarration.GetComponent<UIElement>();
+
+		CBook tBook = Scenes.Ui("BookUI", tRoot.transform, typeof(Animator)).AddComponent<CBook>();
+		tBook.paginator = tPaginator;
+		tBook.Set("_previous", Scenes.Ui("Previous", tBook.transform, typeof(UIElement)).GetComponent<UIElement>());
+		tBook.Set("_next", Scenes.Button("Next", tBook.transform, tBook.OnNext).gameObject.AddComponent<UIElement>());
+		tBook.Set("_prefabs", PagePrefabs(tPrefabs)).Set("_bookUI", tBook.gameObject).Set("_shadowAnimator", tBook.GetComponent<Animator>());
+		tBook.Set("_pageScroll", tPageScroll).Set("_narrationPlayer", tNarration).Set("_loadingMsgText", Scenes.Text("LoadingText", tBook.transform));
+		foreach (string f in new[] { "_loadingMsg", "_closeMenu", "_lastPageHomeButton", "_afterSearchPanel" }) tBook.Set(f, Scenes.Ui(f, tBook.transform).AddComponent<UIElement>());
+		tBook.Set("standaloneArrows", new[] { (RectTransform)Scenes.Ui("Left", tBook.transform).transform, (RectTransform)Scenes.Ui("Right", tBook.transform).transform });
+		tPaginator.Set("_onChangePage", new UnityEngine.Events.UnityEvent());
+		((UnityEngine.Events.UnityEvent)tPaginator.Get("_onChangePage")).AddListener(tBook.OnChangePage);
+
+		Scenes.Ui("Start", tRoot.transform).AddComponent<StartSequencer>().Set("_objects", new[] { tPaginator.gameObject, tDrop.gameObject, tBook.gameObject });
+		tRoot.SetActive(true);
+	}
+
+	private static BookData BookData()
+	{
+		BookData tData = ScriptableObject.CreateInstance<BookData>();
+		tData.titleFont = ScriptableObject.CreateInstance<FontData>();
+		return tData;
+	}
+
+	private static T Element<T>(string aTag, Transform aPrefabs, params Type[] aComponents) where T : TextElement
+	{
+		GameObject tGo = Scenes.Ui(aTag, aPrefabs, aComponents);
+		return tGo.AddComponent<T>();
+	}
+
+	// The page prefabs, with the XMLTagData asset pointing the tags at the element prefabs.
+	private static TemplatePrefabs PagePrefabs(Transform aPrefabs)
+	{
+		XMLTagData tTags = Scenes.Asset<XMLTagData>("XMLTagData");
+		GameObject[] tElements = new GameObject[tTags.textTags.Length];
+		for (int i = 0; i < tTags.textTags.Length; i++)
+		{
+			string t = tTags.textTags[i];
+			TextElement tElement;
+			switch (t)
+			{
+				case "img":
+				case "touch":
+					ImageElement tImage = t == "img" ? Element<ImageElement>(t, aPrefabs, typeof(AspectRatioFitter)) : Element<CTouchElement>(t, aPrefabs, typeof(AspectRatioFitter));
+					tImage.Set("_image", Scenes.Ui("Image", tImage.transform, typeof(Image)).GetComponent<Image>()).Set("_fitter", tImage.GetComponent<AspectRatioFitter>()).Set("_loading", Scenes.Ui("Loading", tImage.transform));
+					if (t == "touch") tImage.Set("_buttonPref", Scenes.Button("Hotspot", aPrefabs, null)).Set("_touchTutorial", Scenes.Ui("Tutorial", aPrefabs));
+					tElement = tImage;
+					break;
+				case "tabs":
+					tElement = Element<CTabbedSpriteElement>(t, aPrefabs);
+					CTabSprite tTab = Scenes.Button("Tab", aPrefabs, null).gameObject.AddComponent<CTabSprite>();
+					tTab.Set("_text", tTab.GetComponentInChildren<TextMeshProUGUI>(true)).Set("_image", tTab.GetComponent<Image>());
+					tElement.Set("_image", Scenes.Ui("Image", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_buttonsGrid", Scenes.Ui("Grid", tElement.transform, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>()).Set("_buttonPref", tTab);
+					break;
+				case "sequence":
+					tElement = Element<CSequenceElement>(t, aPrefabs);
+					tElement.Set("_top", Scenes.Ui("Top", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bottom", Scenes.Ui("Bottom", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_loading", Scenes.Ui("Loading", tElement.transform));
+					tElement.Set("_pointerPref", Scenes.Ui("Pointer", aPrefabs, typeof(Image)).GetComponent<Image>()).Set("_pointersRoot", Scenes.Ui("Pointers", tElement.transform).transform).Set("_slider", Scenes.Ui("Slider", tElement.transform, typeof(Slider)).GetComponent<Slider>()).Set("wheel", Scenes.Ui("Wheel", tElement.transform, typeof(Image)).AddComponent<Wheel>());
+					((Wheel)tElement.Get("wheel")).UI_Element = ((Wheel)tElement.Get("wheel")).GetComponent<Image>();
+					break;
+				case "animation":
+					tElement = Element<CAnimationElement>(t, aPrefabs);
+					tElement.Set("_frame1", Scenes.Ui("Frame1", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_frame2", Scenes.Ui("Frame2", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bufferingElement", Scenes.Ui("Buffering", tElement.transform, typeof(UIElement)).GetComponent<UIElement>());
+					break;
+				case "narration":
+					tElement = Element<NarrationElement>(t, aPrefabs, typeof(AudioSource));
+					tElement.Set("audiosource", tElement.GetComponent<AudioSource>());
+					break;
+				case "spark":
+					tElement = Element<SparkElement>(t, aPrefabs, typeof(Animator), typeof(Canvas), typeof(TextMeshProUGUI));
+					((SparkElement)tElement).isSparkActive = ScriptableObject.CreateInstance<BoolVariable>();
+					tElement.Set("textContainer", Scenes.Ui("Text", tElement.transform, typeof(UIElement)).GetComponent<UIElement>()).Set("critterAnimator", tElement.GetComponent<Animator>()).Set("blocker", Scenes.Ui("Blocker", tElement.transform, typeof(Image)).GetComponent<Image>());
+					tElement.Set("container", tElement.GetComponent<Canvas>()).Set("mask", Scenes.Ui("Mask", tElement.transform, typeof(Canvas)).GetComponent<Canvas>());
+					break;
+				case "wordcomplete":
+					tElement = Element<CWordCompleteElement>(t, aPrefabs);
+					break;
+				default:
+					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener));
+					break;
+			}
+			tElements[i] = tElement.gameObject;
+		}
+		tTags.textPrefab = tElements;
+
+		BasicContent tPage = Scenes.Ui("BasicPage", aPrefabs, typeof(Canvas)).AddComponent<BasicContent>();
+		tPage.gameObject.AddComponent<XMLInterpreter>().Set("_xmlData", tTags);
+		GameObject tAlt = Scenes.Ui("AltSquare", tPage.transform, typeof(HorizontalLayoutGroup));
+		tPage.Set("_tmpTitle", Scenes.Text("Title", tPage.transform)).Set("_textRoot", (RectTransform)Scenes.Ui("TextRoot", tPage.transform).transform);
+		tPage.Set("_fullImagePanel", Scenes.Ui("FullImage", tPage.transform, typeof(UIElement)).GetComponent<UIElement>()).Set("_fullscreenImage", Scenes.Ui("FullImage", tPage.transform, typeof(Image)).GetComponent<Image>());
+		tPage.Set("_altImgSquare", tAlt).Set("_altImgText", Scenes.Text("AltText", tAlt.transform)).Set("_scrollReachControl", Scenes.Ui("Scroll", tPage.transform, typeof(ScrollRect)).AddComponent<ScrollReachControl>());
+		ScrollRect tPageScroll = tAlt.transform.parent.Find("Scroll").GetComponent<ScrollRect>();
+		tPageScroll.content = (RectTransform)tPage.Get("_textRoot");
+		tPageScroll.viewport = (RectTransform)tPageScroll.transform;
+		tPage.Set("_bottomSpace", Scenes.Ui("BottomSpace", aPrefabs)).Set("_audioButton", Scenes.Ui("AudioButton", tPage.transform, typeof(Image)));
+		CUnitCover tCover = Scenes.Ui("Cover", aPrefabs).AddComponent<CUnitCover>();
+		tCover.Set("_image", new[] { Scenes.Ui("Image", tCover.transform, typeof(Image)).GetComponent<Image>() }).Set("_loading", new[] { Scenes.Ui("Loading", tCover.transform) });
+		tPage.Set("_coverPrefab", tCover).Set("_coverTimelapsePrefab", tCover);
+
+		TemplatePrefabs tPrefabs = ScriptableObject.CreateInstance<TemplatePrefabs>();
+		tPrefabs.basicPage = tPage;
+		return tPrefabs;
+	}
+
+	private static CBook OpenBook()
+	{
+		TestScene.LoadedCourse();
+		SceneManager.builders[ScenesManagement.nameUnitScene] = BookScene;
+		GlobalValues.LoadBook(GlobalValues.currentUnit, GlobalValues.currentCourse);
+		Assert.True(EngineLoop.StepUntil(() => CBook.Inst != null && CBook.Inst.GetCurrentPage() != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 30f));
+		return CBook.Inst;
+	}
+
+	[Fact]
+	public void TheUnitsBookOpensOnItsFirstPageBuiltFromThePageHtmlAndTurnsPages()
+	{
+		CBook tBook = OpenBook();
+		TemplateBase tPage = tBook.GetCurrentPage();
+		Assert.Equal("Los animales de la granja", tPage.pageTitle);
+		XMLInterpreter tHtml = tPage.GetComponent<XMLInterpreter>();
+		Assert.Equal(new[] { "h1", "p", "img", "narration", "spark", "url" }, tHtml.Elements.ConvertAll(e => e.name.Replace("(Clone)", "")));
+
+		tBook.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
+		Assert.Equal("Mira y escucha", tBook.GetCurrentPage().pageTitle);
+	}
+}
