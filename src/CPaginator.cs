@@ -184,6 +184,7 @@ public class CPaginator : MonoBehaviour
 									_content.anchoredPosition = Vector2.right * right;
 							}
 
+							GetTouchPos(out _prevTouchPos);
 							SetState(State.SLIDING);
 						}
 

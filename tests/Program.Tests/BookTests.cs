@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DoozyUI;
 using TMPro;
 using UnityEngine;
@@ -23,6 +24,8 @@ public class BookTests
 		tPaginator.sparkBackground = Scenes.Ui("SparkBackground", tRoot.transform);
 		Scenes.Ui("Blocker", tPaginator.sparkBackground.transform);
 		Scenes.Button("Close", tPaginator.sparkBackground.transform, null);
+		tRoot.GetComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
+		((RectTransform)tPaginator.transform).sizeDelta = new Vector2(Screen.width * 2, Screen.height * 2);
 		tPaginator.Set("_content", (RectTransform)Scenes.Ui("Content", tPaginator.transform).transform);
 
 		ScrollControl tScroll = Scenes.Ui("PageScroll", tRoot.transform).AddComponent<ScrollControl>();
@@ -116,7 +119,7 @@ public class BookTests
 					break;
 				case "animation":
 					tElement = Element<CAnimationElement>(t, aPrefabs);
-					tElement.Set("_frame1", Scenes.Ui("Frame1", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_frame2", Scenes.Ui("Frame2", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bufferingElement", Scenes.Ui("Buffering", tElement.transform, typeof(UIElement)).GetComponent<UIElement>());
+					tElement.Set("_fadeCurve", new AnimationCurve()).Set("_frame1", Scenes.Ui("Frame1", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_frame2", Scenes.Ui("Frame2", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bufferingElement", Scenes.Ui("Buffering", tElement.transform, typeof(UIElement)).GetComponent<UIElement>());
 					break;
 				case "narration":
 					tElement = Element<NarrationElement>(t, aPrefabs, typeof(AudioSource));
@@ -179,5 +182,84 @@ public class BookTests
 		tBook.OnNext();
 		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
 		Assert.Equal("Mira y escucha", tBook.GetCurrentPage().pageTitle);
+
+		// The time spent on the first page reaches the server's page stats.
+		using (System.Net.Http.HttpClient tClient = new System.Net.Http.HttpClient())
+		{
+			tClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", CConnection.Token.access_token);
+			string tUrl = "http://127.0.0.1:" + TestScene.Port + "/api/v1/profiles/" + CConnection.UserProfile.id + "/unit_page_stats/";
+			Assert.True(EngineLoop.StepUntil(() => Newtonsoft.Json.Linq.JArray.Parse(tClient.GetStringAsync(tUrl).Result).Any(s => (int)s["unit"] == 1 && (int)s["page"] == 1 && (int)s["time_spent"] > 0)));
+		}
+	}
+
+	// A swipe of a fifth of the screen springs back; one of two fifths turns the page.
+	[Theory]
+	[InlineData(0.2f, 0)]
+	[InlineData(0.4f, 1)]
+	public void ASwipeTurnsThePageOnlyPastItsThreshold(float aWidths, int aPage)
+	{
+		CBook tBook = OpenBook();
+		Input.mousePosition = new Vector3(Screen.width * 0.5f, 0);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(2);
+		Input.mousePosition = new Vector3(Screen.width * (0.5f - aWidths), 0);
+		EngineLoop.Step(20);
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step(1);
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving()));
+		Assert.Equal(aPage, tBook.paginator.currentPage);
+	}
+
+	private static T Element<T>(CBook aBook) where T : Component
+	{
+		CBook.Inst.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => !aBook.PageIsMoving() && aBook.GetCurrentPage().DoneLoading));
+		return aBook.GetCurrentPage().GetComponentInChildren<T>();
+	}
+
+	[Fact]
+	public void PageElementsPlayNarrationAndAudioOpenLinksAdvanceFramesAndSwitchTabs()
+	{
+		CBook tBook = OpenBook();
+		string tOpened = null;
+		Application.LogCallback tLog = (m, t, k) => { if (m.StartsWith("OpenURL: ")) tOpened = m.Substring(9); };
+		Application.logMessageReceived += tLog;
+		TMP_Text tParagraph = tBook.GetCurrentPage().GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>();
+		tParagraph.ForceMeshUpdate();
+		TMP_CharacterInfo tChar = tParagraph.textInfo.characterInfo[tParagraph.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
+		tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = tParagraph.transform.TransformPoint((tChar.bottomLeft + tChar.topRight) / 2) });
+		Application.logMessageReceived -= tLog;
+		Assert.Equal("https://example.org/granja", tOpened);
+
+		// The narration's clip comes after the page is shown: the player shows it when the page is shown again.
+		tBook.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving()));
+		tBook.OnPrevious();
+		NarrationPlayer tNarration = tBook.narrationPlayer;
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving() && tNarration.buttonsUIElement.isVisible));
+		tNarration.playBtn.onClick.Invoke();
+		Assert.True(tNarration.isPlaying);
+		Assert.True(EngineLoop.StepUntil(() => !tNarration.isPlaying));
+
+		CTouchElement tTouch = Element<CTouchElement>(tBook);
+		object tCow = ((Array)tTouch.Get("_buttons")).GetValue(1);
+		Assert.True(EngineLoop.StepUntil(() => tCow.Get("audioclip") != null));
+		((Image)tTouch.Get("_image")).GetComponentsInChildren<Button>()[1].onClick.Invoke();
+		AudioSource tSource = (AudioSource)tTouch.Get("_audioSource");
+		Assert.True(tSource.isPlaying);
+		Assert.Same(tCow.Get("audioclip"), tSource.clip);
+
+		CAnimationElement tAnimation = tBook.GetCurrentPage().GetComponentInChildren<CAnimationElement>();
+		Image tFrame = (Image)tAnimation.Get("_frame1");
+		Sprite tFirst = tFrame.sprite;
+		tAnimation.TogglePlay();
+		Assert.True(EngineLoop.StepUntil(() => tFrame.sprite != tFirst));
+		Assert.Equal(1, (int)tAnimation.Get("_curFrameNum"));
+
+		CTabbedSpriteElement tTabs = Element<CTabbedSpriteElement>(tBook);
+		CTabSprite[] tButtons = tTabs.GetComponentsInChildren<CTabSprite>();
+		tButtons[1].Action();
+		Assert.Same(((Sprite[])tTabs.Get("_sprites"))[2], ((Image)tTabs.Get("_image")).sprite);
+		Assert.NotNull(((Image)tTabs.Get("_image")).sprite);
 	}
 }
