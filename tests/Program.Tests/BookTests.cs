@@ -43,6 +43,7 @@ public class BookTests
 		ActivityButtons tActivity = Scenes.Ui("ActivityButtons", tRoot.transform).AddComponent<ActivityButtons>();
 		tActivity.Set("_helpElement", Scenes.Ui("Help", tActivity.transform).AddComponent<UIElement>()).Set("_vocabUI", Scenes.Ui("Vocabulary", tActivity.transform).AddComponent<UIElement>());
 		((UIElement)tActivity.Get("_vocabUI")).Hide(true);
+		tActivity.Set("_helpTitle", Scenes.Text("HelpTitle", tActivity.transform)).Set("_helpText", Scenes.Text("HelpText", tActivity.transform));
 		tActivity.Set("_buttonData", Array.ConvertAll(tTypes, t => new ActivityButtons.ButtonData { tag = t, type = ActivityButtons.Type.PopupText }));
 
 		DropMenu tDrop = Scenes.Ui("DropMenu", tRoot.transform).AddComponent<DropMenu>();
@@ -178,6 +179,14 @@ public class BookTests
 		Assert.Equal("Los animales de la granja", tPage.pageTitle);
 		XMLInterpreter tHtml = tPage.GetComponent<XMLInterpreter>();
 		Assert.Equal(new[] { "h1", "p", "img", "narration", "spark", "url" }, tHtml.Elements.ConvertAll(e => e.name.Replace("(Clone)", "")));
+
+		// The book menu holds the page's extra contents; one opens its text and holds the pages still.
+		Transform tMenu = CBookMenu.Inst.transform;
+		Assert.Equal(new[] { true, true, false, false }, new[] { "teacher_guide", "curiosity", "deepen", "dialogue" }.Select(t => tMenu.Find(t).gameObject.activeSelf));
+		CBookMenu.Inst.GetButton("curiosity").Action();
+		Assert.StartsWith("Las vacas tienen mejores amigas", ((TextMeshProUGUI)ActivityButtons.Inst.Get("_helpText")).text);
+		Assert.False(tBook.paginator.IsRunning());
+		ActivityButtons.Inst.HideHelp();
 
 		tBook.OnNext();
 		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
