@@ -64,7 +64,7 @@ public class BookTests
 		tBook.paginator = tPaginator;
 		tBook.Set("_previous", Scenes.Ui("Previous", tBook.transform, typeof(UIElement)).GetComponent<UIElement>());
 		tBook.Set("_next", Scenes.Button("Next", tBook.transform, tBook.OnNext).gameObject.AddComponent<UIElement>());
-		tBook.Set("_prefabs", PagePrefabs(tPrefabs)).Set("_bookUI", tBook.gameObject).Set("_shadowAnimator", tBook.GetComponent<Animator>());
+		tBook.Set("_prefabs", PagePrefabs(tPrefabs, tPaginator.isSparkActive)).Set("_bookUI", tBook.gameObject).Set("_shadowAnimator", tBook.GetComponent<Animator>());
 		tBook.Set("_pageScroll", tPageScroll).Set("_narrationPlayer", tNarration).Set("_loadingMsgText", Scenes.Text("LoadingText", tBook.transform));
 		foreach (string f in new[] { "_loadingMsg", "_closeMenu", "_lastPageHomeButton", "_afterSearchPanel" }) tBook.Set(f, Scenes.Ui(f, tBook.transform).AddComponent<UIElement>());
 		tBook.Set("standaloneArrows", new[] { (RectTransform)Scenes.Ui("Left", tBook.transform).transform, (RectTransform)Scenes.Ui("Right", tBook.transform).transform });
@@ -89,7 +89,7 @@ public class BookTests
 	}
 
 	// The page prefabs, with the XMLTagData asset pointing the tags at the element prefabs.
-	private static TemplatePrefabs PagePrefabs(Transform aPrefabs)
+	private static TemplatePrefabs PagePrefabs(Transform aPrefabs, BoolVariable aSparkActive)
 	{
 		XMLTagData tTags = Scenes.Asset<XMLTagData>("XMLTagData");
 		GameObject[] tElements = new GameObject[tTags.textTags.Length];
@@ -128,7 +128,7 @@ public class BookTests
 					break;
 				case "spark":
 					tElement = Element<SparkElement>(t, aPrefabs, typeof(Animator), typeof(Canvas), typeof(TextMeshProUGUI));
-					((SparkElement)tElement).isSparkActive = ScriptableObject.CreateInstance<BoolVariable>();
+					((SparkElement)tElement).isSparkActive = aSparkActive;
 					tElement.Set("textContainer", Scenes.Ui("Text", tElement.transform, typeof(UIElement)).GetComponent<UIElement>()).Set("critterAnimator", tElement.GetComponent<Animator>()).Set("blocker", Scenes.Ui("Blocker", tElement.transform, typeof(Image)).GetComponent<Image>());
 					tElement.Set("container", tElement.GetComponent<Canvas>()).Set("mask", Scenes.Ui("Mask", tElement.transform, typeof(Canvas)).GetComponent<Canvas>());
 					break;
@@ -239,6 +239,14 @@ public class BookTests
 		tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = tParagraph.transform.TransformPoint((tChar.bottomLeft + tChar.topRight) / 2) });
 		Application.logMessageReceived -= tLog;
 		Assert.Equal("https://example.org/granja", tOpened);
+
+		// The spark's tip holds the pages until its background is touched.
+		tBook.GetCurrentPage().GetComponentInChildren<SparkElement>().OnClick();
+		tBook.OnNext();
+		EngineLoop.Step(30);
+		Assert.Equal(0, tBook.paginator.currentPage);
+		tBook.paginator.sparkBackground.GetComponentInChildren<Button>().onClick.Invoke();
+		Assert.False(tBook.paginator.isSparkActive.Value);
 
 		// The narration's clip comes after the page is shown: the player shows it when the page is shown again.
 		tBook.OnNext();
