@@ -79,7 +79,7 @@ public static class Scenes
 		tValues.Set("_loadingScreen", tLoading.AddComponent<LoadingScreen>().Set("_progressBar", Ui("ProgressBar", tLoading.transform, typeof(Image)).GetComponent<Image>()));
 
 		CConnectionData tConnection = Asset<CConnectionData>("ConnectionData");
-		new GameObject("CConnection").AddComponent<CConnection>().Set("_connectionData", tConnection).transform.SetParent(tRoot.transform);
+		new GameObject("CConnection").AddComponent<CConnection>().Set("_connectionData", tConnection).transform.SetParent(tValues.transform);
 		new GameObject("ProfileManager", typeof(ProfileManager));
 		new GameObject("VersionManager", typeof(VersionManager)).transform.SetParent(tRoot.transform);
 

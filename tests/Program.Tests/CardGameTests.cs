@@ -172,7 +172,13 @@ public class CardGameTests
 
 	private static bool Shown(string aRoot, string aPath) { return GameObject.Find(aRoot).transform.Find(aPath).gameObject.activeSelf; }
 
-	private static bool Loaded(string aRoot) { return EngineLoop.StepUntil(() => GameObject.Find(aRoot) != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 20f); }
+	// The scene is shown and its Start coroutines have run their first frames.
+	private static bool Loaded(string aRoot)
+	{
+		bool tShown = EngineLoop.StepUntil(() => GameObject.Find(aRoot) != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 20f);
+		EngineLoop.Step(3);
+		return tShown;
+	}
 
 	private static Drag[] Hand() { return TTGame.Inst.Deck1.CardPanel.GetComponentsInChildren<Drag>(); }
 

@@ -1,0 +1,282 @@
+using System;
+using System.Linq;
+using DoozyUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class BookTests
+{
+	// The "Book" scene: the book with its paginator and page scroll, the menus, the narration player, and the
+	// page prefabs with the page elements that XMLTagData maps the page HTML's tags to.
+	public static void BookScene()
+	{
+		GameObject tRoot = Scenes.Ui("Book", null, typeof(Canvas), typeof(CanvasScaler));
+		tRoot.SetActive(false);
+		Transform tPrefabs = Scenes.Ui("Prefabs", tRoot.transform).transform;
+		tPrefabs.gameObject.SetActive(false);
+		if (GlobalValues.BookData == null) GlobalValues.Inst.Set("_bookData", BookData());
+
+		CPaginator tPaginator = Scenes.Ui("Paginator", tRoot.transform).AddComponent<CPaginator>();
+		tPaginator.isSparkActive = ScriptableObject.CreateInstance<BoolVariable>();
+		tPaginator.sparkBackground = Scenes.Ui("SparkBackground", tRoot.transform);
+		Scenes.Ui("Blocker", tPaginator.sparkBackground.transform);
+		Scenes.Button("Close", tPaginator.sparkBackground.transform, null);
+		tRoot.GetComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
+		((RectTransform)tPaginator.transform).sizeDelta = new Vector2(Screen.width * 2, Screen.height * 2);
+		tPaginator.Set("_content", (RectTransform)Scenes.Ui("Content", tPaginator.transform).transform);
+
+		ScrollControl tScroll = Scenes.Ui("PageScroll", tRoot.transform).AddComponent<ScrollControl>();
+		ScrollRect tScrollRect = tScroll.gameObject.AddComponent<ScrollRect>();
+		tScrollRect.content = (RectTransform)Scenes.Ui("Icons", tScroll.transform).transform;
+		tScrollRect.viewport = (RectTransform)tScroll.transform;
+		tScroll.Set("_scaleCurve", new AnimationCurve()).Set("_scroll", tScrollRect).Set("_grid", tScrollRect.content.gameObject.AddComponent<GridLayoutGroup>());
+		CPageScrollController tPageScroll = tScroll.gameObject.AddComponent<CPageScrollController>();
+		tPageScroll.Set("_control", tScroll).Set("_pageIconPref", Scenes.Button("PageIcon", tPrefabs, null).gameObject);
+
+		CBookMenu tMenu = Scenes.Ui("BookMenu", tRoot.transform).AddComponent<CBookMenu>();
+		tMenu.Set("_menuButton", Scenes.Button("MenuButton", tMenu.transform, null));
+		string[] tTypes = { "teacher_guide", "curiosity", "deepen", "dialogue" };
+		tMenu.Set("_buttons", Array.ConvertAll(tTypes, t => new CBookMenu.TypeButton { type = t, button = Scenes.Ui(t, tMenu.transform).AddComponent<CBookMenuButton>() }));
+		ActivityButtons tActivity = Scenes.Ui("ActivityButtons", tRoot.transform).AddComponent<ActivityButtons>();
+		tActivity.Set("_helpElement", Scenes.Ui("Help", tActivity.transform).AddComponent<UIElement>()).Set("_vocabUI", Scenes.Ui("Vocabulary", tActivity.transform).AddComponent<UIElement>());
+		((UIElement)tActivity.Get("_vocabUI")).Hide(true);
+		tActivity.Set("_helpTitle", Scenes.Text("HelpTitle", tActivity.transform)).Set("_helpText", Scenes.Text("HelpText", tActivity.transform));
+		tActivity.Set("_buttonData", Array.ConvertAll(tTypes, t => new ActivityButtons.ButtonData { tag = t, type = ActivityButtons.Type.PopupText }));
+
+		DropMenu tDrop = Scenes.Ui("DropMenu", tRoot.transform).AddComponent<DropMenu>();
+		CBookSectionButton tSection = Scenes.Ui("Section", tPrefabs, typeof(Image)).AddComponent<CBookSectionButton>();
+		tSection.Set("_text", Scenes.Text("Text", tSection.transform)).Set("_image", tSection.GetComponent<Image>());
+		tSection.Set("_currentProgressFont", ScriptableObject.CreateInstance<FontData>()).Set("_disabledProgressFont", ScriptableObject.CreateInstance<FontData>());
+		tDrop.Set("_sectionButtonPref", tSection).Set("_sectionsRoot", Scenes.Ui("Sections", tDrop.transform).transform).Set("_infoTexts", new[] { Scenes.Text("Info", tDrop.transform) });
+		tDrop.Set("_index", Scenes.Ui("Index", tDrop.transform));
+
+		NarrationPlayer tNarration = Scenes.Ui("NarrationPlayer", tRoot.transform, typeof(Animator), typeof(UIElement)).AddComponent<NarrationPlayer>();
+		Scenes.Ui("Source", tNarration.transform, typeof(AudioSource));
+		tNarration.playBtn = Scenes.Button("Play", tNarration.transform, null);
+		tNarration.stopBtn = Scenes.Button("Stop", tNarration.transform, null);
+		tNarration.BGAnimator = tNarration.GetComponent<Animator>();
+		tNarration.buttonsUIElement = tNarration.GetComponent<UIElement>();
+
+		CBook tBook = Scenes.Ui("BookUI", tRoot.transform, typeof(Animator)).AddComponent<CBook>();
+		tBook.paginator = tPaginator;
+		tBook.Set("_previous", Scenes.Ui("Previous", tBook.transform, typeof(UIElement)).GetComponent<UIElement>());
+		tBook.Set("_next", Scenes.Button("Next", tBook.transform, tBook.OnNext).gameObject.AddComponent<UIElement>());
+		tBook.Set("_prefabs", PagePrefabs(tPrefabs, tPaginator.isSparkActive)).Set("_bookUI", tBook.gameObject).Set("_shadowAnimator", tBook.GetComponent<Animator>());
+		tBook.Set("_pageScroll", tPageScroll).Set("_narrationPlayer", tNarration).Set("_loadingMsgText", Scenes.Text("LoadingText", tBook.transform));
+		foreach (string f in new[] { "_loadingMsg", "_closeMenu", "_lastPageHomeButton", "_afterSearchPanel" }) tBook.Set(f, Scenes.Ui(f, tBook.transform).AddComponent<UIElement>());
+		tBook.Set("standaloneArrows", new[] { (RectTransform)Scenes.Ui("Left", tBook.transform).transform, (RectTransform)Scenes.Ui("Right", tBook.transform).transform });
+		tPaginator.Set("_onChangePage", new UnityEngine.Events.UnityEvent());
+		((UnityEngine.Events.UnityEvent)tPaginator.Get("_onChangePage")).AddListener(tBook.OnChangePage);
+
+		Scenes.Ui("Start", tRoot.transform).AddComponent<StartSequencer>().Set("_objects", new[] { tPaginator.gameObject, tDrop.gameObject, tBook.gameObject });
+		tRoot.SetActive(true);
+	}
+
+	private static BookData BookData()
+	{
+		BookData tData = ScriptableObject.CreateInstance<BookData>();
+		tData.titleFont = ScriptableObject.CreateInstance<FontData>();
+		return tData;
+	}
+
+	private static T Element<T>(string aTag, Transform aPrefabs, params Type[] aComponents) where T : TextElement
+	{
+		GameObject tGo = Scenes.Ui(aTag, aPrefabs, aComponents);
+		return tGo.AddComponent<T>();
+	}
+
+	// The page prefabs, with the XMLTagData asset pointing the tags at the element prefabs.
+	private static TemplatePrefabs PagePrefabs(Transform aPrefabs, BoolVariable aSparkActive)
+	{
+		XMLTagData tTags = Scenes.Asset<XMLTagData>("XMLTagData");
+		GameObject[] tElements = new GameObject[tTags.textTags.Length];
+		for (int i = 0; i < tTags.textTags.Length; i++)
+		{
+			string t = tTags.textTags[i];
+			TextElement tElement;
+			switch (t)
+			{
+				case "img":
+				case "touch":
+					ImageElement tImage = t == "img" ? Element<ImageElement>(t, aPrefabs, typeof(AspectRatioFitter)) : Element<CTouchElement>(t, aPrefabs, typeof(AspectRatioFitter));
+					tImage.Set("_image", Scenes.Ui("Image", tImage.transform, typeof(Image)).GetComponent<Image>()).Set("_fitter", tImage.GetComponent<AspectRatioFitter>()).Set("_loading", Scenes.Ui("Loading", tImage.transform));
+					if (t == "touch") tImage.Set("_buttonPref", Scenes.Button("Hotspot", aPrefabs, null)).Set("_touchTutorial", Scenes.Ui("Tutorial", aPrefabs));
+					tElement = tImage;
+					break;
+				case "tabs":
+					tElement = Element<CTabbedSpriteElement>(t, aPrefabs);
+					CTabSprite tTab = Scenes.Button("Tab", aPrefabs, null).gameObject.AddComponent<CTabSprite>();
+					tTab.Set("_text", tTab.GetComponentInChildren<TextMeshProUGUI>(true)).Set("_image", tTab.GetComponent<Image>());
+					tElement.Set("_image", Scenes.Ui("Image", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_buttonsGrid", Scenes.Ui("Grid", tElement.transform, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>()).Set("_buttonPref", tTab);
+					break;
+				case "sequence":
+					tElement = Element<CSequenceElement>(t, aPrefabs);
+					tElement.Set("_top", Scenes.Ui("Top", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bottom", Scenes.Ui("Bottom", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_loading", Scenes.Ui("Loading", tElement.transform));
+					tElement.Set("_pointerPref", Scenes.Ui("Pointer", aPrefabs, typeof(Image)).GetComponent<Image>()).Set("_pointersRoot", Scenes.Ui("Pointers", tElement.transform).transform).Set("_slider", Scenes.Ui("Slider", tElement.transform, typeof(Slider)).GetComponent<Slider>()).Set("wheel", Scenes.Ui("Wheel", tElement.transform, typeof(Image)).AddComponent<Wheel>());
+					((Wheel)tElement.Get("wheel")).UI_Element = ((Wheel)tElement.Get("wheel")).GetComponent<Image>();
+					break;
+				case "animation":
+					tElement = Element<CAnimationElement>(t, aPrefabs);
+					tElement.Set("_fadeCurve", new AnimationCurve()).Set("_frame1", Scenes.Ui("Frame1", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_frame2", Scenes.Ui("Frame2", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bufferingElement", Scenes.Ui("Buffering", tElement.transform, typeof(UIElement)).GetComponent<UIElement>());
+					break;
+				case "narration":
+					tElement = Element<NarrationElement>(t, aPrefabs, typeof(AudioSource));
+					tElement.Set("audiosource", tElement.GetComponent<AudioSource>());
+					break;
+				case "spark":
+					tElement = Element<SparkElement>(t, aPrefabs, typeof(Animator), typeof(Canvas), typeof(TextMeshProUGUI));
+					((SparkElement)tElement).isSparkActive = aSparkActive;
+					tElement.Set("textContainer", Scenes.Ui("Text", tElement.transform, typeof(UIElement)).GetComponent<UIElement>()).Set("critterAnimator", tElement.GetComponent<Animator>()).Set("blocker", Scenes.Ui("Blocker", tElement.transform, typeof(Image)).GetComponent<Image>());
+					tElement.Set("container", tElement.GetComponent<Canvas>()).Set("mask", Scenes.Ui("Mask", tElement.transform, typeof(Canvas)).GetComponent<Canvas>());
+					break;
+				case "wordcomplete":
+					tElement = Element<CWordCompleteElement>(t, aPrefabs);
+					break;
+				default:
+					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener));
+					break;
+			}
+			tElements[i] = tElement.gameObject;
+		}
+		tTags.textPrefab = tElements;
+
+		BasicContent tPage = Scenes.Ui("BasicPage", aPrefabs, typeof(Canvas)).AddComponent<BasicContent>();
+		tPage.gameObject.AddComponent<XMLInterpreter>().Set("_xmlData", tTags);
+		GameObject tAlt = Scenes.Ui("AltSquare", tPage.transform, typeof(HorizontalLayoutGroup));
+		tPage.Set("_tmpTitle", Scenes.Text("Title", tPage.transform)).Set("_textRoot", (RectTransform)Scenes.Ui("TextRoot", tPage.transform).transform);
+		tPage.Set("_fullImagePanel", Scenes.Ui("FullImage", tPage.transform, typeof(UIElement)).GetComponent<UIElement>()).Set("_fullscreenImage", Scenes.Ui("FullImage", tPage.transform, typeof(Image)).GetComponent<Image>());
+		tPage.Set("_altImgSquare", tAlt).Set("_altImgText", Scenes.Text("AltText", tAlt.transform)).Set("_scrollReachControl", Scenes.Ui("Scroll", tPage.transform, typeof(ScrollRect)).AddComponent<ScrollReachControl>());
+		ScrollRect tPageScroll = tAlt.transform.parent.Find("Scroll").GetComponent<ScrollRect>();
+		tPageScroll.content = (RectTransform)tPage.Get("_textRoot");
+		tPageScroll.viewport = (RectTransform)tPageScroll.transform;
+		tPage.Set("_bottomSpace", Scenes.Ui("BottomSpace", aPrefabs)).Set("_audioButton", Scenes.Ui("AudioButton", tPage.transform, typeof(Image)));
+		CUnitCover tCover = Scenes.Ui("Cover", aPrefabs).AddComponent<CUnitCover>();
+		tCover.Set("_image", new[] { Scenes.Ui("Image", tCover.transform, typeof(Image)).GetComponent<Image>() }).Set("_loading", new[] { Scenes.Ui("Loading", tCover.transform) });
+		tPage.Set("_coverPrefab", tCover).Set("_coverTimelapsePrefab", tCover);
+
+		TemplatePrefabs tPrefabs = ScriptableObject.CreateInstance<TemplatePrefabs>();
+		tPrefabs.basicPage = tPage;
+		return tPrefabs;
+	}
+
+	private static CBook OpenBook()
+	{
+		TestScene.LoadedCourse();
+		SceneManager.builders[ScenesManagement.nameUnitScene] = BookScene;
+		GlobalValues.LoadBook(GlobalValues.currentUnit, GlobalValues.currentCourse);
+		Assert.True(EngineLoop.StepUntil(() => CBook.Inst != null && CBook.Inst.GetCurrentPage() != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 30f));
+		return CBook.Inst;
+	}
+
+	[Fact]
+	public void TheUnitsBookOpensOnItsFirstPageBuiltFromThePageHtmlAndTurnsPages()
+	{
+		CBook tBook = OpenBook();
+		TemplateBase tPage = tBook.GetCurrentPage();
+		Assert.Equal("Los animales de la granja", tPage.pageTitle);
+		XMLInterpreter tHtml = tPage.GetComponent<XMLInterpreter>();
+		Assert.Equal(new[] { "h1", "p", "img", "narration", "spark", "url" }, tHtml.Elements.ConvertAll(e => e.name.Replace("(Clone)", "")));
+
+		// The book menu holds the page's extra contents; one opens its text and holds the pages still.
+		Transform tMenu = CBookMenu.Inst.transform;
+		Assert.Equal(new[] { true, true, false, false }, new[] { "teacher_guide", "curiosity", "deepen", "dialogue" }.Select(t => tMenu.Find(t).gameObject.activeSelf));
+		CBookMenu.Inst.GetButton("curiosity").Action();
+		Assert.StartsWith("Las vacas tienen mejores amigas", ((TextMeshProUGUI)ActivityButtons.Inst.Get("_helpText")).text);
+		Assert.False(tBook.paginator.IsRunning());
+		ActivityButtons.Inst.HideHelp();
+
+		tBook.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
+		Assert.Equal("Mira y escucha", tBook.GetCurrentPage().pageTitle);
+
+		// The time spent on the first page reaches the server's page stats.
+		using (System.Net.Http.HttpClient tClient = new System.Net.Http.HttpClient())
+		{
+			tClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", CConnection.Token.access_token);
+			string tUrl = "http://127.0.0.1:" + TestScene.Port + "/api/v1/profiles/" + CConnection.UserProfile.id + "/unit_page_stats/";
+			Assert.True(EngineLoop.StepUntil(() => Newtonsoft.Json.Linq.JArray.Parse(tClient.GetStringAsync(tUrl).Result).Any(s => (int)s["unit"] == 1 && (int)s["page"] == 1 && (int)s["time_spent"] > 0)));
+		}
+	}
+
+	// A swipe of a fifth of the screen springs back; one of two fifths turns the page.
+	[Theory]
+	[InlineData(0.2f, 0)]
+	[InlineData(0.4f, 1)]
+	public void ASwipeTurnsThePageOnlyPastItsThreshold(float aWidths, int aPage)
+	{
+		CBook tBook = OpenBook();
+		Input.mousePosition = new Vector3(Screen.width * 0.5f, 0);
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(2);
+		Input.mousePosition = new Vector3(Screen.width * (0.5f - aWidths), 0);
+		EngineLoop.Step(20);
+		Input.SetMouseButton(0, false);
+		EngineLoop.Step(1);
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving()));
+		Assert.Equal(aPage, tBook.paginator.currentPage);
+	}
+
+	private static T Element<T>(CBook aBook) where T : Component
+	{
+		CBook.Inst.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => !aBook.PageIsMoving() && aBook.GetCurrentPage().DoneLoading));
+		return aBook.GetCurrentPage().GetComponentInChildren<T>();
+	}
+
+	[Fact]
+	public void PageElementsPlayNarrationAndAudioOpenLinksAdvanceFramesAndSwitchTabs()
+	{
+		CBook tBook = OpenBook();
+		string tOpened = null;
+		Application.LogCallback tLog = (m, t, k) => { if (m.StartsWith("OpenURL: ")) tOpened = m.Substring(9); };
+		Application.logMessageReceived += tLog;
+		TMP_Text tParagraph = tBook.GetCurrentPage().GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>();
+		tParagraph.ForceMeshUpdate();
+		TMP_CharacterInfo tChar = tParagraph.textInfo.characterInfo[tParagraph.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
+		tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = tParagraph.transform.TransformPoint((tChar.bottomLeft + tChar.topRight) / 2) });
+		Application.logMessageReceived -= tLog;
+		Assert.Equal("https://example.org/granja", tOpened);
+
+		// The spark's tip holds the pages until its background is touched.
+		tBook.GetCurrentPage().GetComponentInChildren<SparkElement>().OnClick();
+		tBook.OnNext();
+		EngineLoop.Step(30);
+		Assert.Equal(0, tBook.paginator.currentPage);
+		tBook.paginator.sparkBackground.GetComponentInChildren<Button>().onClick.Invoke();
+		Assert.False(tBook.paginator.isSparkActive.Value);
+
+		// The narration's clip comes after the page is shown: the player shows it when the page is shown again.
+		tBook.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving()));
+		tBook.OnPrevious();
+		NarrationPlayer tNarration = tBook.narrationPlayer;
+		Assert.True(EngineLoop.StepUntil(() => !tBook.PageIsMoving() && tNarration.buttonsUIElement.isVisible));
+		tNarration.playBtn.onClick.Invoke();
+		Assert.True(tNarration.isPlaying);
+		Assert.True(EngineLoop.StepUntil(() => !tNarration.isPlaying));
+
+		CTouchElement tTouch = Element<CTouchElement>(tBook);
+		object tCow = ((Array)tTouch.Get("_buttons")).GetValue(1);
+		Assert.True(EngineLoop.StepUntil(() => tCow.Get("audioclip") != null));
+		((Image)tTouch.Get("_image")).GetComponentsInChildren<Button>()[1].onClick.Invoke();
+		AudioSource tSource = (AudioSource)tTouch.Get("_audioSource");
+		Assert.True(tSource.isPlaying);
+		Assert.Same(tCow.Get("audioclip"), tSource.clip);
+
+		CAnimationElement tAnimation = tBook.GetCurrentPage().GetComponentInChildren<CAnimationElement>();
+		Image tFrame = (Image)tAnimation.Get("_frame1");
+		Sprite tFirst = tFrame.sprite;
+		tAnimation.TogglePlay();
+		Assert.True(EngineLoop.StepUntil(() => tFrame.sprite != tFirst));
+		Assert.Equal(1, (int)tAnimation.Get("_curFrameNum"));
+
+		CTabbedSpriteElement tTabs = Element<CTabbedSpriteElement>(tBook);
+		CTabSprite[] tButtons = tTabs.GetComponentsInChildren<CTabSprite>();
+		tButtons[1].Action();
+		Assert.Same(((Sprite[])tTabs.Get("_sprites"))[2], ((Image)tTabs.Get("_image")).sprite);
+		Assert.NotNull(((Image)tTabs.Get("_image")).sprite);
+	}
+}
