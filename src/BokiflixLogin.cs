@@ -210,6 +210,7 @@ public class BokiflixLogin : MonoBehaviour
         {
             Debug.Log("going to download courses");
             DownloadCourses();
+            CGameSave.Inst.UploadPendingGames();
             CGameSave.Inst.SyncScore();
             SaveData.Save();
         });
@@ -337,6 +338,7 @@ public class BokiflixLogin : MonoBehaviour
                     maxGradeLvl = numGrade;
             }
         }
+        SetDifficultyLevel(maxGradeLvl);
     }
 
 
