@@ -93,7 +93,7 @@ public class CLoginMenu : MonoBehaviour
 		GlobalValues.ExecuteNextFrame(() =>
 		{
 			EventSystem.current.SetSelectedGameObject(null);					
-			CLoadContent.Inst.Login(_username.text, _password.text, OnLogin);
+			CLoadContent.Inst.Login(_username.text, _password.text, OnLogin, OnLoginError);
 		});
 	}
 

@@ -217,7 +217,7 @@ public class OfflineLogin
         var hash = credentials.pass != null && credentials.pass.StartsWith(HASH_PREFIX)
             ? HashPassword(pass, credentials.salt)
             : MD5.Md5Sum(pass + credentials.salt);
-        if (!credentials.pass.Equals(hash))
+        if (credentials.pass != hash)
         {
             if (aErrorCallback != null) aErrorCallback(0, "Password Incorrecto");
             return;
