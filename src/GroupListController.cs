@@ -75,7 +75,7 @@ public class GroupListController : MonoBehaviour
             var group = groupsList[i];
             var groupName = group.Title;
             buttonsGroup[i] = Instantiate(buttonPrefab, listContainer.transform).GetComponent<Button>();
-            buttonsGroup[i].GetComponentInChildren<TextMeshProUGUI>().text = groupName;
+            buttonsGroup[i].GetComponentInChildren<TextMeshProUGUI>(true).text = groupName;
             // Adding the callback event. Using i will always be incremented, so we need a local variable.
             buttonsGroup[i].onClick.AddListener(() => { OnButtonClick(group.id); });
             buttonsGroup[i].gameObject.SetActive(true);
