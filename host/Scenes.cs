@@ -116,6 +116,7 @@ public static class Scenes
 		tGroups.StudentList = Ui("StudentList", tStudentPanel.transform).AddComponent<UIUserList>();
 		tGroups.StudentList.userPrefab = Button("StudentButton", null, null).gameObject;
 		tGroups.StudentList.userPrefab.SetActive(false);
+		Text("TMPName", tGroups.StudentList.userPrefab.transform);
 		tGroups.StudentList.listContainer = (RectTransform)Ui("List", tGroups.StudentList.transform).transform;
 		tGroups.StudentList.scrollContent = tGroups.StudentList.gameObject.AddComponent<ScrollRect>();
 		tGroups.TextSchool = Text("TextSchool", tGroupPanel.transform);
