@@ -65,8 +65,8 @@ public static class Scenes
 		tRoot.SetActive(false);
 		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
 
+		// A root object, as DontDestroyOnLoad needs: it outlives the login scene.
 		GlobalValues tValues = new GameObject("GlobalValues").AddComponent<GlobalValues>();
-		tValues.transform.SetParent(tRoot.transform);
 		IntVariable tDifficulty = Asset<IntVariable>("GradeDifficulty");
 		tValues.Set("gradeDifficulty", tDifficulty).Set("_scenesList", Asset<ScenesList>("ScenesList"));
 		tValues.unitVariableShower = ScriptableObject.CreateInstance<UnitVariable>();
@@ -74,8 +74,8 @@ public static class Scenes
 		tValues.Set("_loadingScreen", tLoading.AddComponent<LoadingScreen>().Set("_progressBar", Ui("ProgressBar", tLoading.transform, typeof(Image)).GetComponent<Image>()));
 
 		CConnectionData tConnection = Asset<CConnectionData>("ConnectionData");
-		new GameObject("CConnection").AddComponent<CConnection>().Set("_connectionData", tConnection).transform.SetParent(tRoot.transform);
-		new GameObject("ProfileManager", typeof(ProfileManager)).transform.SetParent(tRoot.transform);
+		new GameObject("CConnection").AddComponent<CConnection>().Set("_connectionData", tConnection).transform.SetParent(tValues.transform);
+		new GameObject("ProfileManager", typeof(ProfileManager));
 		new GameObject("VersionManager", typeof(VersionManager)).transform.SetParent(tRoot.transform);
 
 		Transform tCanvas = Ui("LoginCanvas", tRoot.transform, typeof(Canvas)).transform;

@@ -1,0 +1,286 @@
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests
+{
+	private static Button Btn(string aName, Transform aParent)
+	{
+		Button tButton = Scenes.Button(aName, aParent, null);
+		tButton.targetGraphic = tButton.GetComponent<Image>();
+		return tButton;
+	}
+
+	private static RectTransform Rect(string aName, Transform aParent, params System.Type[] aComponents)
+	{
+		return (RectTransform)Scenes.Ui(aName, aParent, aComponents).transform;
+	}
+
+	// The objects of the home scene Index_TalnotecFlix, built into it after the app loaded it: the panel controller
+	// with the top bar over the home, index, search, settings and control panel screens that the top bar switches.
+	private static UIPanelController Home()
+	{
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
+		SceneManager.SetActiveScene(SceneManager.GetSceneByName(ScenesManagement.nameHomeScene));
+		GlobalValues.afterSearchButtons = false;
+		GameObject tRoot = TestScene.Inactive("Index_TalnotecFlix");
+		Transform tTemplates = TestScene.Inactive("Templates", tRoot.transform).transform;
+		List<UIPanel> tPanels = new List<UIPanel>();
+		UIPanel Panel(string aName, int aLayer)
+		{
+			UIPanel tPanel = Scenes.Ui(aName, tRoot.transform).AddComponent<UIPanel>().Set("name", aName).Set("id", tPanels.Count).Set("layer", aLayer);
+			tPanel.panelCanvas = Scenes.Ui("Canvas", tPanel.transform, typeof(Canvas)).GetComponent<Canvas>();
+			tPanels.Add(tPanel);
+			return tPanel;
+		}
+
+		UIPanel tTop = Panel("TopBar", 10);
+		Transform tBar = tTop.panelCanvas.transform;
+		UITopBar tTopBar = tTop.gameObject.AddComponent<UITopBar>();
+		Button Bar(string aName) { return Btn(aName, Scenes.Ui(aName + "Holder", tBar).transform); }
+		tTopBar.buttonHome = Bar("ButtonHome");
+		tTopBar.buttonControlPanel = Bar("ButtonControlPanel");
+		tTopBar.buttonPlay = Bar("ButtonPlay");
+		tTopBar.buttonSettings = Bar("ButtonSettings");
+		tTopBar.buttonExit = Bar("ButtonExit");
+		tTopBar.buttonIndex = Bar("ButtonIndex");
+		tTopBar.buttonGroup = Btn("ButtonGroup", tBar);
+		Scenes.Text("TMPGroupName", tTopBar.buttonGroup.transform);
+		Scenes.Text("TMPGroup", tTopBar.buttonGroup.transform);
+		tTopBar.inputFieldSearch = Scenes.Ui("InputSearch", tBar, typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+		tTopBar.userNameShowPanel = Scenes.Ui("UserName", tBar);
+		Scenes.Text("TMPUserFullname", tTopBar.userNameShowPanel.transform);
+		Scenes.Text("TMPGroup", tTopBar.userNameShowPanel.transform);
+		tTopBar.menuGroups = Scenes.Ui("MenuGroups", tBar);
+		tTopBar.prefabMenuGroupsGroupButton = Btn("GroupButton", tTopBar.menuGroups.transform).gameObject;
+		Scenes.Text("TMPGroupName", tTopBar.prefabMenuGroupsGroupButton.transform);
+		tTopBar.imgGroupsMenuButtonArrow = Scenes.Ui("Arrow", tBar, typeof(Image)).GetComponent<Image>();
+
+		UIPanel tHomePanel = Panel("Home", 1);
+		UIHome tHome = tHomePanel.gameObject.AddComponent<UIHome>();
+		UIUnitListManager tLists = Scenes.Ui("Lists", tHomePanel.panelCanvas.transform).AddComponent<UIUnitListManager>();
+		tHome.listsCoursesManager = tLists;
+		tHome.buttonShowMore = Btn("ButtonShowMore", tHomePanel.panelCanvas.transform);
+		tHome.ErrorPanel = Scenes.Ui("ErrorPanel", tHomePanel.panelCanvas.transform);
+		tLists.rectContent = Rect("Content", tLists.transform);
+		UIUnitList tList = Scenes.Ui("List", tTemplates).AddComponent<UIUnitList>();
+		tList.EmptyText = Scenes.Text("EmptyText", tList.transform);
+		tList.textListTitle = Scenes.Text("Title", tList.transform);
+		tList.scrollRectContent = tList.gameObject.AddComponent<ScrollRect>();
+		tList.rectViewport = Rect("Viewport", tList.transform);
+		tList.rectContent = Rect("Content", tList.rectViewport, typeof(HorizontalLayoutGroup));
+		tList.layoutGroupContent = tList.rectContent.GetComponent<HorizontalLayoutGroup>();
+		tList.emptyUnitThumbnail = Scenes.Ui("Empty", tList.rectContent);
+		tList.buttonScrollLeft = Btn("ButtonScrollLeft", tList.transform);
+		tList.buttonScrollRight = Btn("ButtonScrollRight", tList.transform);
+		tList.sourceListManager = tLists;
+		UIUnitThumbnail tThumb = Scenes.Ui("Thumbnail", tList.rectContent).AddComponent<UIUnitThumbnail>();
+		tThumb.rectContainer = (RectTransform)tThumb.transform;
+		tThumb.imageThumbnail = Scenes.Ui("Image", tThumb.transform, typeof(Image)).GetComponent<Image>();
+		tThumb.imageSelected = Scenes.Ui("Selected", tThumb.transform, typeof(Image)).GetComponent<Image>();
+		tThumb.textTitle = Scenes.Text("Title", tThumb.transform);
+		tThumb.buttonUnit = Btn("ButtonUnit", tThumb.transform);
+		tThumb.sourceList = tList;
+		tList.prefabUnitThumbnail = tThumb.gameObject;
+		tLists.prefabList = tList.gameObject;
+		UIUnitListExpanded tExpanded = Scenes.Ui("Expanded", tLists.rectContent).AddComponent<UIUnitListExpanded>();
+		tExpanded.textTitle = Scenes.Text("Title", tExpanded.transform);
+		tExpanded.textTemario = Scenes.Text("Temario", tExpanded.transform);
+		tExpanded.imageDifficulty = Scenes.Ui("Difficulty", tExpanded.transform, typeof(Image)).GetComponent<Image>();
+		tExpanded.imageUnitBanner = Scenes.Ui("Banner", tExpanded.transform, typeof(Image)).GetComponent<Image>();
+		tExpanded.spritesDifficultyLevels = new Sprite[3];
+		tExpanded.buttonsUnitStart = Enumerable.Range(0, 6).Select(i => Btn("ButtonStart" + i, tExpanded.transform)).ToArray();
+		tExpanded.buttonAddToCustomList = Btn("ButtonAdd", tExpanded.transform);
+		tExpanded.buttonRemoveFromCustomList = Btn("ButtonRemove", tExpanded.transform);
+		tExpanded.buttonsMove = Scenes.Ui("ButtonsMove", tExpanded.transform);
+		tLists.expandedList = tExpanded;
+
+		UIPanel tIndexPanel = Panel("Index", 1);
+		UIIndex tIndex = Scenes.Ui("UIIndex", tIndexPanel.panelCanvas.transform).AddComponent<UIIndex>();
+		tIndex.controlPanel = tIndexPanel;
+		tIndex.Scroller = tIndex.gameObject.AddComponent<ScrollRect>();
+		tIndex.Scroller.viewport = Rect("Viewport", tIndex.transform);
+		tIndex.ScrollContent = Rect("Content", tIndex.Scroller.viewport);
+		tIndex.GradesContainer = tIndex.ScrollContent;
+		UIIndexGrade tGrade = Scenes.Ui("Grade", tTemplates).AddComponent<UIIndexGrade>();
+		tGrade.Name = Scenes.Text("Name", tGrade.transform);
+		tGrade.SubjectContainer = Rect("Subjects", tGrade.transform);
+		UIIndexSubject tSubject = Scenes.Ui("Subject", tGrade.SubjectContainer).AddComponent<UIIndexSubject>();
+		tSubject.Name = Scenes.Text("Name", tSubject.transform);
+		tSubject.UnitContainer = Rect("Units", tSubject.transform);
+		UIIndexUnit tUnit = Scenes.Ui("Unit", tSubject.UnitContainer).AddComponent<UIIndexUnit>();
+		tUnit.Name = Scenes.Text("Name", tUnit.transform);
+		tUnit.TagPrefab = Scenes.Text("Tag", tUnit.transform).gameObject;
+		tSubject.UnitPrefab = tUnit.gameObject;
+		tGrade.SubjectPrefab = tSubject.gameObject;
+		tIndex.GradePrefab = tGrade.gameObject;
+
+		UIPanel tSearchPanel = Panel("Search", 1);
+		SearchMenu tSearch = tSearchPanel.gameObject.AddComponent<SearchMenu>();
+		tSearch.panelSearch = tSearchPanel;
+		tTopBar.searchMenu = tSearch;
+		ScrollRect tScroll = Scenes.Ui("Results", tSearchPanel.panelCanvas.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+		tScroll.viewport = Rect("Viewport", tScroll.transform);
+		UnitSearchButton tFound = Scenes.Ui("UnitSearchButton", tTemplates).AddComponent<UnitSearchButton>();
+		GameObject tContent = Scenes.Ui("Content", tFound.transform);
+		tFound.Set("_unitNumber", Scenes.Text("Number", tContent.transform)).Set("_grade", Scenes.Text("Grade", tContent.transform)).Set("_title", Scenes.Text("Title", tContent.transform));
+		tFound.Set("_content", tContent).Set("unitTransform", Rect("Unit", tFound.transform)).Set("resultsParent", Rect("Pages", tFound.transform));
+		PageResultButton tPage = Scenes.Ui("PageResult", tTemplates).AddComponent<PageResultButton>();
+		tPage.Set("pageTitleMesh", Scenes.Text("Title", tPage.transform)).Set("pageSnippetMesh", Scenes.Text("Snippet", tPage.transform)).Set("pageTagMesh", Scenes.Text("Tag", tPage.transform));
+		tFound.Set("pageResultPrefab", tPage).Set("_images", new Image[0]).Set("_sprites", new Sprite[0]);
+		tSearch.Set("textNotification", Scenes.Text("Notification", tSearchPanel.panelCanvas.transform)).Set("_scroll", tScroll).Set("textInput", tTopBar.inputFieldSearch);
+		tSearch.Set("_unitButtonPrefab", tFound).Set("_unitsRoot", Rect("Content", tScroll.viewport)).Set("loadingGameObject", Scenes.Ui("Loading", tSearchPanel.panelCanvas.transform));
+
+		UIPanel tSettingsPanel = Panel("Settings", 1);
+		OptionsMenu tOptions = tSettingsPanel.gameObject.AddComponent<OptionsMenu>();
+		Transform tSettings = tSettingsPanel.panelCanvas.transform;
+		tOptions.buttonMuteMaster = Btn("ButtonMuteMaster", tSettings);
+		tOptions.buttonMuteMusic = Btn("ButtonMuteMusic", tSettings);
+		tOptions.buttonMuteSFX = Btn("ButtonMuteSFX", tSettings);
+		tOptions.buttonLogOut = Btn("ButtonLogOut", tSettings);
+		tOptions.buttonUpdateContents = Btn("ButtonUpdateContents", tSettings);
+		tOptions.buttonDefaultSettings = Btn("ButtonDefaultSettings", tSettings);
+		tOptions.buttonCredits = Btn("ButtonCredits", tSettings);
+		tOptions.buttonPrivacyPolicy = Btn("ButtonPrivacyPolicy", tSettings);
+		tOptions.buttonUserManual = Btn("ButtonUserManual", tSettings);
+		tOptions.sliderMaster = Scenes.Ui("SliderMaster", tSettings, typeof(Slider)).GetComponent<Slider>();
+		tOptions.sliderMusic = Scenes.Ui("SliderMusic", tSettings, typeof(Slider)).GetComponent<Slider>();
+		tOptions.sliderSFX = Scenes.Ui("SliderSFX", tSettings, typeof(Slider)).GetComponent<Slider>();
+		tOptions.Version = Scenes.Text("Version", tSettings);
+
+		UIPanel tControlPanel = Panel("ControlPanel", 1);
+		UIPanel tDetailsPanel = Panel("ControlPanelDetails", 1);
+		UIControlPanel tControl = tControlPanel.gameObject.AddComponent<UIControlPanel>();
+		UIControlPanelDetails tDetails = tDetailsPanel.gameObject.AddComponent<UIControlPanelDetails>();
+		tControl.controlPanel = tControlPanel;
+		tControl.controlPanelDetails = tDetails;
+		tControl.userList = Scenes.Ui("UserList", tControlPanel.panelCanvas.transform).AddComponent<UIUserList>();
+		tControl.userList.listContainer = Rect("List", tControl.userList.transform);
+		tControl.userList.scrollContent = tControl.userList.gameObject.AddComponent<ScrollRect>();
+		tControl.userList.userPrefab = Btn("UserButton", tControl.userList.listContainer).gameObject;
+		Scenes.Text("TMPName", tControl.userList.userPrefab.transform);
+		Transform tDetailsCanvas = tDetailsPanel.panelCanvas.transform;
+		tDetails.controlPanelDetails = tDetailsPanel;
+		tDetails.tmpName = Scenes.Text("TMPName", tDetailsCanvas);
+		tDetails.tmpName.text = "<val1> <val0>";
+		tDetails.tmpGroup = Scenes.Text("TMPGroup", tDetailsCanvas);
+		tDetails.tmpGroup.text = "Grupo <val0>";
+		tDetails.tmpStars = Scenes.Text("TMPStars", tDetailsCanvas);
+		tDetails.tmpStars.text = "<val0>/<val1>";
+		tDetails.tmpUsedTime = Scenes.Text("TMPUsedTime", tDetailsCanvas);
+		tDetails.tmpActivitiesFinished = Scenes.Text("TMPActivitiesFinished", tDetailsCanvas);
+		tDetails.tmpActivitiesFinished.text = "<val0>";
+		tDetails.rectContent = Scenes.Ui("Content", tDetailsCanvas, typeof(VerticalLayoutGroup), typeof(ContentSizeFitter)).GetComponent<VerticalLayoutGroup>();
+		tDetails.rectContentFitter = tDetails.rectContent.GetComponent<ContentSizeFitter>();
+		tDetails.prefabDetailBox = Scenes.Ui("DetailBox", tDetails.rectContent.transform);
+		Scenes.Text("TMPHeader", Scenes.Ui("Title", tDetails.prefabDetailBox.transform).transform);
+		Transform tData = Scenes.Ui("Data", tDetails.prefabDetailBox.transform).transform;
+		Scenes.Text("TMPFinishedActivities", Scenes.Ui("FinishedActivities", Scenes.Ui("Right", tData).transform).transform);
+		Scenes.Text("TMPStars", Scenes.Ui("Stars", Scenes.Ui("Left", tData).transform).transform);
+
+		UIPanelController tController = tRoot.AddComponent<UIPanelController>();
+		tController.listPanels = tPanels.ToArray();
+		tController.listStartPanels = new[] { "TopBar", "Home" };
+		tRoot.SetActive(true);
+		EngineLoop.Step(2);
+		return tController;
+	}
+
+	private static T Screen<T>(string aPanel) where T : Component
+	{
+		return UIPanelController.Instance.GetPanelByName(aPanel).GetComponentInChildren<T>(true);
+	}
+
+	private static bool Loaded(string aScene) { return SceneManager.GetSceneByName(aScene).IsValid(); }
+
+	private static bool PopUpIdle() { return (UIPopUpComponents.Instance.Get("source") as UIPopUp)?.State == UIPopUp.PopUpState.Idle; }
+
+	[Fact]
+	public void HomeListsTheCurriculaUnitsAndAUnitsSectionButtonOpensTheBookThere()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		Home();
+		UIUnitListManager tLists = Screen<UIUnitListManager>("Home");
+		Assert.Equal(new[] { "Mi Curso", tCourse.subject.title }, tLists.rectContent.GetComponentsInChildren<UIUnitList>().Select(l => l.textListTitle.text));
+		UIUnitThumbnail tThumb = tLists.GetListByName(tCourse.subject.title).rectContent.GetComponentsInChildren<UIUnitThumbnail>().Single();
+		Assert.Equal(tCourse.units[0].title, tThumb.textTitle.text);
+
+		tThumb.ClickUnit();
+		Assert.True(tLists.expandedList.gameObject.activeSelf);
+		Assert.Equal(tCourse.units[0].title, tLists.expandedList.textTitle.text);
+		GlobalValues.currentUnit = null;
+		tLists.expandedList.buttonsUnitStart[2].onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
+		Assert.Equal(tCourse.units[0].id, GlobalValues.currentUnit.id);
+		Assert.True(GlobalValues.startUnitAtPart);
+		Assert.Equal(1, GlobalValues.unitProgression);
+	}
+
+	[Fact]
+	public void SearchFieldShowsThePagesFoundAndAPageOpensTheBookAtIt()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		UITopBar tBar = Home().GetComponentInChildren<UITopBar>();
+		tBar.inputFieldSearch.text = "vaca";
+		Assert.True(UIPanelController.Instance.GetPanelByName("Search").Showing);
+		Assert.True(EngineLoop.StepUntil(() => Screen<PageResultButton>("Search") != null && Screen<PageResultButton>("Search").gameObject.activeInHierarchy));
+		PageResultButton[] tPages = Screen<SearchMenu>("Search").GetComponentsInChildren<PageResultButton>();
+		Assert.Equal(new[] { "<b>" + tCourse.units[0].pages[0].title + " - </b>Pág. 01" }, tPages.Select(p => ((TextMeshProUGUI)p.Get("pageTitleMesh")).text));
+
+		tPages[0].GoToPage();
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
+		Assert.True(GlobalValues.startInPage);
+		Assert.Equal(0, GlobalValues.bookPage);
+	}
+
+	[Fact]
+	public void TeacherTopBarOpensTheControlPanelWithTheGroupsStudentsAndAStudentsDetails()
+	{
+		TestScene.LoadedCourse("profesora", "profe123");
+		UITopBar tBar = Home().GetComponentInChildren<UITopBar>();
+		Assert.Equal("Docente", tBar.userNameShowPanel.transform.Find("TMPGroup").GetComponent<TextMeshProUGUI>().text);
+		tBar.buttonControlPanel.onClick.Invoke();
+		Assert.True(UIPanelController.Instance.GetPanelByName("ControlPanel").Showing);
+		Assert.False(UIPanelController.Instance.GetPanelByName("Home").Showing);
+		UIUserList tUsers = Screen<UIUserList>("ControlPanel");
+		Assert.True(EngineLoop.StepUntil(() => (bool)tUsers.Get("loaded")));
+		Button[] tButtons = tUsers.listContainer.GetComponentsInChildren<Button>();
+		Assert.Equal(2, tButtons.Length);
+
+		tButtons[0].onClick.Invoke();
+		UIControlPanelDetails tDetails = UIPanelController.Instance.GetPanelByName("ControlPanelDetails").GetComponent<UIControlPanelDetails>();
+		Assert.True(tDetails.controlPanelDetails.Showing);
+		Assert.True(EngineLoop.StepUntil(() => tDetails.tmpName.gameObject.activeSelf));
+		Assert.Equal(tUsers.userList[0].name + " " + tUsers.userList[0].surname, tDetails.tmpName.text);
+		Assert.Equal("Grupo 3° A", tDetails.tmpGroup.text);
+	}
+
+	[Fact]
+	public void DefaultSettingsAskFirstAndOnYesRemoveTheCoursesAndReturnToLogin()
+	{
+		TestScene.LoadedCourse();
+		UITopBar tBar = Home().GetComponentInChildren<UITopBar>();
+		tBar.buttonSettings.onClick.Invoke();
+		OptionsMenu tOptions = UIPanelController.Instance.GetPanelByName("Settings").GetComponent<OptionsMenu>();
+		Assert.True(UIPanelController.Instance.GetPanelByName("Settings").Showing);
+
+		tOptions.buttonDefaultSettings.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(PopUpIdle));
+		Assert.StartsWith("Configuración por Defecto: Se cerrará su sesión", TestScene.PopUpText("OptionPopUp"));
+		GameObject.Find("UIPopUp/Container/Content/OptionPopUp/ContainerButtons/ButtonNegative").GetComponent<Button>().onClick.Invoke();
+		EngineLoop.Step(200);
+		Assert.NotEmpty(CCourseRetriever.GetLocalCourses());
+		Assert.False(Loaded(ScenesManagement.nameLoginScene));
+
+		tOptions.buttonDefaultSettings.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(PopUpIdle));
+		GameObject.Find("UIPopUp/Container/Content/OptionPopUp/ContainerButtons/ButtonPositive").GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameLoginScene)));
+		Assert.Empty(CCourseRetriever.GetLocalCourses());
+		Assert.False(CConnection.LoggedIn);
+	}
+}
