@@ -31,7 +31,7 @@ public class AllCoursesLoader : MonoBehaviour
         GlobalValues.maxGameLevel = gradeDifficulty.Value;
         //we load every course in our local data and adding to our
         //ui
-        var courses = CCourseRetriever.GetLocalCourses();
+        var courses = allCoursesShower.Value = CCourseRetriever.GetLocalCourses();
 
         for (var i = 0; i < courses.Length; i++) {
             listGroup.AddList(courses[i]);

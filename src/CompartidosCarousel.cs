@@ -38,7 +38,7 @@ public class CompartidosCarousel : Carousel
         }
 
         //if we have no child, we instantiate the gameoject that send to the IA-request panel
-        if (carousel.transform.childCount > 1)
+        if (carousel.transform.childCount > 0)
         {
             firstUnitID = SetFirstUnitID();
         }

@@ -190,6 +190,86 @@ public class MenuTests
 		return tController;
 	}
 
+	// The main menu of the DoozyUI screens with its bottom bar and question panel, started by a StartSequencer as
+	// the scene starts its objects: 0 index, 1 work, 2 medals, 3 search, 4 more.
+	private static MainMenu MainMenuScene()
+	{
+		GameObject tRoot = TestScene.Inactive("MainMenuRoot");
+		DoozyUI.UIElement[] tMenus = Enumerable.Range(0, 5).Select(i => Scenes.Ui("Menu" + i, tRoot.transform).AddComponent<DoozyUI.UIElement>()).ToArray();
+		GameObject tNavBar = Scenes.Ui("NavBar", tRoot.transform);
+		BottomMenu tBottom = tNavBar.AddComponent<BottomMenu>();
+		Image[] tImages = tMenus.Select(m => Scenes.Ui("Icon", tNavBar.transform, typeof(Image)).GetComponent<Image>()).ToArray();
+		Sprite[] tSelected = tMenus.Select(m => Sprite.Create(new Texture2D(1, 1), new UnityEngine.Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+		tBottom.Set("_menues", tMenus).Set("_images", tImages).Set("_selectedSprites", tSelected).Set("_unselectedSprites", new Sprite[tMenus.Length]);
+		tBottom.Set("_texts", tImages.Select(i => Scenes.Text("Label", i.transform)).ToArray()).Set("_colorSelected", Color.red).Set("_colorUnselected", Color.black);
+		tBottom.Set("_shadowAnimator", tNavBar.AddComponent<Animator>()).Set("_teacherMenuButton", Scenes.Ui("TeacherButton", tNavBar.transform));
+
+		GameObject tConfirm = Scenes.Ui("ConfirmMenu", tRoot.transform);
+		ConfirmMenu tConfirmMenu = tConfirm.AddComponent<ConfirmMenu>().Set("_panel", Scenes.Ui("Panel", tConfirm.transform)).Set("_message", Scenes.Text("Message", tConfirm.transform));
+		Button tYes = Btn("ButtonYes", tConfirm.transform);
+		Button tNo = Btn("ButtonNo", tConfirm.transform);
+		tConfirmMenu.Set("_yesButton", tYes).Set("_yesText", tYes.GetComponentInChildren<TextMeshProUGUI>(true)).Set("_noButton", tNo).Set("_noText", tNo.GetComponentInChildren<TextMeshProUGUI>(true));
+
+		MainMenu tMenu = Scenes.Ui("MainMenu", tRoot.transform).AddComponent<MainMenu>();
+		tMenu.confirmMenu = tConfirmMenu;
+		tMenu.Set("_menues", tMenus).Set("_navBarObject", tNavBar).Set("_minimizeButton", Scenes.Ui("Minimize", tRoot.transform)).Set("_closeMenu", Scenes.Ui("CloseMenu", tRoot.transform).AddComponent<DoozyUI.UIElement>());
+		tMenu.Set("_offlineSplash", Scenes.Ui("OfflineSplash", tRoot.transform).AddComponent<DoozyUI.UIElement>()).Set("credits", new[] { Scenes.Ui("Credits", tRoot.transform), Scenes.Ui("CreditsCCNN", tRoot.transform) });
+		tMenu.Set("logoGameObject", Rect("Logo", tRoot.transform)).Set("unitList", Rect("UnitList", tRoot.transform));
+		tRoot.AddComponent<StartSequencer>().Set("_objects", new[] { tMenu.gameObject });
+		tRoot.SetActive(true);
+		Assert.True(EngineLoop.StepUntil(() => tMenus[0].isVisible && !tMenus[1].isVisible));
+		return tMenu;
+	}
+
+	// The carousels of the course lists: AllCoursesLoader first, then the filler that makes a carousel per course,
+	// and the carousel of shared units; all read the same AllCourses asset.
+	private static UIContentFiller Carousels(UIUnitListManager aLists, AllCourses aAll, CompartidosCourses aShared)
+	{
+		GameObject tRoot = TestScene.Inactive("Carousels");
+		AllCoursesLoader tLoader = tRoot.AddComponent<AllCoursesLoader>();
+		tLoader.listGroup = aLists;
+		tLoader.allCoursesShower = aAll;
+		tLoader.gradeDifficulty = Scenes.Asset<IntVariable>("GradeDifficulty");
+		Transform tTemplates = TestScene.Inactive("Templates", tRoot.transform).transform;
+		GameObject tUnit = Scenes.Ui("Unit", tTemplates);
+		tUnit.AddComponent<GameEventListener>().Event = ScriptableObject.CreateInstance<GameEvent>();
+		UnitContentCarousel tUnitContent = tUnit.AddComponent<UnitContentCarousel>();
+		tUnitContent.allcourses = aAll;
+		tUnitContent.unitTitle = Scenes.Text("Title", tUnit.transform);
+		tUnitContent.thumbnail = Scenes.Ui("Thumbnail", tUnit.transform, typeof(Image)).GetComponent<Image>();
+		tUnitContent.IDsToSave = ScriptableObject.CreateInstance<IDsSelected>();
+		tUnitContent.unitChildNumber = tUnitContent.newDetailsChildNumber = tUnitContent.DetailsChildNumber = ScriptableObject.CreateInstance<IntVariable>();
+		T Carousel<T>(string aName, Transform aParent) where T : Carousel
+		{
+			T tCarousel = Scenes.Ui(aName, aParent).AddComponent<T>();
+			tCarousel.allCourses = aAll;
+			tCarousel.unit = tUnit;
+			tCarousel.carousel = Scenes.Ui("Units", tCarousel.transform);
+			return tCarousel;
+		}
+		AddedCarousel tAdded = Carousel<AddedCarousel>("AddedCarousel", tTemplates);
+		tAdded.sectionText = Scenes.Text("Section", tAdded.transform);
+		ContentCarousel tContent = Carousel<ContentCarousel>("ContentCarousel", tTemplates);
+		tContent.sectionText = Scenes.Text("Section", tContent.transform);
+		tContent.addedCarousel = tAdded.gameObject;
+		tContent.carouselStartingIndex = ScriptableObject.CreateInstance<IntVariable>();
+		GameObject tScroll = Scenes.Ui("ScrollArea", tRoot.transform);
+		CompartidosCarousel tShared = Carousel<CompartidosCarousel>("Compartidos", tScroll.transform);
+		tShared.courses = aShared;
+		tShared.addContentIMG = Scenes.Ui("AddContent", tTemplates);
+		UIContentFiller tFiller = tRoot.AddComponent<UIContentFiller>();
+		tFiller.useDemo = true;
+		tFiller.maxCoursesInOrder = 5;
+		tFiller.allCourses = aAll;
+		tFiller.firstSiblingIndex = ScriptableObject.CreateInstance<IntVariable>();
+		tFiller.compartidos = aShared;
+		tFiller.carouselPrefab = tContent.gameObject;
+		tFiller.scrollArea = tScroll;
+		tRoot.SetActive(true);
+		EngineLoop.Step(2);
+		return tFiller;
+	}
+
 	private static T Screen<T>(string aPanel) where T : Component
 	{
 		return UIPanelController.Instance.GetPanelByName(aPanel).GetComponentInChildren<T>(true);
@@ -282,5 +362,58 @@ public class MenuTests
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameLoginScene)));
 		Assert.Empty(CCourseRetriever.GetLocalCourses());
 		Assert.False(CConnection.LoggedIn);
+	}
+
+	[Fact]
+	public void MainMenuSwitchesMenusFromTheBottomBarAndActsOnTheConfirmMenusAnswer()
+	{
+		TestScene.LoadedCourse();
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
+		MainMenu tMenu = MainMenuScene();
+		DoozyUI.UIElement[] tMenus = (DoozyUI.UIElement[])tMenu.Get("_menues");
+		BottomMenu.Inst.ShowMenu(3);
+		EngineLoop.Step(2);
+		Assert.Equal(new[] { false, false, false, true, false }, tMenus.Select(m => m.isVisible));
+		Assert.Same(tMenus[3], tMenu.CurrentMenu);
+		Assert.Equal(new[] { false, false, false, true, false }, ((Image[])BottomMenu.Inst.Get("_images")).Select(i => i.sprite != null));
+
+		GameObject tPanel = (GameObject)tMenu.confirmMenu.Get("_panel");
+		tMenu.ConfirmRemoveData();
+		Assert.True(tPanel.activeSelf);
+		Assert.StartsWith("¿Estás seguro?", ((TextMeshProUGUI)tMenu.confirmMenu.Get("_message")).text);
+		((Button)tMenu.confirmMenu.Get("_noButton")).onClick.Invoke();
+		Assert.False(tPanel.activeSelf);
+		EngineLoop.Step(10);
+		Assert.NotEmpty(CCourseRetriever.GetLocalCourses());
+
+		tMenu.ConfirmRemoveData();
+		((Button)tMenu.confirmMenu.Get("_yesButton")).onClick.Invoke();
+		Assert.Empty(CCourseRetriever.GetLocalCourses());
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameLoginScene)));
+		Assert.False(CConnection.LoggedIn);
+	}
+
+	[Fact]
+	public void CourseCarouselsShowEachLocalCourseItsExtraContentAndTheSharedUnits()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		UIUnitListManager tLists = Home().GetComponentInChildren<UIUnitListManager>();
+		AllCourses tAll = ScriptableObject.CreateInstance<AllCourses>();
+		CompartidosCourses tShared = ScriptableObject.CreateInstance<CompartidosCourses>();
+		tShared.AddUnit(new UnitsID(tCourse.id, tCourse.units[0].id));
+		UIContentFiller tFiller = Carousels(tLists, tAll, tShared);
+		Assert.Equal(new[] { tCourse.title }, tAll.Value.Select(c => c.title));
+		Assert.NotNull(tLists.GetListByName(tCourse.title));
+
+		ContentCarousel tCarousel = tFiller.scrollArea.GetComponentInChildren<ContentCarousel>();
+		Assert.Equal(tCourse.title, tCarousel.sectionText.text);
+		tCarousel.FirstToLast(tCourse.units[0].id);
+		Assert.Equal(new[] { tCourse.units[0].title, tCourse.units[0].title }, tCarousel.carousel.GetComponentsInChildren<UnitContentCarousel>().Select(u => u.unitTitle.text));
+		tCarousel.ToggleAddedCarousel();
+		Assert.Equal("Contenido extra de " + tCourse.title, tFiller.scrollArea.GetComponentInChildren<AddedCarousel>().sectionText.text);
+
+		CompartidosCarousel tSharedCarousel = tFiller.scrollArea.GetComponentInChildren<CompartidosCarousel>();
+		Assert.Equal(new[] { "Unit(Clone)" }, tSharedCarousel.carousel.transform.Cast<Transform>().Select(t => t.name));
+		Assert.Equal(tCourse.id, tSharedCarousel.carousel.GetComponentInChildren<UnitContentCarousel>().GetCourse().id);
 	}
 }
