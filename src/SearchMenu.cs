@@ -71,7 +71,7 @@ public class SearchMenu : MonoBehaviour {
         {
             string tSize = errorText.Replace("[X]", _minWordSize.ToString());
             textNotification.text = tSize;
-            textNotification.gameObject.SetActive(false);
+            textNotification.gameObject.SetActive(true);
             loadingGameObject.SetActive(false);
             return;
         }

@@ -305,8 +305,12 @@ public class MenuTests
 	{
 		CCourse tCourse = TestScene.LoadedCourse();
 		UITopBar tBar = Home().GetComponentInChildren<UITopBar>();
-		tBar.inputFieldSearch.text = "vaca";
+		tBar.inputFieldSearch.text = "la";
 		Assert.True(UIPanelController.Instance.GetPanelByName("Search").Showing);
+		TextMeshProUGUI tNotice = (TextMeshProUGUI)Screen<SearchMenu>("Search").Get("textNotification");
+		Assert.True(tNotice.gameObject.activeInHierarchy);
+		Assert.Equal("ERROR: la búsqueda debe tener al menos 3 caracteres.", tNotice.text);
+		tBar.inputFieldSearch.text = "vaca";
 		Assert.True(EngineLoop.StepUntil(() => Screen<PageResultButton>("Search") != null && Screen<PageResultButton>("Search").gameObject.activeInHierarchy));
 		PageResultButton[] tPages = Screen<SearchMenu>("Search").GetComponentsInChildren<PageResultButton>();
 		Assert.Equal(new[] { "<b>" + tCourse.units[0].pages[0].title + " - </b>Pág. 01" }, tPages.Select(p => ((TextMeshProUGUI)p.Get("pageTitleMesh")).text));
@@ -415,5 +419,25 @@ public class MenuTests
 		CompartidosCarousel tSharedCarousel = tFiller.scrollArea.GetComponentInChildren<CompartidosCarousel>();
 		Assert.Equal(new[] { "Unit(Clone)" }, tSharedCarousel.carousel.transform.Cast<Transform>().Select(t => t.name));
 		Assert.Equal(tCourse.id, tSharedCarousel.carousel.GetComponentInChildren<UnitContentCarousel>().GetCourse().id);
+	}
+
+	[Fact]
+	public void IndexButtonListsTheCurriculasGradesSubjectsAndUnitsAndAUnitOpensTheBook()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		Home().GetComponentInChildren<UITopBar>().buttonIndex.onClick.Invoke();
+		Assert.True(UIPanelController.Instance.GetPanelByName("Index").Showing);
+		EngineLoop.Step(2);
+		UIIndexGrade tGrade = Screen<UIIndex>("Index").GetComponentsInChildren<UIIndexGrade>().Single();
+		Assert.Equal(tCourse.grade.title, tGrade.Name.text);
+		Assert.Equal(tCourse.subject.title, tGrade.GetComponentsInChildren<UIIndexSubject>().Single().Name.text);
+		UIIndexUnit tUnit = tGrade.GetComponentsInChildren<UIIndexUnit>().Single();
+		Assert.Equal(new[] { tCourse.units[0].title }.Concat(tCourse.units[0].temario.Select(t => "- " + t)), tUnit.GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text));
+
+		GlobalValues.currentUnit = null;
+		tUnit.LoadUnit();
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
+		Assert.Equal(tCourse.units[0].id, GlobalValues.currentUnit.id);
+		Assert.False(GlobalValues.startUnitAtPart);
 	}
 }
