@@ -264,7 +264,7 @@ public class UIControlPanelDetails : MonoBehaviour
             var currentUnitStats = stats.Where(s => s.unit == unit.id);
             int totalStars = currentUnitStats.Sum(s => s.stars);
             int totalActivities = unit.games.Count() * 3;
-            int unitTotalActivities = unit.games.Count();
+            int unitTotalActivities = currentUnitStats.Count();
 
             unitStatsList.Add(new UnitStats(course, unit, unitIndex, totalStars, totalActivities, unitTotalActivities));
         }

@@ -270,6 +270,26 @@ public class MenuTests
 		return tFiller;
 	}
 
+	// The second student of the group plays games of the unit and the app posts each score under the student's own
+	// token, which the signed-in teacher obtains for the student as the group screens do.
+	private static void Played(int aStudent, int aUnit, params int[] aGamesAndStars)
+	{
+		using (System.Net.Http.HttpClient tClient = new System.Net.Http.HttpClient { BaseAddress = new System.Uri("http://127.0.0.1:" + TestScene.Port) })
+		{
+			tClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", CConnection.Token.access_token);
+			string tToken = JsonUtility.FromJson<CConnection.TokenData>(tClient.GetStringAsync(CConnection.ProfileOauthTokenUrl(aStudent)).Result).access_token;
+			tClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", tToken);
+			for (int i = 0; i < aGamesAndStars.Length; i += 2)
+			{
+				System.Net.Http.FormUrlEncodedContent tForm = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+				{
+					{ "unit", aUnit.ToString() }, { "game", aGamesAndStars[i].ToString() }, { "stars", aGamesAndStars[i + 1].ToString() }, { "score", "10" }
+				});
+				Assert.True(tClient.PostAsync(CConnection.UpdateScoreUrl(aStudent), tForm).Result.IsSuccessStatusCode);
+			}
+		}
+	}
+
 	private static T Screen<T>(string aPanel) where T : Component
 	{
 		return UIPanelController.Instance.GetPanelByName(aPanel).GetComponentInChildren<T>(true);
@@ -324,7 +344,8 @@ public class MenuTests
 	[Fact]
 	public void TeacherTopBarOpensTheControlPanelWithTheGroupsStudentsAndAStudentsDetails()
 	{
-		TestScene.LoadedCourse("profesora", "profe123");
+		CCourse tCourse = TestScene.LoadedCourse("profesora", "profe123");
+		Played(4, tCourse.units[0].id, tCourse.units[0].games[0].id, 3, tCourse.units[0].games[1].id, 1);
 		UITopBar tBar = Home().GetComponentInChildren<UITopBar>();
 		Assert.Equal("Docente", tBar.userNameShowPanel.transform.Find("TMPGroup").GetComponent<TextMeshProUGUI>().text);
 		tBar.buttonControlPanel.onClick.Invoke();
@@ -335,12 +356,16 @@ public class MenuTests
 		Button[] tButtons = tUsers.listContainer.GetComponentsInChildren<Button>();
 		Assert.Equal(2, tButtons.Length);
 
-		tButtons[0].onClick.Invoke();
+		tButtons[1].onClick.Invoke();
 		UIControlPanelDetails tDetails = UIPanelController.Instance.GetPanelByName("ControlPanelDetails").GetComponent<UIControlPanelDetails>();
 		Assert.True(tDetails.controlPanelDetails.Showing);
 		Assert.True(EngineLoop.StepUntil(() => tDetails.tmpName.gameObject.activeSelf));
-		Assert.Equal(tUsers.userList[0].name + " " + tUsers.userList[0].surname, tDetails.tmpName.text);
+		Assert.Equal(tUsers.userList[1].name + " " + tUsers.userList[1].surname, tDetails.tmpName.text);
 		Assert.Equal("Grupo 3° A", tDetails.tmpGroup.text);
+		Transform tBox = tDetails.rectContent.transform.Cast<Transform>().Single(t => t.gameObject.activeSelf);
+		Assert.Equal("Unidad A. " + tCourse.units[0].title, tBox.Find("Title/TMPHeader").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("2/" + tCourse.units[0].games.Length, tBox.Find("Data/Right/FinishedActivities/TMPFinishedActivities").GetComponent<TextMeshProUGUI>().text);
+		Assert.Equal("4/" + tCourse.units[0].games.Length * 3, tBox.Find("Data/Left/Stars/TMPStars").GetComponent<TextMeshProUGUI>().text);
 	}
 
 	[Fact]
