@@ -83,7 +83,7 @@ public class StudentMenu : MonoBehaviour
             }
             int unitAccomplishment = stats.Where(s => s.unit == unit.id).Sum(s => s.stars);
             int unitNumGames = unit.games.Count() * 3;
-            int areCompleted = unit.games.Count();
+            int areCompleted = stats.Count(s => s.unit == unit.id);
 
             StudentUnitCard card;
             if (i >= cards.Count)

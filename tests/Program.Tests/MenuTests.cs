@@ -26,7 +26,7 @@ public class MenuTests
 	{
 		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName(ScenesManagement.nameHomeScene));
-		GlobalValues.afterSearchButtons = false;
+		GlobalValues.afterSearchButtons = false; // a first start: TestScene.Reset leaves static values of earlier tests
 		GameObject tRoot = TestScene.Inactive("Index_TalnotecFlix");
 		Transform tTemplates = TestScene.Inactive("Templates", tRoot.transform).transform;
 		List<UIPanel> tPanels = new List<UIPanel>();
@@ -191,9 +191,10 @@ public class MenuTests
 	}
 
 	// The main menu of the DoozyUI screens with its bottom bar and question panel, started by a StartSequencer as
-	// the scene starts its objects: 0 index, 1 work, 2 medals, 3 search, 4 more.
+	// the scene starts its objects: 0 index, 1 work, 2 medals, 3 search, 4 more (the teacher's students).
 	private static MainMenu MainMenuScene()
 	{
+		GlobalValues.menu = 0; // a first start, as for afterSearchButtons in Home
 		GameObject tRoot = TestScene.Inactive("MainMenuRoot");
 		DoozyUI.UIElement[] tMenus = Enumerable.Range(0, 5).Select(i => Scenes.Ui("Menu" + i, tRoot.transform).AddComponent<DoozyUI.UIElement>()).ToArray();
 		GameObject tNavBar = Scenes.Ui("NavBar", tRoot.transform);
@@ -215,6 +216,29 @@ public class MenuTests
 		tMenu.Set("_menues", tMenus).Set("_navBarObject", tNavBar).Set("_minimizeButton", Scenes.Ui("Minimize", tRoot.transform)).Set("_closeMenu", Scenes.Ui("CloseMenu", tRoot.transform).AddComponent<DoozyUI.UIElement>());
 		tMenu.Set("_offlineSplash", Scenes.Ui("OfflineSplash", tRoot.transform).AddComponent<DoozyUI.UIElement>()).Set("credits", new[] { Scenes.Ui("Credits", tRoot.transform), Scenes.Ui("CreditsCCNN", tRoot.transform) });
 		tMenu.Set("logoGameObject", Rect("Logo", tRoot.transform)).Set("unitList", Rect("UnitList", tRoot.transform));
+		Scenes.Ui("Index", tMenus[0].transform).AddComponent<Index>().Set("_content", Scenes.Ui("Content", tMenus[0].transform, typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
+		StudentsMenu tStudents = tMenus[4].gameObject.AddComponent<StudentsMenu>();
+		tStudents.List = Scenes.Ui("List", tMenus[4].transform).AddComponent<StudentsList>();
+		tStudents.List.gameObject.AddComponent<DoozyUI.UIElement>();
+		tStudents.List.LineContainer = Rect("Lines", tStudents.List.transform);
+		tStudents.List.Set("_loading", Scenes.Ui("Loading", tStudents.List.transform)).Set("_btnStudents", Scenes.Ui("ButtonStudents", tRoot.transform));
+		StudentLine tLine = Scenes.Ui("Line", TestScene.Inactive("Templates", tRoot.transform).transform).AddComponent<StudentLine>();
+		tLine.Name = Scenes.Text("Name", tLine.transform);
+		tLine.Name.text = "<nombre> <apellido>";
+		tLine.Score = Scenes.Text("Score", tLine.transform);
+		tLine.StarFullMask = Rect("Stars", tLine.transform);
+		tStudents.List.LinePrefab = tLine.gameObject;
+		tStudents.Student = Scenes.Ui("Student", tMenus[4].transform).AddComponent<StudentMenu>();
+		tStudents.Student.gameObject.AddComponent<DoozyUI.UIElement>();
+		tStudents.Student.Name = Scenes.Text("Name", tStudents.Student.transform);
+		tStudents.Student.Accomplishments = Scenes.Text("Accomplishments", tStudents.Student.transform);
+		tStudents.Student.CardHolder = Rect("Cards", tStudents.Student.transform);
+		tStudents.Student.Set("_loading", Scenes.Ui("Loading", tStudents.Student.transform));
+		StudentUnitCard tCard = Scenes.Ui("Card", tLine.transform.parent).AddComponent<StudentUnitCard>();
+		tCard.ActivityCount = Scenes.Text("ActivityCount", tCard.transform);
+		tCard.UnitName = Scenes.Text("UnitName", tCard.transform);
+		tCard.StarCount = Scenes.Text("StarCount", tCard.transform);
+		tStudents.Student.CardPrefab = tCard.gameObject;
 		tRoot.AddComponent<StartSequencer>().Set("_objects", new[] { tMenu.gameObject });
 		tRoot.SetActive(true);
 		Assert.True(EngineLoop.StepUntil(() => tMenus[0].isVisible && !tMenus[1].isVisible));
@@ -464,5 +488,27 @@ public class MenuTests
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
 		Assert.Equal(tCourse.units[0].id, GlobalValues.currentUnit.id);
 		Assert.False(GlobalValues.startUnitAtPart);
+	}
+
+	[Fact]
+	public void TeachersStudentsMenuListsTheStudentsAndAStudentsUnitCard()
+	{
+		CCourse tCourse = TestScene.LoadedCourse("profesora", "profe123");
+		Played(4, tCourse.units[0].id, tCourse.units[0].games[0].id, 3, tCourse.units[0].games[1].id, 1);
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
+		StudentsMenu tStudents = MainMenuScene().transform.root.GetComponentInChildren<StudentsMenu>();
+		Assert.True(EngineLoop.StepUntil(() => tStudents.List.LineContainer.childCount == 2));
+		StudentLine tLine = tStudents.List.LineContainer.GetChild(1).GetComponent<StudentLine>();
+		CConnection.Profile tProfile = (CConnection.Profile)tLine.Get("profile");
+		Assert.Equal(4, tProfile.id);
+		Assert.Equal(tProfile.first_name + " " + tProfile.last_name, tLine.Name.text);
+
+		tLine.OnNextClick();
+		Assert.True(EngineLoop.StepUntil(() => tStudents.Student.CardHolder.childCount == 1));
+		StudentUnitCard tCard = tStudents.Student.CardHolder.GetComponentInChildren<StudentUnitCard>();
+		Assert.Equal(tCourse.title + " A", tCard.UnitName.text);
+		Assert.Equal("2", tCard.ActivityCount.text);
+		Assert.Equal("4/" + tCourse.units[0].games.Length * 3, tCard.StarCount.text);
+		Assert.Equal("2 actividades realizadas de " + tProfile.total_stars / 3, tStudents.Student.Accomplishments.text);
 	}
 }
