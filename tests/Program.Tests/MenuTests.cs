@@ -511,4 +511,25 @@ public class MenuTests
 		Assert.Equal("4/" + tCourse.units[0].games.Length * 3, tCard.StarCount.text);
 		Assert.Equal("2 actividades realizadas de " + tProfile.total_stars / 3, tStudents.Student.Accomplishments.text);
 	}
+
+	[Fact]
+	public void TeacherAddsAUnitToTheGroupsOwnCourseAndRemovesIt()
+	{
+		CCourse tCourse = TestScene.LoadedCourse("profesora", "profe123");
+		UIUnitListManager tLists = Home().GetComponentInChildren<UIUnitListManager>();
+		UIUnitList tMine = tLists.GetListByName("Mi Curso");
+		tLists.GetListByName(tCourse.subject.title).rectContent.GetComponentInChildren<UIUnitThumbnail>().ClickUnit();
+		Assert.True(tLists.expandedList.buttonAddToCustomList.gameObject.activeSelf);
+		ProfileManager.Group tGroup = ProfileManager.Instance.GetGroups(new[] { Session.Instance.GetSelectedGroup().id })[0];
+
+		tLists.expandedList.ButtonAddToCustomList();
+		Assert.Equal(new[] { tCourse.units[0].title }, tMine.rectContent.GetComponentsInChildren<UIUnitThumbnail>().Select(t => t.textTitle.text));
+		Assert.True(tLists.expandedList.buttonRemoveFromCustomList.gameObject.activeSelf);
+		Assert.True(EngineLoop.StepUntil(() => ProfileManager.Instance.GetGroups(new[] { tGroup.id })[0].selected_units.SequenceEqual(new[] { tCourse.units[0].id })));
+
+		tLists.expandedList.ButtonRemoveFromCustomList();
+		EngineLoop.Step(1);
+		Assert.Empty(tMine.rectContent.GetComponentsInChildren<UIUnitThumbnail>());
+		Assert.True(EngineLoop.StepUntil(() => ProfileManager.Instance.GetGroups(new[] { tGroup.id })[0].selected_units.Count == 0));
+	}
 }
