@@ -24,7 +24,7 @@ public class SessionTests
 	[Fact]
 	public void SavedSessionSendsStatsAndScoresDownloadsCoursesThenOpensTheMainMenu()
 	{
-		TestScene.SaveSession("alumno", "alumno123");
+		TestScene.SaveSession("alumno.b", "alumnob123");
 		string tToken = CConnection.Token.access_token;
 		string tStats = "profiles/" + CConnection.UserProfile.id + "/unit_game_stats/";
 		// A game played offline waits to be sent; another was played on another device.

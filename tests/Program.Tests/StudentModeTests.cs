@@ -17,13 +17,13 @@ public class StudentModeTests
 		TestScene.SaveSession("admin.escuela", "admin123");
 		TestScene.Reset(aKeepFiles: true);
 		TestScene.StartApp();
-		Assert.True(EngineLoop.StepUntil(() => Listed("GroupList").Length == 1, 30f));
+		Assert.True(EngineLoop.StepUntil(() => Listed("GroupList").Length == 2, 30f));
 		GameObject.Find("ButtonReturnToLogin").GetComponent<Button>().onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("LoginForm") != null));
 		BokiflixLogin tLogin = Object.FindObjectOfType<BokiflixLogin>();
 		Assert.True(tLogin.buttonStudentMode.activeSelf);
 		tLogin.buttonStudentMode.GetComponent<Button>().onClick.Invoke();
-		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("GroupPanel") != null && Listed("GroupList").Length == 1));
+		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("GroupPanel") != null && Listed("GroupList").Length == 2));
 
 		GameObject tGroup = Listed("GroupList")[0];
 		Assert.Equal("3° A", tGroup.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);

@@ -62,6 +62,7 @@ namespace UnityEngine
 			s_Watched.Clear();
 			s_FrameStart.Clear();
 			SceneManager.Reset();
+			Input.Reset();
 			Time.time = 0;
 			Time.unscaledTime = 0;
 			Time.frameCount = 0;

@@ -10,7 +10,7 @@ namespace UnityEngine.EventSystems
 
 		public static EventSystem current
 		{
-			get { return s_Systems.Count > 0 ? s_Systems[0] : null; }
+			get { return s_Systems.Find(s => s != null); }
 		}
 
 		public GameObject currentSelectedGameObject

@@ -17,6 +17,16 @@ namespace UnityEngine
 		public static Touch[] touches { get; set; } = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
 
+		internal static void Reset()
+		{
+			s_Held.Clear();
+			s_DownFrame.Clear();
+			s_UpFrame.Clear();
+			s_Axes.Clear();
+			s_Joysticks = new string[0];
+			touches = new Touch[0];
+		}
+
 		public static void SetKey(KeyCode key, bool pressed)
 		{
 			if (pressed == s_Held.Contains(key))
