@@ -15,6 +15,7 @@ public class BookTests
 	{
 		GameObject tRoot = Scenes.Ui("Book", null, typeof(Canvas), typeof(CanvasScaler));
 		tRoot.SetActive(false);
+		tRoot.GetComponent<Canvas>().worldCamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
 		Transform tPrefabs = Scenes.Ui("Prefabs", tRoot.transform).transform;
 		tPrefabs.gameObject.SetActive(false);
 		if (GlobalValues.BookData == null) GlobalValues.Inst.Set("_bookData", BookData());
@@ -159,6 +160,8 @@ public class BookTests
 
 		TemplatePrefabs tPrefabs = ScriptableObject.CreateInstance<TemplatePrefabs>();
 		tPrefabs.basicPage = tPage;
+		tPrefabs.gamesPage = Scenes.Ui("GamesPage", aPrefabs, typeof(Canvas)).AddComponent<GameContent>();
+		tPrefabs.gamesPage.Set("_image", Scenes.Ui("Image", tPrefabs.gamesPage.transform, typeof(Image)).GetComponent<Image>()).Set("_content", (RectTransform)Scenes.Ui("Content", tPrefabs.gamesPage.transform).transform);
 		return tPrefabs;
 	}
 
@@ -278,5 +281,18 @@ public class BookTests
 		tButtons[1].Action();
 		Assert.Same(((Sprite[])tTabs.Get("_sprites"))[2], ((Image)tTabs.Get("_image")).sprite);
 		Assert.NotNull(((Image)tTabs.Get("_image")).sprite);
+	}
+
+	// The unit's last page is its games page: playing it asks for the first game's scene and stops the book.
+	[Fact]
+	public void TheGamesPagePlaysTheUnitsFirstGameInItsScene()
+	{
+		CBook tBook = OpenBook();
+		tBook.GoToProgression(2, true, true);
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() is GameContent && !tBook.PageIsMoving()));
+		((GameContent)tBook.GetCurrentPage()).Play();
+		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetSceneByName(ScenesManagement.nameActivityTrueFalseScene).IsValid()));
+		Assert.True(GlobalValues.loadGames);
+		Assert.Equal(0, GlobalValues.currentGame);
 	}
 }
