@@ -93,6 +93,14 @@ public class BookTests
 	private static TemplatePrefabs PagePrefabs(Transform aPrefabs, BoolVariable aSparkActive)
 	{
 		XMLTagData tTags = Scenes.Asset<XMLTagData>("XMLTagData");
+		// The content font asset that GlobalValues reapplies when the reader's options change.
+		FontData tFont = ((FontData[])GlobalValues.Inst.Get("_contentFontDatas")).FirstOrDefault();
+		if (tFont == null)
+		{
+			tFont = ScriptableObject.CreateInstance<FontData>();
+			tFont.useSavedConfig = tFont.useSavedColor = tFont.useSavedFontSize = tFont.useNightColor = tFont.richText = true;
+			GlobalValues.Inst.Set("_contentFontDatas", new[] { tFont });
+		}
 		GameObject[] tElements = new GameObject[tTags.textTags.Length];
 		for (int i = 0; i < tTags.textTags.Length; i++)
 		{
@@ -138,13 +146,15 @@ public class BookTests
 					break;
 				default:
 					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener));
+					tElement.Set("_tmp", tElement.GetComponent<TextMeshProUGUI>()).Set("_fontLandscape", tFont);
 					break;
 			}
 			tElements[i] = tElement.gameObject;
 		}
 		tTags.textPrefab = tElements;
 
-		BasicContent tPage = Scenes.Ui("BasicPage", aPrefabs, typeof(Canvas)).AddComponent<BasicContent>();
+		BasicContent tPage = Scenes.Ui("BasicPage", aPrefabs, typeof(Canvas), typeof(Image)).AddComponent<BasicContent>();
+		tPage.gameObject.AddComponent<NightMode>().Set("nightModeColor", Color.black).component = NightMode.ThingToAffect.image;
 		tPage.gameObject.AddComponent<XMLInterpreter>().Set("_xmlData", tTags);
 		GameObject tAlt = Scenes.Ui("AltSquare", tPage.transform, typeof(HorizontalLayoutGroup));
 		tPage.Set("_tmpTitle", Scenes.Text("Title", tPage.transform)).Set("_textRoot", (RectTransform)Scenes.Ui("TextRoot", tPage.transform).transform);
@@ -294,5 +304,19 @@ public class BookTests
 		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetSceneByName(ScenesManagement.nameActivityTrueFalseScene).IsValid()));
 		Assert.True(GlobalValues.loadGames);
 		Assert.Equal(0, GlobalValues.currentGame);
+	}
+
+	// The reader's options reach the page's texts at once: night colours, a larger font, small caps.
+	[Fact]
+	public void NightModeFontSizeAndSmallCapsReachThePagesTexts()
+	{
+		CBook tBook = OpenBook();
+		TMP_Text tParagraph = tBook.GetCurrentPage().GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>();
+		Image tBackground = tBook.GetCurrentPage().GetComponent<Image>();
+		Assert.Equal((Color.black, Color.white, 12f, FontStyles.Normal), (tParagraph.color, tBackground.color, tParagraph.fontSize, tParagraph.fontStyle));
+		GlobalValues.SetNightMode(true);
+		GlobalValues.ModifyFontSize(2);
+		GlobalValues.SetSmallCaps(true);
+		Assert.Equal((Color.white, Color.black, 14f, FontStyles.SmallCaps), (tParagraph.color, tBackground.color, tParagraph.fontSize, tParagraph.fontStyle));
 	}
 }
