@@ -126,6 +126,7 @@ public class BookTests
 					tElement.Set("_top", Scenes.Ui("Top", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_bottom", Scenes.Ui("Bottom", tElement.transform, typeof(Image)).GetComponent<Image>()).Set("_loading", Scenes.Ui("Loading", tElement.transform));
 					tElement.Set("_pointerPref", Scenes.Ui("Pointer", aPrefabs, typeof(Image)).GetComponent<Image>()).Set("_pointersRoot", Scenes.Ui("Pointers", tElement.transform).transform).Set("_slider", Scenes.Ui("Slider", tElement.transform, typeof(Slider)).GetComponent<Slider>()).Set("wheel", Scenes.Ui("Wheel", tElement.transform, typeof(Image)).AddComponent<Wheel>());
 					((Wheel)tElement.Get("wheel")).UI_Element = ((Wheel)tElement.Get("wheel")).GetComponent<Image>();
+					tElement.Set("_pointerSprite", Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).Set("_pointerSpriteSelected", Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
 					break;
 				case "animation":
 					tElement = Element<CAnimationElement>(t, aPrefabs);
@@ -318,5 +319,22 @@ public class BookTests
 		GlobalValues.ModifyFontSize(2);
 		GlobalValues.SetSmallCaps(true);
 		Assert.Equal((Color.white, Color.black, 14f, FontStyles.SmallCaps), (tParagraph.color, tBackground.color, tParagraph.fontSize, tParagraph.fontStyle));
+	}
+
+	// Releasing the sequence's slider snaps it to the nearest image and lights the pointers up to it.
+	[Fact]
+	public void TheSequenceSliderSnapsToTheNearestImageAndLightsThePointersUpToIt()
+	{
+		CSequenceElement tSequence = Element<CSequenceElement>(OpenBook());
+		Assert.True(EngineLoop.StepUntil(() => tSequence.DoneLoading));
+		Slider tSlider = (Slider)tSequence.Get("_slider");
+		tSequence.StopPagination();
+		tSlider.value = 0.6f;
+		tSequence.OnPointerUp();
+		tSequence.ResumePagination();
+		Assert.Equal(0.5f, tSlider.value);
+		Assert.Same(((Sprite[])tSequence.Get("_sprites"))[1], ((Image)tSequence.Get("_top")).sprite);
+		Sprite tLit = (Sprite)tSequence.Get("_pointerSpriteSelected");
+		Assert.Equal(new[] { true, true, false }, ((Image[])tSequence.Get("_pointers")).Select(p => p.sprite == tLit));
 	}
 }
