@@ -337,4 +337,21 @@ public class BookTests
 		Sprite tLit = (Sprite)tSequence.Get("_pointerSpriteSelected");
 		Assert.Equal(new[] { true, true, false }, ((Image[])tSequence.Get("_pointers")).Select(p => p.sprite == tLit));
 	}
+
+	// The page's GIF (three frames of 0.2 s) plays its frames in turn and starts over.
+	[Fact]
+	public void TheGifAnimationPlaysItsFramesInTurnAndStartsOver()
+	{
+		CBook tBook = OpenBook();
+		Element<CAnimationElement>(tBook);
+		CAnimationElement tGif = tBook.GetCurrentPage().GetComponentsInChildren<CAnimationElement>()[1];
+		Assert.True(EngineLoop.StepUntil(() => tGif.DoneLoading));
+		Assert.Equal(3, ((Array)tGif.Get("_frames")).Length);
+		tGif.TogglePlay();
+		float tStart = Time.time;
+		Assert.True(EngineLoop.StepUntil(() => (int)tGif.Get("_curFrameNum") == 2));
+		Assert.InRange(Time.time - tStart, 0.35f, 0.5f);
+		Assert.True(EngineLoop.StepUntil(() => (int)tGif.Get("_curFrameNum") == 0));
+		Assert.Same(((Array)tGif.Get("_frames")).GetValue(0).Get("sprite"), ((Image)tGif.Get("_frame1")).sprite);
+	}
 }
