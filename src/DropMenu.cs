@@ -111,6 +111,10 @@ public class DropMenu : MonoBehaviour
         {
             return _currentPage.pageTitle.Replace("\n", " - ");
         }
+        else if (aKey == UNIT_NUM)
+        {
+            return GlobalValues.GetUnitNumber();
+        }
         else if (aKey == UNIT_TITLE)
         {
             return "Unidad " + GlobalValues.GetUnitNumber();

@@ -52,6 +52,7 @@ public class BookTests
 		tSection.Set("_text", Scenes.Text("Text", tSection.transform)).Set("_image", tSection.GetComponent<Image>());
 		tSection.Set("_currentProgressFont", ScriptableObject.CreateInstance<FontData>()).Set("_disabledProgressFont", ScriptableObject.CreateInstance<FontData>());
 		tDrop.Set("_sectionButtonPref", tSection).Set("_sectionsRoot", Scenes.Ui("Sections", tDrop.transform).transform).Set("_infoTexts", new[] { Scenes.Text("Info", tDrop.transform) });
+		((TextMeshProUGUI[])tDrop.Get("_infoTexts"))[0].text = "[UNIT_NUM]-[PAGE_NUM]: [PAGE_TITLE]";
 		tDrop.Set("_index", Scenes.Ui("Index", tDrop.transform));
 
 		NarrationPlayer tNarration = Scenes.Ui("NarrationPlayer", tRoot.transform, typeof(Animator), typeof(UIElement)).AddComponent<NarrationPlayer>();
@@ -193,6 +194,7 @@ public class BookTests
 		Assert.Equal("Los animales de la granja", tPage.pageTitle);
 		XMLInterpreter tHtml = tPage.GetComponent<XMLInterpreter>();
 		Assert.Equal(new[] { "h1", "p", "img", "narration", "spark", "url" }, tHtml.Elements.ConvertAll(e => e.name.Replace("(Clone)", "")));
+		Assert.Equal("A-1: Los animales de la granja", ((TextMeshProUGUI[])DropMenu.Inst.Get("_infoTexts"))[0].text);
 
 		// The book menu holds the page's extra contents; one opens its text and holds the pages still.
 		Transform tMenu = CBookMenu.Inst.transform;
