@@ -15,15 +15,12 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
 		public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
 		public void SetTrigger(string name) { SetBool(name, true); }
 		public void SetTrigger(int id) { SetBool(id, true); }
 		public void ResetTrigger(string name) { SetBool(name, false); }
-		public void ResetTrigger(int id) { SetBool(id, false); }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { m_Floats[id] = value; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
 		public float GetFloat(int id) { float v; m_Floats.TryGetValue(id, out v); return v; }
 
 		public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
@@ -35,7 +32,6 @@ namespace UnityEngine
 			m_State = new AnimatorStateInfo(stateNameHash, float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
 		}
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return m_State; }
 
 		public void Rebind()
 		{
@@ -56,6 +52,5 @@ namespace UnityEngine
 			normalizedTime = time;
 		}
 
-		public bool IsName(string name) { return Animator.StringToHash(name) == shortNameHash; }
 	}
 }

@@ -36,15 +36,9 @@ namespace UnityEngine.Audio
 	{
 		public AudioMixer audioMixer { get; internal set; }
 
-		public void TransitionTo(float timeToReach)
-		{
-			if (audioMixer != null)
-				audioMixer.TransitionToSnapshots(new[] { this }, new[] { 1f }, timeToReach);
-		}
 	}
 
 	public class AudioMixerGroup : Object
 	{
-		public AudioMixer audioMixer { get; internal set; }
 	}
 }

@@ -55,13 +55,7 @@ namespace UnityEngine
 			m_OneShotEnd = 0f;
 		}
 
-		public void Pause()
-		{
-			m_StartPosition = time;
-			m_Playing = false;
-		}
 
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{

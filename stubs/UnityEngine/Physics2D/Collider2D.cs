@@ -59,7 +59,6 @@ namespace UnityEngine
 
 		public void Sleep() { m_Sleeping = true; }
 		public void WakeUp() { m_Sleeping = false; }
-		public bool IsSleeping() { return m_Sleeping; }
 	}
 
 	public class Collision2D

@@ -9,10 +9,6 @@ namespace UnityEngine
 		public int top;
 		public int bottom;
 
-		public int horizontal
-		{
-			get { return left + right; }
-		}
 
 		public int vertical
 		{
