@@ -66,7 +66,6 @@ namespace SimpleJSON
 		public virtual bool IsBoolean { get { return false; } }
 		public virtual bool IsNull { get { return false; } }
 		public virtual bool IsArray { get { return false; } }
-		public virtual bool IsObject { get { return false; } }
 
 		public virtual void Add(string aKey, JSONNode aItem)
 		{
@@ -101,7 +100,6 @@ namespace SimpleJSON
 		}
 
 		public virtual JSONArray AsArray { get { return this as JSONArray; } }
-		public virtual JSONObject AsObject { get { return this as JSONObject; } }
 
 		internal abstract void Write(StringBuilder sb);
 
@@ -171,7 +169,6 @@ namespace SimpleJSON
 		public override double AsDouble { get { return 0.0; } set { Set(new JSONNumber(value)); } }
 		public override bool AsBool { get { return false; } set { Set(new JSONBool(value)); } }
 		public override JSONArray AsArray { get { return Set(new JSONArray()); } }
-		public override JSONObject AsObject { get { return Set(new JSONObject()); } }
 
 		public override void Add(string aKey, JSONNode aItem)
 		{

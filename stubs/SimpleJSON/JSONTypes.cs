@@ -59,7 +59,6 @@ namespace SimpleJSON
 	{
 		private readonly Dictionary<string, JSONNode> _dict = new Dictionary<string, JSONNode>();
 
-		public override bool IsObject { get { return true; } }
 		public override int Count { get { return _dict.Count; } }
 
 		public override JSONNode this[string aKey]

@@ -15,13 +15,11 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
-		public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
 		public void SetTrigger(string name) { SetBool(name, true); }
 		public void SetTrigger(int id) { SetBool(id, true); }
 		public void ResetTrigger(string name) { SetBool(name, false); }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { m_Floats[id] = value; }
-		public float GetFloat(int id) { float v; m_Floats.TryGetValue(id, out v); return v; }
 
 		public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }

@@ -34,8 +34,6 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerSnapshot : Object
 	{
-		public AudioMixer audioMixer { get; internal set; }
-
 	}
 
 	public class AudioMixerGroup : Object

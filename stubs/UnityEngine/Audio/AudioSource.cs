@@ -7,7 +7,6 @@ namespace UnityEngine
 		private bool m_Playing;
 		private float m_StartTime;
 		private float m_StartPosition;
-		private float m_OneShotEnd;
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
@@ -38,7 +37,7 @@ namespace UnityEngine
 			get
 			{
 				bool main = m_Playing && clip != null && (loop || Elapsed < clip.length);
-				return main || Time.unscaledTime < m_OneShotEnd;
+				return main;
 			}
 		}
 
@@ -52,15 +51,6 @@ namespace UnityEngine
 		{
 			m_Playing = false;
 			m_StartPosition = 0f;
-			m_OneShotEnd = 0f;
-		}
-
-
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null && pitch > 0f)
-				m_OneShotEnd = Mathf.Max(m_OneShotEnd, Time.unscaledTime + clip.length / pitch);
 		}
 	}
 }

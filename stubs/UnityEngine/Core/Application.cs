@@ -16,10 +16,7 @@ namespace UnityEngine
 		public static string temporaryCachePath { get; set; } = Path.GetTempPath();
 		public static string version { get; set; } = "1.0";
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isQuitting { get; private set; }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return unscaledDeltaTime * timeScale; } }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static int frameCount { get; internal set; }
 	}
 }
