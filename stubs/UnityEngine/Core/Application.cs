@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "persistent");
 		public static string temporaryCachePath { get; set; } = Path.GetTempPath();
 		public static string version { get; set; } = "1.0";
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool isQuitting { get; private set; }

@@ -27,8 +27,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -62,42 +60,17 @@ namespace UnityEngine
 	{
 		internal bool m_Done;
 		internal float m_Progress;
-		private bool m_CompletedRaised;
-		private Action<AsyncOperation> m_Completed;
 
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public bool isDone { get { return IsDoneNow(); } }
 		public float progress { get { return ProgressNow(); } }
 
 		protected virtual bool IsDoneNow() { return m_Done; }
 		protected virtual float ProgressNow() { return m_Done ? 1f : m_Progress; }
 
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (isDone) value(this);
-				else
-				{
-					m_Completed += value;
-					EngineLoop.Watch(this);
-				}
-			}
-			remove { m_Completed -= value; }
-		}
-
 		internal void Complete()
 		{
 			m_Done = true;
-			RaiseCompleted();
-		}
-
-		internal void RaiseCompleted()
-		{
-			if (m_CompletedRaised) return;
-			m_CompletedRaised = true;
-			if (m_Completed != null) m_Completed(this);
 		}
 	}
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 		private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		private static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		private static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
-		private static readonly List<AsyncOperation> s_Watched = new List<AsyncOperation>();
 		private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		internal static readonly List<Action> s_FrameStart = new List<Action>();
 
@@ -59,7 +58,6 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
 			s_Destroys.Clear();
-			s_Watched.Clear();
 			s_FrameStart.Clear();
 			SceneManager.Reset();
 			Input.Reset();
@@ -99,14 +97,6 @@ namespace UnityEngine
 				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "LateUpdate", null);
 			}
 			ResumeCoroutines(true);
-			foreach (AsyncOperation o in s_Watched.ToArray())
-			{
-				if (o.isDone)
-				{
-					s_Watched.Remove(o);
-					o.RaiseCompleted();
-				}
-			}
 			RunDestroys();
 		}
 
@@ -123,11 +113,6 @@ namespace UnityEngine
 				}
 			}
 			return tList;
-		}
-
-		internal static void Watch(AsyncOperation aOp)
-		{
-			if (!s_Watched.Contains(aOp)) s_Watched.Add(aOp);
 		}
 
 		// Lifecycle ---------------------------------------------------------------------------------

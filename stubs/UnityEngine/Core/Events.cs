@@ -28,7 +28,6 @@ namespace UnityEngine.Events
 			if (i >= 0) m_Listeners.RemoveAt(i);
 		}
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
 	}
 
 	[Serializable]
@@ -46,7 +45,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
@@ -56,11 +54,5 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
 	}
 }

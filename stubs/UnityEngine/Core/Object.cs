@@ -17,8 +17,6 @@ namespace UnityEngine
 		[NonSerialized] private static int s_NextId;
 		[NonSerialized] private readonly int m_Id = ++s_NextId;
 
-		public HideFlags hideFlags { get; set; }
-
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
 		public int GetInstanceID() { return m_Id; }
@@ -52,8 +50,6 @@ namespace UnityEngine
 			if (obj == null) return;
 			EngineLoop.QueueDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyNow(obj); }
 
 		internal static void DestroyNow(Object obj)
 		{
@@ -110,9 +106,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, t => { t.position = position; t.rotation = rotation; }); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; }); }
-		public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
 
 		private static Object Clone(Object original, Transform parent, bool worldPositionStays, Action<Transform> place)
 		{

@@ -15,7 +15,6 @@ namespace UnityEngine
 
 		private static string Root { get { return Path.Combine(Application.dataPath, "Resources"); } }
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{

@@ -13,11 +13,8 @@ namespace UnityEngine.SceneManagement
 	{
 		internal int m_Handle;
 
-		public int handle { get { return m_Handle; } }
 		public string name { get { return SceneManager.Info(this).name; } }
 		public int buildIndex { get { return SceneManager.buildScenes.IndexOf(name); } }
-		public bool isLoaded { get { return SceneManager.Info(this).loaded; } }
-		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
 		public bool IsValid() { return m_Handle != 0 && SceneManager.s_Scenes.ContainsKey(m_Handle); }
 		public GameObject[] GetRootGameObjects()
 		{
@@ -124,10 +121,7 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex), mode); }
 		public static void LoadScene(string sceneName, LoadSceneMode loadSceneMode) { LoadSceneAsync(sceneName, loadSceneMode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
@@ -137,7 +131,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			if (!scene.IsValid()) return null;

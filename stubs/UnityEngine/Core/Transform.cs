@@ -99,7 +99,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
 		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
@@ -112,14 +111,6 @@ namespace UnityEngine
 		public void DetachChildren()
 		{
 			foreach (Transform c in m_Children.ToArray()) c.SetParent(null);
-		}
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent)
-			{
-				if (t == p) return true;
-			}
-			return false;
 		}
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 
@@ -145,16 +136,11 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.LookRotation(Vector3.forward, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 tLocal = m_LocalRotation * Vector3.Scale(p, m_LocalScale) + localPosition;
 			return m_Parent == null ? tLocal : m_Parent.TransformPoint(tLocal);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 tInParent = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
@@ -162,8 +148,6 @@ namespace UnityEngine
 			return new Vector3(Div(l.x, m_LocalScale.x), Div(l.y, m_LocalScale.y), Div(l.z, m_LocalScale.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
 		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
@@ -175,12 +159,9 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(Vector3 axis, float angle) { localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
 		public void Translate(Vector3 t) { Translate(t, Space.Self); }
 		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 
 	public class RectTransform : Transform
@@ -234,11 +215,6 @@ namespace UnityEngine
 		public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; Changed(); } }
 		public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; Changed(); } }
 		public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; hasChanged = true; } }
-		public Vector3 anchoredPosition3D
-		{
-			get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalZ); }
-			set { m_AnchoredPosition = value; m_LocalZ = value.z; hasChanged = true; }
-		}
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; Changed(); } }
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; Changed(); } }
 		public Vector2 offsetMin
@@ -305,31 +281,5 @@ namespace UnityEngine
 				fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 			}
 		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			Vector2 tSize = m_SizeDelta;
-			tSize[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			sizeDelta = tSize;
-		}
-
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-			bool tEnd = edge == Edge.Top || edge == Edge.Right;
-			Vector2 tMin = m_AnchorMin, tMax = m_AnchorMax, tPos = m_AnchoredPosition, tSize = m_SizeDelta;
-			tMin[i] = tEnd ? 1 : 0;
-			tMax[i] = tMin[i];
-			tSize[i] = size;
-			tPos[i] = tEnd ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
-			m_AnchorMin = tMin;
-			m_AnchorMax = tMax;
-			m_SizeDelta = tSize;
-			m_AnchoredPosition = tPos;
-			Changed();
-		}
-
-		public void ForceUpdateRectTransforms() { }
 	}
 }
