@@ -68,14 +68,6 @@ namespace UnityEngine
 			return EngineLoop.StartCoroutine(this, routine);
 		}
 
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object tResult = EngineLoop.Invoke(this, methodName, value);
-			Coroutine tRoutine = tResult is IEnumerator ? StartCoroutine((IEnumerator)tResult) : null;
-			if (tRoutine != null) tRoutine.m_MethodName = methodName;
-			return tRoutine;
-		}
-
 		public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
 

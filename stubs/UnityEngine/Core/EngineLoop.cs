@@ -349,11 +349,6 @@ namespace UnityEngine
 			s_Invokes.RemoveAll(i => i.owner == (object)aOwner && (aMethod == null || i.method == aMethod));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour aOwner, string aMethod)
-		{
-			return s_Invokes.Any(i => i.owner == (object)aOwner && (aMethod == null || i.method == aMethod));
-		}
-
 		private static void RunInvokes()
 		{
 			foreach (InvokeEntry i in s_Invokes.OrderBy(i => i.time).ToArray())

@@ -50,9 +50,4 @@ namespace UnityEngine.Events
 			foreach (Delegate d in m_Listeners.ToArray()) ((UnityAction<T0>)d)(arg0);
 		}
 	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-	}
 }

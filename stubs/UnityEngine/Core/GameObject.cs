@@ -160,7 +160,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && c.m_Alive); }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return m_Components.Where(c => c is T && c.m_Alive).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -178,15 +177,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return default(T);
-		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> tList = new List<T>();
-			for (Transform t = transform; t != null; t = t.m_Parent)
-			{
-				if (includeInactive || t.gameObject.activeInHierarchy) tList.AddRange(t.gameObject.GetComponents<T>());
-			}
-			return tList.ToArray();
 		}
 
 		private static IEnumerable<GameObject> Walk(GameObject aRoot, bool aInactive)
@@ -214,8 +204,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
 			bool tFound = false;
@@ -249,6 +237,5 @@ namespace UnityEngine
 			}
 			return s_All.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindGameObjectWithTag(string tag) { return s_All.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 	}
 }

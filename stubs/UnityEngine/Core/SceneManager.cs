@@ -103,7 +103,6 @@ namespace UnityEngine.SceneManagement
 			}
 			return default(Scene);
 		}
-		public static Scene GetSceneByBuildIndex(int index) { return index >= 0 && index < buildScenes.Count ? GetSceneByName(buildScenes[index]) : default(Scene); }
 		public static bool SetActiveScene(Scene scene)
 		{
 			if (!scene.IsValid()) return false;
