@@ -170,6 +170,10 @@ public class TemplateBase : MonoBehaviour
 
         CBookMenu.Inst.SortContent();
 
+        if (_activateObjects.Count > 0) {
+            StartCoroutine(ActivateRoutine());
+        }
+
         if (!_pageData.seenOnce) {
             _pageData.seenOnce = true;
         }
@@ -230,6 +234,8 @@ public class TemplateBase : MonoBehaviour
     }
     
     public void ActivateOnShow(RectTransform aObj) {
+        aObj.gameObject.SetActive(false);
+        _activateObjects.Add(aObj);
     }
 
     private IEnumerator ActivateRoutine() {

@@ -148,6 +148,7 @@ public class BookTests
 					break;
 				default:
 					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener));
+					if (t == "url") tElement.Set("_activateOnShow", true);
 					tElement.Set("_tmp", tElement.GetComponent<TextMeshProUGUI>()).Set("_fontLandscape", tFont);
 					break;
 			}
@@ -207,6 +208,13 @@ public class BookTests
 		tBook.OnNext();
 		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
 		Assert.Equal("Mira y escucha", tBook.GetCurrentPage().pageTitle);
+		// Back on the first page, its link emerges again: it grows from nothing to its full height.
+		Transform tLink = tHtml.Elements[5].transform;
+		tBook.OnPrevious();
+		Assert.True(EngineLoop.StepUntil(() => tLink.gameObject.activeSelf && tLink.localScale.y < 1f));
+		Assert.True(EngineLoop.StepUntil(() => tLink.localScale == Vector3.one));
+		tBook.OnNext();
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
 
 		// The time spent on the first page reaches the server's page stats.
 		using (System.Net.Http.HttpClient tClient = new System.Net.Http.HttpClient())
