@@ -204,21 +204,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool tFound = false;
-			foreach (GameObject g in Walk(this, false).ToArray())
-			{
-				foreach (Component c in g.m_Components.ToArray())
-				{
-					if (c is MonoBehaviour && c.m_Alive) tFound |= EngineLoop.Call(c, methodName, parameter);
-				}
-			}
-			if (!tFound && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-			}
-		}
 
 		public static GameObject Find(string name)
 		{
