@@ -1,6 +1,6 @@
 // The start: does what Unity does when the app starts. It points the application at the Assets folder and a
 // data folder, loads the first scene, runs frames, prints what the app logs and shows (loader text, popups,
-// scene changes), and takes typed lines: "type NAME TEXT" fills an input field, "click NAME" presses a
+// OnGUI texts, scene changes), and takes typed lines: "type NAME TEXT" fills an input field, "click NAME" presses a
 // button, "wait SECONDS" lets frames run, "quit" stops.
 using System;
 using System.Collections.Concurrent;
@@ -61,10 +61,11 @@ public static class HostProgram
 		}
 	}
 
-	// What the loader and the popups show now.
+	// What the loader, the popups and OnGUI show now.
 	private static string Shown()
 	{
 		string tText = "";
+		foreach (string tLabel in GUI.drawn) tText += "[gui] " + tLabel + "\n";
 		GameObject tLoader = GameObject.Find("UILoader/Content/TextDescription");
 		if (tLoader != null && UILoader.CurrentState != UILoader.UILoaderState.Null) tText += "[loader] " + tLoader.GetComponent<TextMeshProUGUI>().text + "\n";
 		foreach (string tLayout in new[] { "InfoPopUp", "OptionPopUp" })

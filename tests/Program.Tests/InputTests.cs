@@ -41,7 +41,7 @@ public class InputTests
 		Input.SetKey(KeyCode.Joystick2Button1, true);
 		Input.SetAxis("Joystick2Axis1", 0.75f);
 		EngineLoop.Step(1);
-		tGo.SendMessage("OnGUI");
+		Assert.Equal(new[] { "1", "2", "Unity Input", "Enable XInput", "2: Generic USB Gamepad: Generic pad", "Cross: True" }, GUI.drawn.GetRange(0, 6));
 		Assert.Null(tManager.GetJoystick(0));
 		CJoystick tPad = tManager.GetJoystick(1);
 		Assert.Equal("Generic pad", tPad.mapName);
@@ -133,6 +133,22 @@ public class InputTests
 		Assert.Equal(new Vector2(600, 1200), tScaler.referenceResolution);
 		Screen.width = 1280;
 		Screen.height = 720;
+	}
+
+	[Fact]
+	public void TheFullscreenToggleShowsTheScreensModeEachTimeItsPanelOpens()
+	{
+		TestScene.Reset();
+		Screen.fullScreen = false;
+		GameObject tPanel = Scenes.Ui("OptionsPanel", null);
+		Toggle tToggle = Scenes.Ui("Fullscreen", tPanel.transform, typeof(CFullscreenToggle)).GetComponent<Toggle>();
+		Assert.False(tToggle.isOn);
+		tToggle.isOn = true;
+		Assert.True(Screen.fullScreen);
+		tPanel.SetActive(false);
+		Screen.fullScreen = false;
+		tPanel.SetActive(true);
+		Assert.False(tToggle.isOn);
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: the host or a test steps frames with Step; each frame runs scene loads,
-// Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines and the queued Destroy calls.
+// Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines and the queued Destroy calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,6 +96,11 @@ namespace UnityEngine
 			{
 				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "LateUpdate", null);
 			}
+			GUI.drawn.Clear();
+			foreach (Behaviour b in tLive)
+			{
+				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "OnGUI", null);
+			}
 			ResumeCoroutines(true);
 			RunDestroys();
 		}
@@ -144,9 +149,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void HierarchyActiveChanged(GameObject aGo, bool aActive)
+		// aSelf: aGo is the object switched, whose own flag has changed already.
+		internal static void HierarchyActiveChanged(GameObject aGo, bool aActive, bool aSelf = false)
 		{
-			if (!aGo.m_ActiveSelf) return;
+			if (!aGo.m_ActiveSelf && !aSelf) return;
 			if (aActive)
 			{
 				foreach (Component c in aGo.m_Components.ToArray())

@@ -64,7 +64,7 @@ namespace UnityEngine
 			bool tWas = activeInHierarchy;
 			m_ActiveSelf = value;
 			bool tIs = activeInHierarchy;
-			if (tWas != tIs) EngineLoop.HierarchyActiveChanged(this, tIs);
+			if (tWas != tIs) EngineLoop.HierarchyActiveChanged(this, tIs, true);
 		}
 
 		public bool CompareTag(string aTag) { return tag == aTag; }

@@ -1,7 +1,9 @@
 // Stand-in for Unity's immediate-mode UnityEngine.GUI, GUIUtility and Gizmos: there is no screen to draw on,
-// so drawing calls draw nothing and GUI.Button is never clicked; colours, matrices and scroll positions
-// are kept, and GUIUtility changes GUI.matrix as Unity does.
+// so the texts of labels and buttons drawn in this frame's OnGUI are kept in GUI.drawn, other drawing calls
+// draw nothing and GUI.Button is never clicked; colours, matrices and scroll positions are kept, and
+// GUIUtility changes GUI.matrix as Unity does.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,8 +13,14 @@ namespace UnityEngine
 		public static Color contentColor { get; set; } = Color.white;
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
+		public static readonly List<string> drawn = new List<string>();
+
+		public static void Label(Rect position, string text) { drawn.Add(text); }
+		public static bool Button(Rect position, string text)
+		{
+			drawn.Add(text);
+			return false;
+		}
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
