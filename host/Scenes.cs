@@ -16,7 +16,11 @@ public static class Scenes
 		ScenesManagement.nameLoginScene, ScenesManagement.nameLoadingScene, "UIPopUp", ScenesManagement.nameHomeScene,
 		ScenesManagement.nameUnitScene, ScenesManagement.nameCardsGameMapScene, ScenesManagement.nameCardsGameDeckScene,
 		ScenesManagement.nameCardsGameLevel1Scene, ScenesManagement.nameCardsGameLevel2Scene, ScenesManagement.nameCardsGameLevel3Scene,
-		ScenesManagement.nameCardsGameTutorialScene
+		ScenesManagement.nameCardsGameTutorialScene, ScenesManagement.nameActivityMemoryScene, ScenesManagement.nameActivityClassificationScene,
+		ScenesManagement.nameActivityMultipleChoiseVer1Scene, ScenesManagement.nameActivityMultipleChoiseVer2Scene, ScenesManagement.nameActivityFillScene,
+		ScenesManagement.nameActivityDragAndDropVer1Scene, ScenesManagement.nameActivityDragAndDropVer2Scene, ScenesManagement.nameActivityCatScene,
+		ScenesManagement.nameActivityBalloonsScene, ScenesManagement.nameActivityPuzzleScene, ScenesManagement.nameActivityTrueFalseScene,
+		ScenesManagement.nameActivityWordCompleteScene
 	};
 
 	// Points the application at the project's Assets folder and registers the scenes that are built here.
@@ -74,6 +78,11 @@ public static class Scenes
 		GlobalValues tValues = tGlobal.AddComponent<GlobalValues>();
 		IntVariable tDifficulty = Asset<IntVariable>("GradeDifficulty");
 		tValues.Set("gradeDifficulty", tDifficulty).Set("_scenesList", Asset<ScenesList>("ScenesList")).Set("_cardData", Asset<CardData>("CardData"));
+		BookData tBook = Asset<BookData>("BookData");
+		tBook.titleFont = ScriptableObject.CreateInstance<FontData>();
+		tValues.Set("_bookData", tBook);
+		// The missing-image art, a blank placeholder.
+		tValues._missingImage = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 		tValues.unitVariableShower = ScriptableObject.CreateInstance<UnitVariable>();
 		GameObject tLoading = Ui("LoadingScreen", tValues.transform, typeof(Canvas));
 		tValues.Set("_loadingScreen", tLoading.AddComponent<LoadingScreen>().Set("_progressBar", Ui("ProgressBar", tLoading.transform, typeof(Image)).GetComponent<Image>()));

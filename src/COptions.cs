@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using DG.Tweening;
@@ -49,12 +50,19 @@ public class COptions
 					string latest_version_win = JsonConvert.DeserializeObject<ClientConfiguration>(r.downloadHandler.text).latest_version_win;
 					if (COptions.CompareVersions(Application.version, latest_version_win, true) > 0)
 					{
-						MainMenu.Inst.ShowUpdatePopup();
+						GlobalValues.Inst.StartCoroutine(COptions.ShowUpdatePopup());
 					}
 				});
 			}
 			COptions.Save();
 		}, 1);
+	}
+
+	// The update popup is the main menu's: it shows once the main menu is up.
+	private static IEnumerator ShowUpdatePopup()
+	{
+		yield return new WaitUntil(() => MainMenu.Inst != null);
+		MainMenu.Inst.ShowUpdatePopup();
 	}
 
 	public static void Save()

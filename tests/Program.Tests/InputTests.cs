@@ -106,7 +106,6 @@ public class InputTests
 	{
 		TestScene.Reset();
 		TestScene.StartApp();
-		GlobalValues.Inst.Set("_bookData", ScriptableObject.CreateInstance<BookData>());
 		Screen.width = 1280;
 		Screen.height = 720;
 		FontData tLandscape = ScriptableObject.CreateInstance<FontData>(), tPortrait = ScriptableObject.CreateInstance<FontData>();

@@ -31,29 +31,37 @@ public class LoginTests
 		Assert.Equal("Error iniciando sesión: Error de autenticación", LogIn("alumno", ""));
 	}
 
+	// The start as the host builds it: the client configuration answers in the login scene, where there is no
+	// main menu; nothing throws, the request's slot is given back, and the popup shows once the main menu is up.
 	[Fact]
-	public void ANewerVersionOnTheServerShowsTheUpdatePopup()
+	public void ANewerVersionOnTheServerShowsTheUpdatePopupOnceTheMainMenuIsUp()
 	{
 		TestScene.Reset();
-		TextMeshProUGUI tMessage = null;
-		// The main menu with its confirm menu, up when the client configuration answers (COptions loads at
-		// the login's start, and nothing asks again later).
-		SceneManager.builders[ScenesManagement.nameLoginScene] = () =>
+		bool tAnswered = false, tThrew = false;
+		Application.LogCallback tLog = (m, t, k) =>
 		{
-			Scenes.Login();
-			GameObject tMenu = TestScene.Inactive("MainMenu");
-			GameObject tPanel = Scenes.Ui("ConfirmMenu", tMenu.transform);
-			tMessage = Scenes.Text("Message", tPanel.transform);
-			tPanel.AddComponent<ConfirmMenu>().Set("_panel", tPanel).Set("_message", tMessage)
-				.Set("_yesButton", Scenes.Button("Yes", tPanel.transform, null)).Set("_yesText", Scenes.Text("YesText", tPanel.transform))
-				.Set("_noButton", Scenes.Button("No", tPanel.transform, null)).Set("_noText", Scenes.Text("NoText", tPanel.transform));
-			tMenu.AddComponent<MainMenu>().Set("_navBarObject", Scenes.Ui("NavBar", tMenu.transform))
-				.Set("_offlineSplash", Scenes.Ui("OfflineSplash", tMenu.transform, typeof(DoozyUI.UIElement)).GetComponent<DoozyUI.UIElement>())
-				.Set("credits", new[] { Scenes.Ui("Credits", tMenu.transform), Scenes.Ui("Credits2", tMenu.transform) })
-				.confirmMenu = tPanel.GetComponent<ConfirmMenu>();
-			tMenu.SetActive(true);
+			tAnswered |= m.Contains("latest_version_win");
+			tThrew |= k == LogType.Exception;
 		};
+		Application.logMessageReceived += tLog;
 		TestScene.StartApp();
+		Assert.True(EngineLoop.StepUntil(() => tAnswered));
+		EngineLoop.Step(2);
+		Application.logMessageReceived -= tLog;
+		Assert.False(tThrew);
+		Assert.Equal(0, (int)CConnection.Inst.Get("_requestsNum"));
+
+		GameObject tMenu = TestScene.Inactive("MainMenu");
+		GameObject tPanel = Scenes.Ui("ConfirmMenu", tMenu.transform);
+		TextMeshProUGUI tMessage = Scenes.Text("Message", tPanel.transform);
+		tPanel.AddComponent<ConfirmMenu>().Set("_panel", tPanel).Set("_message", tMessage)
+			.Set("_yesButton", Scenes.Button("Yes", tPanel.transform, null)).Set("_yesText", Scenes.Text("YesText", tPanel.transform))
+			.Set("_noButton", Scenes.Button("No", tPanel.transform, null)).Set("_noText", Scenes.Text("NoText", tPanel.transform));
+		tMenu.AddComponent<MainMenu>().Set("_navBarObject", Scenes.Ui("NavBar", tMenu.transform))
+			.Set("_offlineSplash", Scenes.Ui("OfflineSplash", tMenu.transform, typeof(DoozyUI.UIElement)).GetComponent<DoozyUI.UIElement>())
+			.Set("credits", new[] { Scenes.Ui("Credits", tMenu.transform), Scenes.Ui("Credits2", tMenu.transform) })
+			.confirmMenu = tPanel.GetComponent<ConfirmMenu>();
+		tMenu.SetActive(true);
 		Assert.True(EngineLoop.StepUntil(() => !string.IsNullOrEmpty(tMessage.text)));
 		Assert.Equal("Hay una versión nueva disponible.\nTe recomendamos descargarla ahora.", tMessage.text);
 	}
