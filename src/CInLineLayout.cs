@@ -127,11 +127,11 @@ public class CInLineLayout : MonoBehaviour
                 dir *= -1;
 
             Debug.Log(_padding);
-            startPos = Vector2.right * _padding.right - Vector2.up * _padding.top;
+            startPos = Vector2.right * _padding.left - Vector2.up * _padding.top;
         }
         else if (_alignment == TextAnchor.LowerLeft)
         {
-            startPos = Vector2.right * _padding.right + Vector2.up * _padding.bottom;
+            startPos = Vector2.right * _padding.left + Vector2.up * _padding.bottom;
         }
         else if (_alignment == TextAnchor.MiddleLeft)
         {

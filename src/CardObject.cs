@@ -82,13 +82,14 @@ public class CardObject : MonoBehaviour
                 }
                 else
                 {
+                    SetState(_targetState);
                     if(_onEndTransition != null)
                     {
-                        _onEndTransition();
+                        System.Action tOnEnd = _onEndTransition;
                         _onEndTransition = null;
+                        tOnEnd();
                     }
 
-                    SetState(_targetState);
                     return;
                 }
             }

@@ -33,8 +33,8 @@ public class ConditionalMargins : MonoBehaviour
         }
         if (_bottomMargin != null)
         {
-            var tmpValue = _bottomMargin.rect.width + _offsetMin.y;
-            _transform.offsetMin = new Vector2(_transform.offsetMin.x, -tmpValue);
+            var tmpValue = _bottomMargin.rect.height + _offsetMin.y;
+            _transform.offsetMin = new Vector2(_transform.offsetMin.x, tmpValue);
         }
         if (_leftMargin != null)
         {

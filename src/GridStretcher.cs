@@ -80,11 +80,11 @@ public class GridStretcher : MonoBehaviour
         }
         else if (_grid.constraint == GridLayoutGroup.Constraint.FixedRowCount)
         {
-            float height = (_size.y / _grid.constraintCount) - ((_grid.spacing.y) * (_grid.constraintCount - 1)); 
+            float height = (_size.y - ((_grid.spacing.y) * (_grid.constraintCount - 1))) / _grid.constraintCount; 
             if (_applyMaxSize && height > _maxSize)
             {
                 height = _maxSize;
-                _grid.padding.top = Mathf.FloorToInt((_size.y - (height * _grid.constraintCount)) / 2);
+                _grid.padding.top = Mathf.FloorToInt((_size.y - (height * _grid.constraintCount) - ((_grid.spacing.y) * (_grid.constraintCount - 1))) / 2);
                 _grid.padding.bottom = _grid.padding.top;
             }
             else

@@ -29,7 +29,8 @@ public class MultiImageButton : Button
             state == SelectionState.Disabled ? colors.disabledColor :
             state == SelectionState.Highlighted ? colors.highlightedColor :
             state == SelectionState.Normal ? colors.normalColor :
-            state == SelectionState.Pressed ? colors.pressedColor : Color.black;
+            state == SelectionState.Pressed ? colors.pressedColor :
+            state == SelectionState.Selected ? colors.selectedColor : Color.black;
 
         if (gameObject.activeInHierarchy)
         {
