@@ -217,10 +217,8 @@ namespace TMPro
 					chars[k] = ci;
 				}
 				_textInfo.characterInfo = chars.ToArray();
-				_textInfo.characterCount = chars.Count;
 				_textInfo.linkInfo = links.ToArray();
 				_textInfo.linkCount = links.Count;
-				_textInfo.lineCount = lines;
 				_renderedWidth = width;
 			}
 			return result;

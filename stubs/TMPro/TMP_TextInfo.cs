@@ -3,9 +3,7 @@ namespace TMPro
 {
 	public class TMP_TextInfo
 	{
-		public int characterCount;
 		public int linkCount;
-		public int lineCount;
 		public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
 		public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
 	}

@@ -41,12 +41,10 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		public int shortNameHash { get; private set; }
 		public float normalizedTime { get; private set; }
 
 		internal AnimatorStateInfo(int hash, float time)
 		{
-			shortNameHash = hash;
 			normalizedTime = time;
 		}
 

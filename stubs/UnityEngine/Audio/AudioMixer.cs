@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Audio mixer types: exposed parameters kept in a dictionary; on a
-// transition the snapshot weighted most becomes the active one.
+// Stand-in for Unity's UnityEngine.Audio mixer types: exposed parameters kept in a dictionary; snapshots
+// change nothing that the app reads.
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -7,8 +7,6 @@ namespace UnityEngine.Audio
 	public class AudioMixer : Object
 	{
 		private readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
-
-		public AudioMixerSnapshot activeSnapshot { get; private set; }
 
 		public bool SetFloat(string name, float value)
 		{
@@ -20,15 +18,6 @@ namespace UnityEngine.Audio
 
 		public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
 		{
-			float best = float.MinValue;
-			for (int i = 0; i < snapshots.Length && i < weights.Length; i++)
-			{
-				if (weights[i] > best)
-				{
-					best = weights[i];
-					activeSnapshot = snapshots[i];
-				}
-			}
 		}
 	}
 

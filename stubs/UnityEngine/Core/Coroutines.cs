@@ -24,8 +24,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -48,24 +46,15 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_Done;
-		internal float m_Progress;
 
-		public bool allowSceneActivation { get; set; } = true;
 		public bool isDone { get { return IsDoneNow(); } }
 		public float progress { get { return ProgressNow(); } }
 
 		protected virtual bool IsDoneNow() { return m_Done; }
-		protected virtual float ProgressNow() { return m_Done ? 1f : m_Progress; }
+		protected virtual float ProgressNow() { return m_Done ? 1f : 0f; }
 
 		internal void Complete()
 		{

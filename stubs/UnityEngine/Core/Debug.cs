@@ -7,8 +7,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool writeToConsole = true;
-
 		public static void Log(object message) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
@@ -18,10 +16,7 @@ namespace UnityEngine
 		private static void Write(LogType aType, object aMessage)
 		{
 			string tText = aMessage == null ? "Null" : aMessage.ToString();
-			if (writeToConsole)
-			{
-				Console.WriteLine((aType == LogType.Log ? "" : "[" + aType + "] ") + tText);
-			}
+			Console.WriteLine((aType == LogType.Log ? "" : "[" + aType + "] ") + tText);
 			Application.RaiseLog(tText, aType == LogType.Exception ? aMessage.ToString() : "", aType);
 		}
 	}

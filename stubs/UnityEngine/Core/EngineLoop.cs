@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: the host or a test steps frames with Step; each frame runs scene loads,
-// Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines and the queued Destroy calls.
+// Start, Update, coroutines, Invoke, LateUpdate and the queued Destroy calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,7 +96,6 @@ namespace UnityEngine
 			{
 				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "LateUpdate", null);
 			}
-			ResumeCoroutines(true);
 			RunDestroys();
 		}
 
@@ -278,7 +277,6 @@ namespace UnityEngine
 		private static bool Ready(Coroutine c, bool aEndOfFrame)
 		{
 			object w = c.m_Waiting;
-			if (w is WaitForEndOfFrame) return aEndOfFrame;
 			if (aEndOfFrame || c.m_Frame == Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= c.m_WakeTime;
 			if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;

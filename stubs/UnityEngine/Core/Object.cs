@@ -7,9 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		[NonSerialized] internal bool m_Alive = true;

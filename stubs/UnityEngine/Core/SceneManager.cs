@@ -142,11 +142,6 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (Pending p in s_Pending.ToArray())
 			{
-				if (p.name != null && !p.op.allowSceneActivation)
-				{
-					p.op.m_Progress = 0.9f;
-					continue;
-				}
 				s_Pending.Remove(p);
 				if (p.name == null) Unload(p.unload);
 				else Load(p.name, p.mode);

@@ -147,7 +147,6 @@ namespace UnityEngine
 			Vector3 l = Quaternion.Inverse(m_LocalRotation) * (tInParent - localPosition);
 			return new Vector3(Div(l.x, m_LocalScale.x), Div(l.y, m_LocalScale.y), Div(l.z, m_LocalScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
@@ -163,9 +162,6 @@ namespace UnityEngine
 
 	public class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
-
 		private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		private Vector2 m_AnchoredPosition;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Vector2, Vector2Int and Vector4.
+// Stand-in for Unity's UnityEngine.Vector2 and Vector4.
 using System;
 
 namespace UnityEngine
@@ -53,24 +53,6 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is Vector2 && Equals((Vector2)o); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 		public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")"; }
-	}
-
-	[Serializable]
-	public struct Vector2Int
-	{
-		public int x;
-		public int y;
-
-		public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-
-		public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
-		public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
-		public static bool operator ==(Vector2Int a, Vector2Int b) { return a.x == b.x && a.y == b.y; }
-		public static bool operator !=(Vector2Int a, Vector2Int b) { return !(a == b); }
-		public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
-		public override bool Equals(object o) { return o is Vector2Int && (Vector2Int)o == this; }
-		public override int GetHashCode() { return x ^ (y << 2); }
-		public override string ToString() { return "(" + x + ", " + y + ")"; }
 	}
 
 	[Serializable]

@@ -56,7 +56,6 @@ namespace UnityEngine
 		public Vector4[] tangents { get; set; }
 		public Color[] colors { get; set; }
 		public int[] triangles { get; set; }
-		public Vector3[] normals { get; private set; }
 		public Bounds bounds { get; private set; }
 
 		public Vector3[] vertices
@@ -74,16 +73,6 @@ namespace UnityEngine
 
 		public void RecalculateNormals()
 		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int t = 0; triangles != null && t + 2 < triangles.Length; t += 3)
-			{
-				Vector3 face = Vector3.Cross(m_Vertices[triangles[t + 1]] - m_Vertices[triangles[t]], m_Vertices[triangles[t + 2]] - m_Vertices[triangles[t]]);
-				for (int k = 0; k < 3; k++)
-					n[triangles[t + k]] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			normals = n;
 		}
 	}
 
