@@ -2,10 +2,8 @@
  * Saves a value to a JSON file named after it under the application's persistent data folder and
  * loads it back. Like the binary formatter it replaces, it writes every field of a [Serializable]
  * class, private ones too, and no properties, so dictionaries, lists, dates and private nested
- * classes come back as they were. Load leaves the value untouched when there is no file or the file
- * cannot be read.
+ * classes come back as they were. Load leaves the value untouched when there is no file.
  */
-using System;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -41,17 +39,6 @@ public static class CSaveLoad
         {
             return;
         }
-        try
-        {
-            T tValue = JsonConvert.DeserializeObject<T>(File.ReadAllText(tPath), SETTINGS);
-            if (tValue != null)
-            {
-                aValue = tValue;
-            }
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("Could not load " + tPath + ": " + e.Message);
-        }
+        aValue = JsonConvert.DeserializeObject<T>(File.ReadAllText(tPath), SETTINGS);
     }
 }

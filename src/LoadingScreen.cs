@@ -14,7 +14,6 @@ public class LoadingScreen : MonoBehaviour
 {
     [SerializeField] private Image _progressBar;
 
-    private bool _loading;
     private AsyncOperation _operation;
 
     private static LoadingScreen Current => GlobalValues.LoadingScreen;
@@ -22,12 +21,6 @@ public class LoadingScreen : MonoBehaviour
     public static void Load(string aScene, bool aWaitForScene = false, Action aOnLoaded = null)
     {
         LoadingScreen tScreen = Current;
-        if (tScreen._loading)
-        {
-            Debug.LogWarning("Already loading a scene, " + aScene + " not loaded.");
-            return;
-        }
-        tScreen._loading = true;
         tScreen._progressBar.fillAmount = 0f;
         tScreen.gameObject.SetActive(true);
         // GlobalValues stays across scenes and stays active while the cover comes and goes.
@@ -59,7 +52,6 @@ public class LoadingScreen : MonoBehaviour
             yield return null;
         }
         _operation = null;
-        _loading = false;
         ForceUpdate();
         if (aOnLoaded != null)
         {

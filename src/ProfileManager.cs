@@ -4,7 +4,7 @@
  * students; for an administrator it also fetches each student's access token so that the student can
  * later enter from the group screen without a password, and it remembers the administrator until
  * Reset. It records which curricula have been downloaded, posts the units a teacher selects for a
- * group, and queues each login for the server's login statistics until it has been sent.
+ * group, and posts each login to the server's login statistics.
  */
 using System;
 using System.Collections;
@@ -50,16 +50,12 @@ public class ProfileManager : SingletonMonoBehaviour<ProfileManager>
         public List<int> selected_units = new List<int>();
     }
 
-    [Serializable]
     public class LoginStats
     {
-        public List<int> pending = new List<int>();
-
         public void Add(int aProfileId)
         {
-            pending.Add(aProfileId);
-            Instance.Save();
-            Instance.SendLoginStats();
+            var tForm = new Dictionary<string, string> { { "profile", aProfileId.ToString() } };
+            CConnection.Inst.Post(CConnection.LoginStatsUrl, tForm, null);
         }
     }
 
@@ -70,15 +66,13 @@ public class ProfileManager : SingletonMonoBehaviour<ProfileManager>
         public List<CConnection.Profile> profiles = new List<CConnection.Profile>();
         public CConnection.Profile administrator;
         public List<int> downloadedCurricula = new List<int>();
-        public LoginStats loginStats = new LoginStats();
     }
 
     private const string SAVEFILE = "profile_manager";
 
     private SavedData _data = new SavedData();
-    private bool _sendingStats;
 
-    public LoginStats loginStats { get { return _data.loginStats; } }
+    public LoginStats loginStats = new LoginStats();
 
     protected override void Awake()
     {
@@ -199,15 +193,7 @@ public class ProfileManager : SingletonMonoBehaviour<ProfileManager>
         {
             return null;
         }
-        try
-        {
-            return JsonConvert.DeserializeObject<T>(aRequest.downloadHandler.text);
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("Unreadable answer from " + aRequest.url + ": " + e.Message);
-            return null;
-        }
+        return JsonConvert.DeserializeObject<T>(aRequest.downloadHandler.text);
     }
 
     private void StoreGroup(Group aGroup)
@@ -267,32 +253,5 @@ public class ProfileManager : SingletonMonoBehaviour<ProfileManager>
         {
             aCallback(GetGroups(aIds));
         }
-    }
-
-    // Sends the logged-in user's own pending logins, one at a time; others wait for their own login.
-    private void SendLoginStats()
-    {
-        int tProfile = CConnection.UserProfile.id;
-        if (_sendingStats || !CConnection.LoggedIn || !loginStats.pending.Contains(tProfile))
-        {
-            return;
-        }
-        _sendingStats = true;
-        var tForm = new Dictionary<string, string> { { "profile", tProfile.ToString() } };
-        CConnection.Inst.Post(CConnection.LoginStatsUrl, tForm, (UnityWebRequest r) =>
-        {
-            _sendingStats = false;
-            if (r.isNetworkError)
-            {
-                return;
-            }
-            if (r.isHttpError)
-            {
-                Debug.LogWarning("Login of " + tProfile + " refused by the server: " + r.error);
-            }
-            loginStats.pending.Remove(tProfile);
-            Save();
-            SendLoginStats();
-        });
     }
 }
