@@ -1,9 +1,11 @@
-// Stand-in for XInputDotNetPure: no XInput device here, so every pad reports not connected, with buttons released and sticks/triggers at rest.
+// Stand-in for XInputDotNetPure: each pad answers the state that the host or a test sets; a pad not set reads as
+// not connected. Released comes first in ButtonState, so a state set with its pressed buttons alone reads the rest
+// as released.
 namespace XInputDotNetPure
 {
 	public enum PlayerIndex { One, Two, Three, Four }
 
-	public enum ButtonState { Pressed, Released }
+	public enum ButtonState { Released, Pressed }
 
 	public struct GamePadButtons
 	{
@@ -41,13 +43,10 @@ namespace XInputDotNetPure
 
 	public static class GamePad
 	{
-		public static GamePadState GetState(PlayerIndex playerIndex)
-		{
-			ButtonState r = ButtonState.Released;
-			GamePadState s = new GamePadState();
-			s.Buttons = new GamePadButtons { Start = r, Back = r, LeftStick = r, RightStick = r, LeftShoulder = r, RightShoulder = r, Guide = r, A = r, B = r, X = r, Y = r };
-			s.DPad = new GamePadDPad { Up = r, Down = r, Left = r, Right = r };
-			return s;
-		}
+		private static readonly GamePadState[] s_States = new GamePadState[4];
+
+		public static void SetState(PlayerIndex playerIndex, GamePadState state) { s_States[(int)playerIndex] = state; }
+
+		public static GamePadState GetState(PlayerIndex playerIndex) { return s_States[(int)playerIndex]; }
 	}
 }

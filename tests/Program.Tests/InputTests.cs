@@ -3,6 +3,7 @@ using RhoTools.RhoInput;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using XInputDotNetPure;
 using Xunit;
 using Axis = RhoTools.RhoInput.CJoystick.Axis;
 
@@ -61,6 +62,31 @@ public class InputTests
 		Input.SetKey(KeyCode.Joystick2Button1, false);
 		Input.SetAxis("Joystick2Axis1", 0f);
 		Input.SetJoystickNames();
+	}
+
+	// With XInput on, the four XInput pads come first, each read through the shared Xbox map: the second pad,
+	// connected, gives its pressed button and stick; the first, not connected, reads at rest.
+	[Fact]
+	public void AConnectedXInputPadReachesItsJoystickThroughTheXboxMap()
+	{
+		TestScene.Reset();
+		CInputConfig tConfig = ScriptableObject.CreateInstance<CInputConfig>();
+		tConfig.defaultMap = tConfig.xboxMap = ScriptableObject.CreateInstance<CJoystickMap>();
+		tConfig.xboxMap.buttonList = new[] { new CJoystickMap.AxisAssign { axis = Axis.A, button = 0 }, new CJoystickMap.AxisAssign { axis = Axis.Start, button = 7 } };
+		tConfig.xboxMap.axisList = new[] { new CJoystickMap.AxisAssign { axis = Axis.LeftStickX, button = 0 } };
+		GamePad.SetState(PlayerIndex.Two, new GamePadState { IsConnected = true, Buttons = new GamePadButtons { A = ButtonState.Pressed },
+			ThumbSticks = new GamePadThumbSticks { Left = new GamePadThumbSticks.StickValue { X = 0.5f } } });
+		GameObject tGo = TestScene.Inactive("Input");
+		CInputManager tManager = tGo.AddComponent<CInputManager>().Set("_inputConfig", tConfig);
+		tManager.useXInput = true;
+		tGo.SetActive(true);
+		EngineLoop.Step(2);
+		GamePad.SetState(PlayerIndex.Two, new GamePadState());
+		CJoystick tPad = tManager.GetJoystick(1);
+		Assert.True(tPad.GetButton(Axis.A));
+		Assert.False(tPad.GetButton(Axis.Start));
+		Assert.Equal(0.5f, tPad.GetAxis(Axis.LeftStickX));
+		Assert.False(tManager.GetJoystick(0).GetButton(Axis.A));
 	}
 
 	[Fact]
