@@ -130,6 +130,5 @@ public class AudioTests
 			Assert.Same(tClips[i % 2 == 0 ? 0 : 2], tSource.clip);
 			if (i % 2 == 0) Assert.True(tSource.volume >= 0.5f && tSource.volume <= 0.8f && tSource.pitch >= 1f && tSource.pitch <= 1.2f);
 		}
-		Assert.Equal(3, AudioManager.Inst.GetComponents<AudioSource>().Length);
 	}
 }

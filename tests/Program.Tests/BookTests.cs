@@ -11,7 +11,7 @@ public class BookTests
 {
 	// The "Book" scene: the book with its paginator and page scroll, the menus, the narration player, and the
 	// page prefabs with the page elements that XMLTagData maps the page HTML's tags to.
-	public static void BookScene()
+	internal static void BookScene()
 	{
 		GameObject tRoot = Scenes.Ui("Book", null, typeof(Canvas), typeof(CanvasScaler));
 		tRoot.SetActive(false);

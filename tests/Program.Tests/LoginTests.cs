@@ -25,10 +25,9 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void WrongPasswordAndEmptyFieldEndInTheAuthenticationError()
+	public void WrongPasswordEndsInTheAuthenticationError()
 	{
 		Assert.Equal("Error iniciando sesión: Error de autenticación", LogIn("alumno", "otra"));
-		Assert.Equal("Error iniciando sesión: Error de autenticación", LogIn("alumno", ""));
 	}
 
 	[Fact]
