@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: the host or a test steps frames with Step; each frame runs scene loads,
-// Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines and the queued Destroy calls.
+// Start, Update, coroutines, Invoke, LateUpdate, OnGUI and the queued Destroy calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace UnityEngine
 			{
 				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "Update", null);
 			}
-			ResumeCoroutines(false);
+			ResumeCoroutines();
 			RunInvokes();
 			foreach (Behaviour b in tLive)
 			{
@@ -101,7 +101,6 @@ namespace UnityEngine
 			{
 				if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "OnGUI", null);
 			}
-			ResumeCoroutines(true);
 			RunDestroys();
 		}
 
@@ -281,11 +280,10 @@ namespace UnityEngine
 			s_Coroutines.Remove(c);
 		}
 
-		private static bool Ready(Coroutine c, bool aEndOfFrame)
+		private static bool Ready(Coroutine c)
 		{
 			object w = c.m_Waiting;
-			if (w is WaitForEndOfFrame) return aEndOfFrame;
-			if (aEndOfFrame || c.m_Frame == Time.frameCount) return false;
+			if (c.m_Frame == Time.frameCount) return false;
 			if (w is WaitForSeconds) return Time.time >= c.m_WakeTime;
 			if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
 			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
@@ -293,7 +291,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		private static void ResumeCoroutines(bool aEndOfFrame)
+		private static void ResumeCoroutines()
 		{
 			foreach (Coroutine c in s_Coroutines.ToArray())
 			{
@@ -303,7 +301,7 @@ namespace UnityEngine
 					Finish(c);
 					continue;
 				}
-				if (Ready(c, aEndOfFrame)) Advance(c);
+				if (Ready(c)) Advance(c);
 			}
 		}
 
