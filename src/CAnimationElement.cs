@@ -128,6 +128,7 @@ public class CAnimationElement : TextElement {
             //arma un diccionario con las longitudes de cada imagen en la secuencia
             att = aNode.Attributes[LENGTHS];
             int[] tLengths = new int[tSprites.Length];
+            System.Array.Fill(tLengths, DEFAULT_LENGTH);
             if (att != null)
             {
                 string[] temp = att.Value.Split(',');

@@ -37,12 +37,12 @@ public class CBookMenu : MonoBehaviour
 		}
 	}
 
-	// Shows and returns the button of a content type; null if the menu has none for it.
+	// Shows and returns the button of a content type that opens a popup; null for other types or if the menu has none.
 	public CBookMenuButton GetButton(string aType)
 	{
 		foreach (TypeButton tEntry in _buttons)
 		{
-			if (tEntry.type == aType)
+			if (tEntry.type == aType && ListUtils.Contains(CCourse.POPUPS, aType))
 			{
 				tEntry.button.gameObject.SetActive(true);
 				return tEntry.button;

@@ -167,7 +167,7 @@ public class CPaginator : MonoBehaviour
 
 					if (_time >= GlobalValues.SampleTime)
 					{
-						Vector2 fin = CTouchInputControl.GetOneTouchPos() - _origin;
+						Vector2 fin = (CTouchInputControl.GetOneTouchPos() - _origin) * _ratio;
 						if (Mathf.Abs(fin.x) > Mathf.Abs(fin.y))
 						{
 							// Desplazamiento horizontal

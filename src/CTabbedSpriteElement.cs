@@ -67,6 +67,7 @@ public class CTabbedSpriteElement : TextElement {
             // loop's last value.
             int tInd = tCont;
             CTabSprite tButton = Instantiate(_buttonPref, _buttonsGrid.transform, false);
+            _buttons[tInd - 1] = tButton;
 
             tAttrib = item.Attributes["src"];
             if (tAttrib != null) {
@@ -92,8 +93,6 @@ public class CTabbedSpriteElement : TextElement {
 
             tButton.SetText(item.InnerText, tInd, tCol, this);
 
-            _buttons[tInd - 1] = tButton;
-
             tCont++;
         }
 
@@ -107,10 +106,10 @@ public class CTabbedSpriteElement : TextElement {
         DoneLoading = true;
 
         // Half-width cells put the buttons in two columns; the number of rows is the button count
-        // divided by 2. Example: 4 buttons, cell height 50 and spacing 10 give 2 x 60 - 10 = 110.
+        // divided by 2, rounded up. Example: 4 buttons, cell height 50 and spacing 10 give 2 x 60 - 10 = 110.
         _buttonsGrid.cellSize = new Vector2(_transform.rect.width * 0.5f, _buttonsGrid.cellSize.y);
 
-        int listsSize = _buttons.Length / 2;
+        int listsSize = (_buttons.Length + 1) / 2;
         float newHeight = (_buttonsGrid.cellSize.y + _buttonsGrid.spacing.y) * (listsSize) - _buttonsGrid.spacing.y;
 
         float tMinHeight = _transform.rect.width;

@@ -55,7 +55,7 @@ public class CTouchElement : ImageElement {
         // Now we get all the images we'll have as subbuttons
         DoneLoading = false;
 
-        HtmlNodeCollection tImgList = aText.SelectNodes("//" + BUTTON);
+        HtmlNodeCollection tImgList = aText.SelectNodes(".//" + BUTTON);
 
         if (tImgList != null) {
             _buttons = new SubButton[tImgList.Count];

@@ -1,7 +1,7 @@
 /*
  * Loads the audio clip named by a node's clip attribute into the serialized AudioSource, and
- * GetClip hands that clip out. DoneLoading is set only in the load callback, so a node without a
- * clip leaves it untouched here.
+ * GetClip hands that clip out. A node without a clip is done at once; otherwise DoneLoading is set
+ * in the load callback.
  */
 using UnityEngine;
 using HtmlAgilityPack;
@@ -21,6 +21,7 @@ public class NarrationElement : TextElement
     {
         _interpreter = aInterpreter;
         var tAttrib = aNode.Attributes[CLIP];
+        DoneLoading = string.IsNullOrEmpty(tAttrib?.Value);
         if (tAttrib != null)
         {
             string tClip = "";

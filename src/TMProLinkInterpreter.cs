@@ -1,7 +1,7 @@
 /*
  * Turns taps on links in a TextMeshProUGUI into navigation while active is true. On a new single
- * touch it looks for a link under the touch, using the parent canvas camera. Link text containing
- * pag: is read as a page number and passed to CBook. Any other link text is opened with
+ * touch it looks for a link under the touch, using the parent canvas camera. A link id containing
+ * pag: is read as a page number and passed to CBook. Any other link id is opened with
  * Application.OpenURL.
  */
 using UnityEngine;
@@ -49,7 +49,7 @@ public class TMProLinkInterpreter : MonoBehaviour
             {
                 TMP_LinkInfo linkInfo = _text.textInfo.linkInfo[linkTaped];
 
-                string target = linkInfo.GetLinkText();
+                string target = linkInfo.GetLinkID();
 
                 if (target.Length > 0)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DoozyUI;
 using TMPro;
@@ -25,7 +26,7 @@ public class BookTests
 		tPaginator.sparkBackground = Scenes.Ui("SparkBackground", tRoot.transform);
 		Scenes.Ui("Blocker", tPaginator.sparkBackground.transform);
 		Scenes.Button("Close", tPaginator.sparkBackground.transform, null);
-		tRoot.GetComponent<CanvasScaler>().referenceResolution = new Vector2(Screen.width, Screen.height);
+		tRoot.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
 		((RectTransform)tPaginator.transform).sizeDelta = new Vector2(Screen.width * 2, Screen.height * 2);
 		tPaginator.Set("_content", (RectTransform)Scenes.Ui("Content", tPaginator.transform).transform);
 
@@ -46,6 +47,8 @@ public class BookTests
 		((UIElement)tActivity.Get("_vocabUI")).Hide(true);
 		tActivity.Set("_helpTitle", Scenes.Text("HelpTitle", tActivity.transform)).Set("_helpText", Scenes.Text("HelpText", tActivity.transform));
 		tActivity.Set("_buttonData", Array.ConvertAll(tTypes, t => new ActivityButtons.ButtonData { tag = t, type = ActivityButtons.Type.PopupText }));
+		tActivity.Set("_vocabulary", VocabularyExercise(tActivity.Get("_vocabUI") as UIElement, tPrefabs));
+		Scenes.Ui("DragCanvas", tRoot.transform).AddComponent<CDragAndDropCanvasOld>();
 
 		DropMenu tDrop = Scenes.Ui("DropMenu", tRoot.transform).AddComponent<DropMenu>();
 		CBookSectionButton tSection = Scenes.Ui("Section", tPrefabs, typeof(Image)).AddComponent<CBookSectionButton>();
@@ -54,6 +57,8 @@ public class BookTests
 		tDrop.Set("_sectionButtonPref", tSection).Set("_sectionsRoot", Scenes.Ui("Sections", tDrop.transform).transform).Set("_infoTexts", new[] { Scenes.Text("Info", tDrop.transform) });
 		((TextMeshProUGUI[])tDrop.Get("_infoTexts"))[0].text = "[UNIT_NUM]-[PAGE_NUM]: [PAGE_TITLE]";
 		tDrop.Set("_index", Scenes.Ui("Index", tDrop.transform));
+		tDrop.suggestionPopup = Scenes.Ui("SuggestionPopup", tRoot.transform).AddComponent<SuggestionPopup>();
+		tDrop.suggestionPopup.Set("_text", Scenes.Ui("Text", tDrop.suggestionPopup.transform, typeof(TMP_InputField)).GetComponent<TMP_InputField>()).Hide();
 
 		NarrationPlayer tNarration = Scenes.Ui("NarrationPlayer", tRoot.transform, typeof(Animator), typeof(UIElement)).AddComponent<NarrationPlayer>();
 		Scenes.Ui("Source", tNarration.transform, typeof(AudioSource));
@@ -75,6 +80,21 @@ public class BookTests
 
 		Scenes.Ui("Start", tRoot.transform).AddComponent<StartSequencer>().Set("_objects", new[] { tPaginator.gameObject, tDrop.gameObject, tBook.gameObject });
 		tRoot.SetActive(true);
+	}
+
+	// The in-page word complete: the text with its gaps, and the words to drag into them.
+	private static CDNDExerciseOld VocabularyExercise(UIElement aPanel, Transform aPrefabs)
+	{
+		GameObject tGo = TestScene.Inactive("Exercise", aPanel.transform);
+		CDNDExerciseOld tExercise = tGo.AddComponent<CDNDExerciseOld>();
+		TextMeshProUGUI tText = Scenes.Text("Text", tExercise.transform);
+		tExercise.Set("_text", tText).Set("_textContainer", tText.transform).Set("_description", Scenes.Text("Description", tExercise.transform)).Set("_descriptionContainer", Scenes.Ui("DescriptionBox", tExercise.transform));
+		tExercise.Set("loadingObject", Scenes.Ui("Loading", tExercise.transform)).Set("_audioSource", tGo.AddComponent<AudioSource>()).Set("_audioButton", Scenes.Ui("Audio", tExercise.transform)).Set("_optionsRoot", Scenes.Ui("Options", tExercise.transform, typeof(GridLayoutGroup)).transform);
+		CTextDraggableOld tWord = Scenes.Ui("Word", aPrefabs, typeof(LayoutElement), typeof(CanvasGroup)).AddComponent<CTextDraggableOld>();
+		tWord.Set("_text", Scenes.Text("Text", tWord.transform));
+		tExercise.Set("_draggablePref", tWord).Set("_dropZonePref", Scenes.Ui("Gap", aPrefabs, typeof(Image), typeof(Animator)).AddComponent<CTextDropZoneOld>()).Set("_startDropZonePref", Scenes.Ui("Start", aPrefabs).AddComponent<CDropZoneOld>());
+		tGo.SetActive(true);
+		return tExercise;
 	}
 
 	private static BookData BookData()
@@ -147,7 +167,7 @@ public class BookTests
 					tElement = Element<CWordCompleteElement>(t, aPrefabs);
 					break;
 				default:
-					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener));
+					tElement = Element<TextElement>(t, aPrefabs, typeof(TextMeshProUGUI), typeof(LinkOpener), typeof(TMProLinkInterpreter));
 					if (t == "url") tElement.Set("_activateOnShow", true);
 					tElement.Set("_tmp", tElement.GetComponent<TextMeshProUGUI>()).Set("_fontLandscape", tFont);
 					break;
@@ -178,9 +198,33 @@ public class BookTests
 		return tPrefabs;
 	}
 
-	private static CBook OpenBook()
+	// A page of the reader's own: h2; p with a page link, bold and italic; an image, and one that does not exist;
+	// three tabs; an animation without frames; a word complete; a touch image with one hotspot; a narration without a clip.
+	internal const string OwnPage = "<h2>Mi página</h2><p>Vuelve a <a href=\"pag:1\">la portada</a> con <strong>negrita</strong> y <em>cursiva</em>.</p><img src=\"u1_portada.png\"/><img src=\"no_existe.png\"/>"
+		+ "<tabs><button src=\"u1_tab_dia.png\">Uno</button><button src=\"u1_tab_noche.png\">Dos</button><button src=\"u1_tab_dia.png\">Tres</button></tabs><animation images=\"u1_anim_1.png,u1_anim_2.png\"></animation>"
+		+ "<wordcomplete extra=\"perro\">El [gato] duerme.</wordcomplete><touch src=\"u1_granja.png\"><button text=\"El gato\" x=\"8\" y=\"8\" width=\"4\" height=\"4\">u1_gato.png</button></touch><narration></narration>";
+
+	// What the app logs as thrown since the book was asked for.
+	private static readonly List<string> s_Thrown = new List<string>();
+
+	static BookTests()
 	{
-		TestScene.LoadedCourse();
+		Application.logMessageReceived += (m, t, k) => { if (k == LogType.Exception) s_Thrown.Add(m + "\n" + t); };
+	}
+
+	// The book of the course's first unit. With aPage, the course lists another unit before it and the unit's second
+	// page is aPage, where the book opens (as it does back from a game or a search).
+	internal static CBook OpenBook(string aPage = null)
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		if (aPage != null)
+		{
+			tCourse.units = new[] { new CCourse.Unit(null), GlobalValues.currentUnit };
+			GlobalValues.currentUnit.pages[1].text = aPage;
+			GlobalValues.startInPage = true;
+			GlobalValues.bookPage = 1;
+		}
+		s_Thrown.Clear();
 		SceneManager.builders[ScenesManagement.nameUnitScene] = BookScene;
 		GlobalValues.LoadBook(GlobalValues.currentUnit, GlobalValues.currentCourse);
 		Assert.True(EngineLoop.StepUntil(() => CBook.Inst != null && CBook.Inst.GetCurrentPage() != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 30f));
@@ -199,7 +243,8 @@ public class BookTests
 
 		// The book menu holds the page's extra contents; one opens its text and holds the pages still.
 		Transform tMenu = CBookMenu.Inst.transform;
-		Assert.Equal(new[] { true, true, false, false }, new[] { "teacher_guide", "curiosity", "deepen", "dialogue" }.Select(t => tMenu.Find(t).gameObject.activeSelf));
+		string[] tTypes = { "teacher_guide", "curiosity", "deepen", "dialogue" };
+		Assert.Equal(new[] { true, true, false, false }, tTypes.Select(t => tMenu.Find(t).gameObject.activeSelf));
 		CBookMenu.Inst.GetButton("curiosity").Action();
 		Assert.StartsWith("Las vacas tienen mejores amigas", ((TextMeshProUGUI)ActivityButtons.Inst.Get("_helpText")).text);
 		Assert.False(tBook.paginator.IsRunning());
@@ -208,6 +253,16 @@ public class BookTests
 		tBook.OnNext();
 		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() != tPage && !tBook.PageIsMoving()));
 		Assert.Equal("Mira y escucha", tBook.GetCurrentPage().pageTitle);
+		// Only the popup kinds get a button: the dialogue, which opens none, gets none.
+		Assert.Equal(new[] { false, false, true, false }, tTypes.Select(t => tMenu.Find(t).gameObject.activeSelf));
+		// A suggestion about the page goes out by mail with the course, unit and page.
+		DropMenu.Inst.SendSuggestion();
+		Assert.True(DropMenu.Inst.suggestionPopup.gameObject.activeSelf);
+		((TMP_InputField)DropMenu.Inst.suggestionPopup.Get("_text")).text = "Faltan los patos";
+		string tMail = OpenedUrl(DropMenu.Inst.suggestionPopup.Send);
+		Assert.StartsWith("mailto:suggestions@localhost?subject=FEEDBACK&body=", tMail);
+		Assert.Contains("Curso: 1 Unidad: 1 Página: 1", Uri.UnescapeDataString(tMail));
+		Assert.False(DropMenu.Inst.suggestionPopup.gameObject.activeSelf);
 		// Back on the first page, its link emerges again: it grows from nothing to its full height.
 		Transform tLink = tHtml.Elements[5].transform;
 		tBook.OnPrevious();
@@ -225,7 +280,8 @@ public class BookTests
 		}
 	}
 
-	// A swipe of a fifth of the screen springs back; one of two fifths turns the page.
+	// A swipe of a fifth of the screen springs back; one of two fifths turns the page (on a 1280x720 screen with the
+	// 1920x1080 reference, the swipe counts in reference units from its first step).
 	[Theory]
 	[InlineData(0.2f, 0)]
 	[InlineData(0.4f, 1)]
@@ -254,15 +310,8 @@ public class BookTests
 	public void PageElementsPlayNarrationAndAudioOpenLinksAdvanceFramesAndSwitchTabs()
 	{
 		CBook tBook = OpenBook();
-		string tOpened = null;
-		Application.LogCallback tLog = (m, t, k) => { if (m.StartsWith("OpenURL: ")) tOpened = m.Substring(9); };
-		Application.logMessageReceived += tLog;
 		TMP_Text tParagraph = tBook.GetCurrentPage().GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>();
-		tParagraph.ForceMeshUpdate();
-		TMP_CharacterInfo tChar = tParagraph.textInfo.characterInfo[tParagraph.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
-		tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = tParagraph.transform.TransformPoint((tChar.bottomLeft + tChar.topRight) / 2) });
-		Application.logMessageReceived -= tLog;
-		Assert.Equal("https://example.org/granja", tOpened);
+		Assert.Equal("https://example.org/granja", OpenedUrl(() => tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = LinkPoint(tParagraph) })));
 
 		// The spark's tip holds the pages until its background is touched.
 		tBook.GetCurrentPage().GetComponentInChildren<SparkElement>().OnClick();
@@ -302,6 +351,66 @@ public class BookTests
 		tButtons[1].Action();
 		Assert.Same(((Sprite[])tTabs.Get("_sprites"))[2], ((Image)tTabs.Get("_image")).sprite);
 		Assert.NotNull(((Image)tTabs.Get("_image")).sprite);
+
+		// The page's word complete opens the vocabulary exercise with a gap for its word; the word dropped in it is right.
+		tBook.GetCurrentPage().GetComponentInChildren<CWordCompleteElement>().Show();
+		CDNDExerciseOld tExercise = CDNDExerciseOld.Inst;
+		Assert.True(EngineLoop.StepUntil(() => ((UIElement)ActivityButtons.Inst.Get("_vocabUI")).isVisible && !((GameObject)tExercise.Get("loadingObject")).activeSelf));
+		Assert.Equal(1, tExercise.GetNumFields());
+		CTextDraggableOld tWord = tExercise.GetComponentsInChildren<CTextDraggableOld>().Single(w => w.ItemText == "gato");
+		UnityEngine.EventSystems.PointerEventData tDrag = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = tWord.gameObject };
+		tWord.OnBeginDrag(tDrag);
+		tExercise.GetComponentInChildren<CTextDropZoneOld>().OnDrop(tDrag);
+		tWord.OnEndDrag(tDrag);
+		tExercise.CheckValidityWordCompleteBook();
+		Assert.Equal(1, tExercise.GetCorrects());
+		Assert.Empty(s_Thrown);
+	}
+
+	// The book opens on a page of the reader's own though its narration has no clip, and builds each element without a
+	// fault: the touch image has its own hotspot only, three tabs take two rows, the animation without frames shows each
+	// image for the default time. Its page link turns to the page it names.
+	[Fact]
+	public void APageOfTheReadersOwnShowsEachElementAndItsLinkTurnsToThePageItNames()
+	{
+		CBook tBook = OpenBook(OwnPage);
+		TemplateBase tPage = tBook.GetCurrentPage();
+		Assert.Equal(1, tBook.paginator.currentPage);
+		Assert.Equal(1, ((Array)tPage.GetComponentInChildren<CTouchElement>().Get("_buttons")).Length);
+		GridLayoutGroup tGrid = (GridLayoutGroup)tPage.GetComponentInChildren<CTabbedSpriteElement>().Get("_buttonsGrid");
+		Assert.Equal(2 * tGrid.cellSize.y + tGrid.spacing.y, ((RectTransform)tGrid.transform).sizeDelta.y);
+		Assert.Empty(s_Thrown);
+
+		CAnimationElement tAnimation = tPage.GetComponentInChildren<CAnimationElement>();
+		tAnimation.TogglePlay();
+		float tStart = Time.time;
+		Assert.True(EngineLoop.StepUntil(() => (int)tAnimation.Get("_curFrameNum") == 1));
+		Assert.InRange(Time.time - tStart, 0.041f, 0.1f);
+
+		Input.mousePosition = LinkPoint(tPage.GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>());
+		Input.SetMouseButton(0, true);
+		EngineLoop.Step(1);
+		Input.SetMouseButton(0, false);
+		Assert.True(EngineLoop.StepUntil(() => tBook.paginator.currentPage == 0 && !tBook.PageIsMoving()));
+	}
+
+	// The URL that the app opens while aAction runs, or null.
+	private static string OpenedUrl(Action aAction)
+	{
+		string tOpened = null;
+		Application.LogCallback tLog = (m, t, k) => { if (m.StartsWith("OpenURL: ")) tOpened = m.Substring(9); };
+		Application.logMessageReceived += tLog;
+		aAction();
+		Application.logMessageReceived -= tLog;
+		return tOpened;
+	}
+
+	// The screen point of the middle of a text's first link.
+	private static Vector3 LinkPoint(TMP_Text aText)
+	{
+		aText.ForceMeshUpdate();
+		TMP_CharacterInfo tChar = aText.textInfo.characterInfo[aText.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
+		return aText.transform.TransformPoint((tChar.bottomLeft + tChar.topRight) / 2);
 	}
 
 	// The unit's last page is its games page: playing it asks for the first game's scene and stops the book.
