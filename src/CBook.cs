@@ -504,7 +504,7 @@ public class CBook : MonoBehaviour
 
 	public void CreateCurrentPagePDF()
 	{
-		string folder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)+"\\";
+		string folder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)+"/";
 		string fileName = CStrings.RemoveSpecialCharacters(_currentPage.pageTitle);
 		StandaloneFileBrowser.SaveFilePanelAsync("Guardar Pagina de la unidad", folder, fileName, "pdf", (path)=> {
 			Debug.Log("Path: "+path);
@@ -536,7 +536,7 @@ public class CBook : MonoBehaviour
 			yield return null;
 		}
 
-		string path = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)+"\\";
+		string path = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)+"/";
 		Debug.Log("Path: "+path+"Unidad-" +GlobalValues.BookUnit + ".pdf");
 		tPDF.CreatePDF(path+"Unidad-" +GlobalValues.BookUnit + ".pdf");
 		yield return null;

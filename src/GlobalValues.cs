@@ -322,6 +322,7 @@ public class GlobalValues : MonoBehaviour
         }
         currentUnit = aUnit;
         currentCourse = aCourse;
+        BookUnit = Array.IndexOf(aCourse.units, aUnit);
         global::LoadingScreen.Load("Book", true, null);
     }
 

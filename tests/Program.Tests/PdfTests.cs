@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -32,6 +33,32 @@ public class PdfTests
 			string tText = string.Join(" ", tPdf.GetPage(1).GetWords().Select(w => w.Text));
 			Assert.Equal("Los animales de la granja Los animales de la granja En la granja viven muchos animales. El gato duerme al sol y la vaca da leche. Lee más en este enlace y busca la palabra granja.", tText);
 			Assert.Equal(new[] { "Segoe WP", "Segoe WP,Bold" }, new[] { "viven", "muchos" }.Select(t => tPdf.GetPage(1).GetWords().First(w => w.Text == t).Letters[0].FontName.Split('+').Last()));
+		}
+	}
+
+	// The whole book goes to the desktop as its unit (the course's second), a missing image as the blank placeholder.
+	[Fact]
+	public void TheBookIsExportedToTheDesktopAsItsUnitWithAPlaceholderForAMissingImage()
+	{
+		CBook tBook = BookTests.OpenBook(BookTests.OwnPage);
+		string tHome = Environment.GetEnvironmentVariable("HOME");
+		Environment.SetEnvironmentVariable("HOME", TestScene.Folder);
+		try
+		{
+			Directory.CreateDirectory(Path.Combine(TestScene.Folder, "Desktop"));
+			tBook.CreateBookPDF();
+			Assert.True(EngineLoop.StepUntil(() => !((DoozyUI.UIElement)tBook.Get("_loadingMsg")).isVisible));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("HOME", tHome);
+		}
+		using (PdfDocument tPdf = PdfDocument.Open(Path.Combine(TestScene.Folder, "Desktop", "Unidad-1.pdf")))
+		{
+			Assert.Equal(5, tPdf.NumberOfPages);
+			// The page of its own: its image, the placeholder for the one that does not exist, and the touch image.
+			Assert.Equal(3, tPdf.GetPage(2).NumberOfImages);
+			Assert.EndsWith("Vuelve a la portada con negrita y cursiva.", string.Join(" ", tPdf.GetPage(2).GetWords().Select(w => w.Text)));
 		}
 	}
 }
