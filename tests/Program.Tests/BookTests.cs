@@ -19,7 +19,6 @@ public class BookTests
 		tRoot.GetComponent<Canvas>().worldCamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
 		Transform tPrefabs = Scenes.Ui("Prefabs", tRoot.transform).transform;
 		tPrefabs.gameObject.SetActive(false);
-		if (GlobalValues.BookData == null) GlobalValues.Inst.Set("_bookData", BookData());
 
 		CPaginator tPaginator = Scenes.Ui("Paginator", tRoot.transform).AddComponent<CPaginator>();
 		tPaginator.isSparkActive = ScriptableObject.CreateInstance<BoolVariable>();
@@ -95,13 +94,6 @@ public class BookTests
 		tExercise.Set("_draggablePref", tWord).Set("_dropZonePref", Scenes.Ui("Gap", aPrefabs, typeof(Image), typeof(Animator)).AddComponent<CTextDropZoneOld>()).Set("_startDropZonePref", Scenes.Ui("Start", aPrefabs).AddComponent<CDropZoneOld>());
 		tGo.SetActive(true);
 		return tExercise;
-	}
-
-	private static BookData BookData()
-	{
-		BookData tData = ScriptableObject.CreateInstance<BookData>();
-		tData.titleFont = ScriptableObject.CreateInstance<FontData>();
-		return tData;
 	}
 
 	private static T Element<T>(string aTag, Transform aPrefabs, params Type[] aComponents) where T : TextElement
@@ -195,6 +187,13 @@ public class BookTests
 		tPrefabs.basicPage = tPage;
 		tPrefabs.gamesPage = Scenes.Ui("GamesPage", aPrefabs, typeof(Canvas)).AddComponent<GameContent>();
 		tPrefabs.gamesPage.Set("_image", Scenes.Ui("Image", tPrefabs.gamesPage.transform, typeof(Image)).GetComponent<Image>()).Set("_content", (RectTransform)Scenes.Ui("Content", tPrefabs.gamesPage.transform).transform);
+		// The games page lists the unit's games with a button each; each game type names its scene's build index.
+		GameButton tGameButton = Scenes.Button("GameButton", aPrefabs, null).gameObject.AddComponent<GameButton>();
+		tGameButton.Set("_text", tGameButton.GetComponentInChildren<TextMeshProUGUI>(true)).Set("_stars", new[] { Scenes.Ui("Star", tGameButton.transform, typeof(Image)).GetComponent<Image>() });
+		Scenes.Ui("GamesList", tPrefabs.gamesPage.transform, typeof(ScrollRect)).AddComponent<GamesStartMenu>().Set("_root", (RectTransform)Scenes.Ui("Buttons", tPrefabs.gamesPage.transform).transform)
+			.Set("_gameButton", tGameButton.gameObject).Set("_unitStars", new Image[0]).Set("_scrollView", tPrefabs.gamesPage.GetComponentInChildren<ScrollRect>());
+		tPrefabs.games = new[] { "fill", "multiplechoice", "multiplechoice2", "memory", "classification", "wordcomplete", "draganddrop", "dnd1", "dnd2", "dnd3", "truefalse", "balloons", "puzzle", "cat" }
+			.Select(t => new TemplatePrefabs.GameName { name = t, publicName = t, scene = Array.IndexOf(Scenes.BuildOrder, ScenesManagement.GetActivitySceneName(t)) }).ToArray();
 		return tPrefabs;
 	}
 
@@ -376,7 +375,7 @@ public class BookTests
 		CBook tBook = OpenBook(OwnPage);
 		TemplateBase tPage = tBook.GetCurrentPage();
 		Assert.Equal(1, tBook.paginator.currentPage);
-		Assert.Equal(1, ((Array)tPage.GetComponentInChildren<CTouchElement>().Get("_buttons")).Length);
+		Assert.Single((Array)tPage.GetComponentInChildren<CTouchElement>().Get("_buttons"));
 		GridLayoutGroup tGrid = (GridLayoutGroup)tPage.GetComponentInChildren<CTabbedSpriteElement>().Get("_buttonsGrid");
 		Assert.Equal(2 * tGrid.cellSize.y + tGrid.spacing.y, ((RectTransform)tGrid.transform).sizeDelta.y);
 		Assert.Empty(s_Thrown);
@@ -424,6 +423,20 @@ public class BookTests
 		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetSceneByName(ScenesManagement.nameActivityTrueFalseScene).IsValid()));
 		Assert.True(GlobalValues.loadGames);
 		Assert.Equal(0, GlobalValues.currentGame);
+	}
+
+	// A game's button on the games page opens that game's scene, found by its build index.
+	[Fact]
+	public void TheGamesPageListsTheUnitsGamesAndAGamesButtonOpensItsScene()
+	{
+		CBook tBook = OpenBook();
+		tBook.GoToProgression(2, true, true);
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage() is GameContent && !tBook.PageIsMoving()));
+		Assert.True(EngineLoop.StepUntil(() => tBook.GetCurrentPage().GetComponentsInChildren<GameButton>().Length == GlobalValues.currentUnit.games.Length));
+		GameButton[] tButtons = tBook.GetCurrentPage().GetComponentsInChildren<GameButton>();
+		tButtons[1].GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => SceneManager.GetSceneByName(ScenesManagement.GetActivitySceneName(GlobalValues.currentUnit.games[1].type)).IsValid()));
+		Assert.Equal(1, GlobalValues.currentGame);
 	}
 
 	// The reader's options reach the page's texts at once: night colours, a larger font, small caps.
