@@ -967,11 +967,11 @@ public class CCourse
                         }
                     }
 
-                    if (_data[POSITION] != null) {
+                    if (itData[POSITION] != null) {
                         newItem.position = new Vector2();
                     }
 
-                    var tSlots = _data[SLOTS];
+                    var tSlots = itData[SLOTS];
                     if (tSlots != null && tSlots.IsArray) {
                         JSONArray sArr = tSlots.AsArray;
                         newItem.slots = new Vector2[tSlots.Count];

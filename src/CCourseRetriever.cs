@@ -400,7 +400,7 @@ public class CCourseRetriever {
     }
 
     public static void GetImages(CCourse.Game aGame, ref List<string> aList) {
-        bool bCanHaveText = aGame.type == "dnd2";
+        bool bCanHaveText = aGame.type == "dnd2" || aGame.type == "draganddrop";
         for (int i = 0; i < aGame.items.Length; i++) {
             if (aGame.items[i].image != null && aGame.items[i].image.Trim() != "") {
                 aList.Add(aGame.items[i].image);
@@ -414,7 +414,7 @@ public class CCourseRetriever {
                 }
             }
         }
-        if (aGame.type == "dnd1") {
+        if (aGame.type.StartsWith("dnd") || aGame.type == "draganddrop") {
             if (aGame.title != null && aGame.title.Trim() != "") {
                 aList.Add(aGame.title);
             }

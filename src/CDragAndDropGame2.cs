@@ -192,6 +192,11 @@ public class CDragAndDropGame2 : GameManager
 		}
 	}
 
+	protected override void SetState(State aState)
+	{
+		base.SetState(aState == State.Start ? State.Playing : aState);
+	}
+
 	public void SetRaycastTargets(bool pState)
 	{
 		for(int i = 0 ; i < _gSlots.Count ; i++)

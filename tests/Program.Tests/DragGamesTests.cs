@@ -71,14 +71,14 @@ public class DragGamesTests
 
 	private static string State(GameManager aGame) { return aGame.Get("_state").ToString(); }
 
-	// EndGame reached: the stars that CGameSave keeps for the game, queued for the server.
+	// EndGame reached: the stars that CGameSave queued for the game, as the server keeps them once sent.
 	private static int EndStars()
 	{
 		Assert.True(EngineLoop.StepUntil(() => State(GameManager.Inst) == "EndGame"));
 		CCourse.Game tGame = GlobalValues.GameData;
 		Assert.Contains(CGameSave.Inst.saves.Values.SelectMany(p => p.pendingGameStatsSend), s => s.Unit == GlobalValues.currentUnit.id && s.Game == tGame.id);
 		Assert.True(GameUI.Inst.AllCardsUnlocked.activeSelf);
-		return CGameSave.Inst.GameScore(GlobalValues.currentUnit.id, tGame.id);
+		return TestScene.ServerStars(GlobalValues.currentUnit.id, tGame.id);
 	}
 
 	private static CatGameManager StartCat()
@@ -179,10 +179,14 @@ public class DragGamesTests
 		Assert.Equal(3, EndStars());
 	}
 
-	[Fact]
-	public void DragAndDropOneWithEachAnimalOnItsSlotGivesThreeStars()
+	// dnd1, dnd2 and dnd3 play in one scene, on the game's title image as background, fetched with the course.
+	[Theory]
+	[InlineData("dnd1")]
+	[InlineData("dnd2")]
+	[InlineData("dnd3")]
+	public void DragAndDropOneWithEachAnimalOnItsSlotGivesThreeStars(string aType)
 	{
-		CDragAndDropGame1 tGame = Start<CDragAndDropGame1>("dnd1", (g, c) =>
+		CDragAndDropGame1 tGame = Start<CDragAndDropGame1>(aType, (g, c) =>
 		{
 			Transform tPrefabs = TestScene.Inactive("Prefabs", c).transform;
 			GameObject tOption = Scenes.Ui("Option", tPrefabs, typeof(LayoutElement), typeof(CanvasGroup));
@@ -195,12 +199,36 @@ public class DragGamesTests
 				.Set("_dropPref", tDrop).Set("_background", Scenes.Ui("Background", c, typeof(Image), typeof(AspectRatioFitter)).GetComponent<Image>())
 				.Set("_helpText", Scenes.Text("Help", c));
 		});
-		Assert.Equal("Ubica cada animal.", ((TextMeshProUGUI)tGame.Get("_helpText")).text);
+		Assert.Equal(GlobalValues.GameData.description, ((TextMeshProUGUI)tGame.Get("_helpText")).text);
+		Assert.NotEqual("whiteimage", ((Image)tGame.Get("_background")).sprite.texture.name);
 		foreach (CTargetedDraggable d in ((System.Collections.Generic.List<CTargetedDraggable>)tGame.Get("_gItems")))
 		{
 			DragTo(d.gameObject, (CDropZone)d.Get("_targetDrop"));
 		}
 		tGame.CheckState();
+		Assert.Equal(3, EndStars());
+	}
+
+	// Each item's shadow hands out copies to drag onto that item's slots; the extra slot stays empty.
+	[Fact]
+	public void DragAndDropTwoWithEachAnimalOnItsOwnSlotGivesThreeStars()
+	{
+		CDragAndDropGame2 tGame = Start<CDragAndDropGame2>("draganddrop", (g, c) =>
+		{
+			Transform tPrefabs = TestScene.Inactive("Prefabs", c).transform;
+			GameObject tItem = Scenes.Ui("Item", tPrefabs, typeof(CanvasGroup), typeof(CSpawnedItem));
+			Scenes.Ui("Image", tItem.transform, typeof(Image));
+			CDropZone2 tSlot = Scenes.Ui("Slot", tPrefabs, typeof(Image)).AddComponent<CDropZone2>();
+			g.Set("_background", Scenes.Ui("Background", c, typeof(Image), typeof(AspectRatioFitter)).GetComponent<Image>()).Set("_helpText", Scenes.Text("Help", c))
+				.Set("_spawnerPref", Scenes.Ui("Spawner", tPrefabs, typeof(Image)).AddComponent<CDNDSpawner>().Set("_itemPref", tItem)).Set("_dropPref", tSlot);
+		});
+		System.Collections.Generic.List<CDropZone2> tSlots = (System.Collections.Generic.List<CDropZone2>)tGame.Get("_gSlots");
+		foreach (CDNDSpawner s in (System.Collections.Generic.List<CDNDSpawner>)tGame.Get("_gSpawners"))
+		{
+			Assert.NotNull(s.GetComponent<Image>().sprite);
+			DragTo(s.GetComponentInChildren<CSpawnedItem>().gameObject, tSlots.Single(z => z.GetId() == s.GetId()));
+		}
+		tGame.CheckResult();
 		Assert.Equal(3, EndStars());
 	}
 
