@@ -927,6 +927,7 @@ public class CCourse
                     JSONNode itData = itarr[i];
                     var newItem = new GameItem(Downloader) {
                         text = itData[TEXT],
+                        description = itData[DESCRIPTION],
                         image = itData[IMAGE],
                         audio = itData[AUDIO],
                         title = itData[TITLE],

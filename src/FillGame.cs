@@ -176,6 +176,7 @@ public class FillGame : GameManager
         _currentMinClues = _currentCluesUse;
 
         _cluesCounter.text = (_cluesUse - _currentCluesUse).ToString ();
+        _clueButton.interactable = _currentCluesUse < _cluesUse;
 
         //Prepare the letters
         List<String> letterKeys = new List<String>();

@@ -143,7 +143,7 @@ public class DragGamesTests
 			g.Set("balloonPrefab", tBalloon).Set("balloonsParent", Scenes.Ui("Balloons", c).transform).Set("categoryText", Scenes.Text("Category", c))
 				.Set("zDistances", new[] { 0f, 1f }).Set("leftEdge", -5f).Set("rightEdge", 5f);
 		});
-		Assert.Equal("Pincha los globos que no sean de: Animales de granja", ((TextMeshProUGUI)tGame.Get("categoryText")).text);
+		Assert.Equal("Pincha los globos que no sean de: " + GlobalValues.GameData.title, ((TextMeshProUGUI)tGame.Get("categoryText")).text);
 		foreach (BalloonObject b in ((System.Collections.Generic.List<BalloonObject>)tGame.Get("balloons")).Where(b => b.Belongs).ToArray())
 		{
 			b.SendMessage("OnMouseDown");

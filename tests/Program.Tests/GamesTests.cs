@@ -105,14 +105,14 @@ public class GamesTests
 		EngineLoop.Step();
 	}
 
-	// The game reached EndGame: the stars saved and queued for the server, and the card message shown.
+	// The game reached EndGame: the card message shown and the stars queued, as the server keeps them once sent.
 	private static int EndStars(GameObject aCardMessage)
 	{
 		Assert.True(EngineLoop.StepUntil(() => State() == "EndGame"), State());
 		int tGame = GlobalValues.GameData.id;
 		Assert.Contains(CGameSave.Inst.saves[CConnection.UserProfile.id].pendingGameStatsSend, s => s.Unit == GlobalValues.currentUnit.id && s.Game == tGame);
 		Assert.True(aCardMessage.activeSelf);
-		return CGameSave.Inst.GameScore(GlobalValues.currentUnit.id, tGame);
+		return TestScene.ServerStars(GlobalValues.currentUnit.id, tGame);
 	}
 
 	private static void TrueFalseScene(TrueFalseManager aGame, Transform aCanvas)
@@ -165,7 +165,7 @@ public class GamesTests
 		TrueFalseCard tFirst = (TrueFalseCard)tGame.Get("_currentCard");
 		Swipe(tGame, !(bool)tFirst.Get("_value"));
 		for (int i = 0; i < 2; i++) Swipe(tGame, (bool)tGame.Get("_currentCard").Get("_value"));
-		Assert.Equal("Granja", ((TextMeshPro)tFirst.GetComponent<LateralSwipeController>().Get("_trueGraphic")).text);
+		Assert.Equal(GlobalValues.GameData.slot.Split(',')[1], ((TextMeshPro)tFirst.GetComponent<LateralSwipeController>().Get("_trueGraphic")).text);
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 
@@ -247,6 +247,7 @@ public class GamesTests
 	}
 
 	// The keys are tapped in the word's order; a word spelled wrong comes back after the others, at retry points.
+	// The clue button is on while the counter has clues.
 	[Fact]
 	public void FillSpelledWrongComesBackLastAndCostsAStar()
 	{
@@ -276,6 +277,7 @@ public class GamesTests
 		{
 			string tWord = ((FillGame.BaseData)tGame.Get("currentCard")).word.ToUpper();
 			tWords.Add(tWord);
+			Assert.Equal(((TextMeshProUGUI)tGame.Get("_cluesCounter")).text != "0", ((Button)tGame.Get("_clueButton")).interactable);
 			foreach (char tChar in tWords.Count == 1 ? tWord.Reverse() : tWord)
 			{
 				((List<FillKey>)tGame.Get("keys")).First(k => k.Enabled && k.Letter == tChar.ToString()).OnClick();
@@ -283,7 +285,7 @@ public class GamesTests
 			Assert.True(tGame.Stopped());
 			Assert.True(EngineLoop.StepUntil(() => !tGame.Stopped() || State() != "Playing"));
 		}
-		Assert.Equal(new[] { "GATO", "VACA", "GATO" }, tWords);
+		Assert.Equal(GlobalValues.GameData.items.Select(i => i.title.ToUpper()).Append(tWords[0]), tWords);
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 
@@ -310,7 +312,8 @@ public class GamesTests
 				.Set("_answersRoot", Scenes.Ui("Answers", c).transform).Set("_loadingPanel", Scenes.Ui("Loading", c, typeof(UIElement)).GetComponent<UIElement>());
 		});
 		CMultipleChoiceOption[] tOptions = (CMultipleChoiceOption[])tGame.Get("_options");
-		Assert.Equal(new[] { "Gallina", "Pato" }, tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
+		CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, i => i.text == ((TextMeshProUGUI[])tGame.Get("_questionTexts"))[0].text);
+		Assert.Equal(tItem.correct.Select(i => tItem.options[i]).OrderBy(t => t), tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
 		bool tWrong = true;
 		while (EngineLoop.StepUntil(() => tGame.buttonsEnabled || State() != "Playing") && State() == "Playing")
 		{
@@ -361,7 +364,10 @@ public class GamesTests
 		});
 		CTextDraggable[] tLabels = (CTextDraggable[])CDNDExercise.Inst.Get("_draggables");
 		CTextDropZone tGap = ((List<CTextDropZone>)CDNDExercise.Inst.Get("_dropzones")).Single();
-		Assert.Equal(new[] { "gallina", "gallo", "galleta" }, tLabels.Select(l => l.ItemText));
+		CCourse.GameItem tItem = GlobalValues.GameData.items[0];
+		Assert.Equal(tItem.options.Prepend(tItem.text.Split('[', ']')[1]), tLabels.Select(l => l.ItemText));
+		Assert.True(((GameObject)CDNDExercise.Inst.Get("_descriptionContainer")).activeSelf);
+		Assert.Equal(tItem.description, ((TextMeshProUGUI)CDNDExercise.Inst.Get("_description")).text);
 		Button tCheck = CDNDExercise.Inst.checkButton.GetComponent<Button>();
 		Assert.False(tCheck.gameObject.activeSelf);
 		Drag(tLabels[1], tGap);
