@@ -72,6 +72,7 @@ public class Wheel : MonoBehaviour,
     {
         var click = eventData.position;
         wheelBeingHeld = true;
+        UpdateRect();
 
         // Pause pagination.
         CBook.Inst.StopPagination();

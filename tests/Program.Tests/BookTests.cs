@@ -348,6 +348,19 @@ public class BookTests
 		Assert.Equal(new[] { true, true, false }, ((Image[])tSequence.Get("_pointers")).Select(p => p.sprite == tLit));
 	}
 
+	// The sequence's wheel, pressed at its top and dragged to its right, turns a quarter round.
+	[Fact]
+	public void TheSequenceWheelDraggedFromItsTopToItsRightTurnsAQuarter()
+	{
+		Wheel tWheel = (Wheel)Element<CSequenceElement>(OpenBook()).Get("wheel");
+		Vector2 tCenter = tWheel.transform.position;
+		tWheel.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = tCenter + Vector2.up * 100 });
+		UnityEngine.EventSystems.PointerEventData tDrag = new UnityEngine.EventSystems.PointerEventData(null) { position = tCenter + Vector2.right * 100 };
+		tWheel.OnDrag(tDrag);
+		tWheel.OnEndDrag(tDrag);
+		Assert.Equal(90f, tWheel.GetAngle(), 3);
+	}
+
 	// The page's GIF (three frames of 0.2 s) plays its frames in turn and starts over.
 	[Fact]
 	public void TheGifAnimationPlaysItsFramesInTurnAndStartsOver()
