@@ -927,6 +927,7 @@ public class CCourse
                     JSONNode itData = itarr[i];
                     var newItem = new GameItem(Downloader) {
                         text = itData[TEXT],
+                        description = itData[DESCRIPTION],
                         image = itData[IMAGE],
                         audio = itData[AUDIO],
                         title = itData[TITLE],
@@ -967,11 +968,11 @@ public class CCourse
                         }
                     }
 
-                    if (_data[POSITION] != null) {
+                    if (itData[POSITION] != null) {
                         newItem.position = new Vector2();
                     }
 
-                    var tSlots = _data[SLOTS];
+                    var tSlots = itData[SLOTS];
                     if (tSlots != null && tSlots.IsArray) {
                         JSONArray sArr = tSlots.AsArray;
                         newItem.slots = new Vector2[tSlots.Count];
