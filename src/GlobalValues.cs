@@ -247,7 +247,7 @@ public class GlobalValues : MonoBehaviour
         maxGameLevel = gradeDifficulty.Value;
 
         SetVolumes();
-        RhoTools.Audio.AudioManager.SetCustomVol(GlobalValues.VOICE_GRUOP, 1);
+        RhoTools.Audio.AudioManager.SetCustomVol(GlobalValues.VOICE_GRUOP, SaveData.Inst.voiceVolume);
 
         yield return null;
 
@@ -875,7 +875,7 @@ public class GlobalValues : MonoBehaviour
         {
             yield return null;
         }
-        string filePath = Application.streamingAssetsPath + "/" + aName;
+        string filePath = aName;
         if (FileInDisk(filePath, out filePath))
         {
             yield return Inst.StartCoroutine(Inst.LoadAudio(filePath, aCallback));

@@ -266,7 +266,7 @@ public class SearchMenu : MonoBehaviour {
         {
             for (int i = t; i < tTextArray.Length; ++i)
                 tText = tText + tTextArray[i] + " ";
-            tText.Remove(tText.LastIndexOf(' '));
+            tText = tText.Remove(tText.LastIndexOf(' '));
             if (isTag)
             {
                 int comma = tText.LastIndexOf(',');

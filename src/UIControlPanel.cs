@@ -45,8 +45,8 @@ public class UIControlPanel : MonoBehaviour
 
     public void OnGroupSelectedChange()
     {
-        if (!controlPanel.Showing) return;
         Clear();
+        if (!controlPanel.Showing) return;
         Load();
     }
 

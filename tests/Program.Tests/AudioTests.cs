@@ -66,15 +66,15 @@ public class AudioTests
 		Assert.True(tMusic.interactable);
 		OptionsMenu tOptions = OptionsMenu();
 		tOptions.SetUp();
-		tOptions.sliderSFX.value = 0.1f;
 		GlobalValues.SetVoiceVolume(0.01f);
+		tOptions.sliderSFX.value = 0.1f;
 		Assert.Equal(-20f, Db("FXVol"));
 		Assert.Equal(-40f, Db("VoiceVol"));
 
 		TestScene.Reset(aKeepFiles: true);
 		TestScene.StartApp();
 		EngineLoop.Step(1);
-		Assert.Equal(new[] { 0f, -80f, -20f }, new[] { Db("MasterVol"), Db("MusicVol"), Db("FXVol") });
+		Assert.Equal(new[] { 0f, -80f, -20f, -40f }, new[] { Db("MasterVol"), Db("MusicVol"), Db("FXVol"), Db("VoiceVol") });
 	}
 
 	[Fact]

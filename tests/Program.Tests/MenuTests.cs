@@ -22,7 +22,7 @@ public class MenuTests
 
 	// The objects of the home scene Index_TalnotecFlix, built into it after the app loaded it: the panel controller
 	// with the top bar over the home, index, search, settings and control panel screens that the top bar switches.
-	private static UIPanelController Home()
+	internal static UIPanelController Home()
 	{
 		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene")));
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName(ScenesManagement.nameHomeScene));
@@ -314,14 +314,14 @@ public class MenuTests
 		}
 	}
 
-	private static T Screen<T>(string aPanel) where T : Component
+	internal static T Screen<T>(string aPanel) where T : Component
 	{
 		return UIPanelController.Instance.GetPanelByName(aPanel).GetComponentInChildren<T>(true);
 	}
 
-	private static bool Loaded(string aScene) { return SceneManager.GetSceneByName(aScene).IsValid(); }
+	internal static bool Loaded(string aScene) { return SceneManager.GetSceneByName(aScene).IsValid(); }
 
-	private static bool PopUpIdle() { return (UIPopUpComponents.Instance.Get("source") as UIPopUp)?.State == UIPopUp.PopUpState.Idle; }
+	internal static bool PopUpIdle() { return (UIPopUpComponents.Instance.Get("source") as UIPopUp)?.State == UIPopUp.PopUpState.Idle; }
 
 	[Fact]
 	public void HomeListsTheCurriculaUnitsAndAUnitsSectionButtonOpensTheBookThere()
@@ -332,10 +332,12 @@ public class MenuTests
 		Assert.Equal(new[] { "Mi Curso", tCourse.subject.title }, tLists.rectContent.GetComponentsInChildren<UIUnitList>().Select(l => l.textListTitle.text));
 		UIUnitThumbnail tThumb = tLists.GetListByName(tCourse.subject.title).rectContent.GetComponentsInChildren<UIUnitThumbnail>().Single();
 		Assert.Equal(tCourse.units[0].title, tThumb.textTitle.text);
+		Assert.True(EngineLoop.StepUntil(() => tThumb.imageThumbnail.sprite != null));
 
 		tThumb.ClickUnit();
 		Assert.True(tLists.expandedList.gameObject.activeSelf);
 		Assert.Equal(tCourse.units[0].title, tLists.expandedList.textTitle.text);
+		Assert.True(EngineLoop.StepUntil(() => tLists.expandedList.imageUnitBanner.sprite != null));
 		GlobalValues.currentUnit = null;
 		tLists.expandedList.buttonsUnitStart[2].onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
@@ -354,10 +356,13 @@ public class MenuTests
 		TextMeshProUGUI tNotice = (TextMeshProUGUI)Screen<SearchMenu>("Search").Get("textNotification");
 		Assert.True(tNotice.gameObject.activeInHierarchy);
 		Assert.Equal("ERROR: la búsqueda debe tener al menos 3 caracteres.", tNotice.text);
-		tBar.inputFieldSearch.text = "vaca";
+		tBar.inputFieldSearch.text = "granja";
 		Assert.True(EngineLoop.StepUntil(() => Screen<PageResultButton>("Search") != null && Screen<PageResultButton>("Search").gameObject.activeInHierarchy));
+		Assert.Equal("Se encontraron 1 resultados.", tNotice.text);
 		PageResultButton[] tPages = Screen<SearchMenu>("Search").GetComponentsInChildren<PageResultButton>();
 		Assert.Equal(new[] { "<b>" + tCourse.units[0].pages[0].title + " - </b>Pág. 01" }, tPages.Select(p => ((TextMeshProUGUI)p.Get("pageTitleMesh")).text));
+		// The page's last words, the link's address ending in the word found, close the snippet.
+		Assert.Equal("... busca la palabra <b>granja</b>. https://example. <b>org/granja</b>", ((TextMeshProUGUI)tPages[0].Get("pageSnippetMesh")).text);
 
 		tPages[0].GoToPage();
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));

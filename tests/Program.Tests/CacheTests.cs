@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// What the app keeps of the served files under the data path, and where it looks for them.
+public class CacheTests
+{
+	private static CBook OpenBook()
+	{
+		SceneManager.builders[ScenesManagement.nameUnitScene] = BookTests.BookScene;
+		GlobalValues.LoadBook(GlobalValues.currentUnit, GlobalValues.currentCourse);
+		Assert.True(EngineLoop.StepUntil(() => CBook.Inst != null && CBook.Inst.GetCurrentPage() != null && !GlobalValues.LoadingScreen.gameObject.activeSelf, 30f));
+		return CBook.Inst;
+	}
+
+	private static AudioClip Narration(CBook aBook)
+	{
+		NarrationElement tNarration = aBook.GetCurrentPage().GetComponentInChildren<NarrationElement>();
+		Assert.True(EngineLoop.StepUntil(() => tNarration.GetClip() != null));
+		return tNarration.GetClip();
+	}
+
+	[Fact]
+	public void ANarrationClipSavedOnItsFirstPlayIsTakenFromItsFileAfterwards()
+	{
+		TestScene.LoadedCourse();
+		AudioClip tServed = Narration(OpenBook());
+		string tSaved = Path.Combine(COptions.Inst.dataPath, "assets", "u1_narracion.wav");
+		Assert.True(File.Exists(tSaved));
+		// The saved file is cut to half its samples: the clip comes from the file, not from a new download.
+		byte[] tWav = File.ReadAllBytes(tSaved);
+		int tData = BitConverter.ToInt32(tWav, 40) / 2;
+		Array.Resize(ref tWav, 44 + tData);
+		BitConverter.GetBytes(tData).CopyTo(tWav, 40);
+		File.WriteAllBytes(tSaved, tWav);
+
+		Assert.Equal(tServed.samples / 2, Narration(OpenBook()).samples);
+	}
+}
