@@ -36,4 +36,63 @@ public class TopBarTests
 		Assert.Equal(tCourse.units[0].title, Mine()[0].textTitle.text);
 		Assert.Equal(new[] { "Pablo" }, Students(tBar));
 	}
+
+	[Fact]
+	public void ShowMoreListsTheWholeCurriculaAndShowLessTheGroupsGradeAgain()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		UIHome tHome = MenuTests.Home().GetComponentInChildren<UIHome>();
+		TextMeshProUGUI tText = tHome.buttonShowMore.GetComponentInChildren<TextMeshProUGUI>();
+		Assert.Equal("Ver Más", tText.text);
+		// Each press loads the lists anew behind the loader.
+		foreach (bool tAll in new[] { true, false })
+		{
+			tHome.buttonShowMore.onClick.Invoke();
+			Assert.True(EngineLoop.StepUntil(() => UILoader.CurrentState == UILoader.UILoaderState.Null));
+			Assert.NotNull(tHome.listsCoursesManager.GetListByName(tCourse.subject.title));
+			Assert.Equal(tAll, tHome.ShowingAllContent);
+			Assert.Equal(tAll ? "Ver Menos" : "Ver Más", tText.text);
+		}
+	}
+
+	[Fact]
+	public void ExitAsksFirstAndQuitsOnYesAndPlayOpensTheCardGameOfTheGroupsGrade()
+	{
+		TestScene.LoadedCourse();
+		UITopBar tBar = MenuTests.Home().GetComponentInChildren<UITopBar>();
+		bool tQuit = false;
+		Application.LogCallback tLog = (m, t, k) => tQuit |= m == "Application.Quit";
+		Application.logMessageReceived += tLog;
+		tBar.buttonExit.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(MenuTests.PopUpIdle));
+		Assert.Equal("Cerrar aplicación: ¿Está seguro que desea cerrar Boki?", TestScene.PopUpText("OptionPopUp"));
+		GameObject.Find("UIPopUp/Container/Content/OptionPopUp/ContainerButtons/ButtonNegative").GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => TestScene.PopUpText("OptionPopUp") == null));
+		Assert.False(tQuit);
+		tBar.buttonExit.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(MenuTests.PopUpIdle));
+		GameObject.Find("UIPopUp/Container/Content/OptionPopUp/ContainerButtons/ButtonPositive").GetComponent<Button>().onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => tQuit));
+		Application.logMessageReceived -= tLog;
+
+		// The group's grade has difficulty 3: half of it rounds to 2, the second level.
+		tBar.buttonPlay.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => MenuTests.Loaded(ScenesManagement.nameCardsGameLevel2Scene)));
+	}
+
+	[Fact]
+	public void LogOutFromTheSettingsReturnsToLoginAndKeepsTheCourses()
+	{
+		TestScene.LoadedCourse();
+		MenuTests.Home().GetComponentInChildren<UITopBar>().buttonSettings.onClick.Invoke();
+		MenuTests.Screen<OptionsMenu>("Settings").buttonLogOut.onClick.Invoke();
+		Assert.True(EngineLoop.StepUntil(() => MenuTests.Loaded(ScenesManagement.nameLoginScene)));
+		Assert.False(CConnection.LoggedIn);
+		Assert.NotEmpty(CCourseRetriever.GetLocalCourses());
+
+		TestScene.Reset(aKeepFiles: true);
+		TestScene.StartApp();
+		Assert.True(EngineLoop.StepUntil(() => GameObject.Find("LoginForm") != null));
+		Assert.False(MenuTests.Loaded(ScenesManagement.nameHomeScene));
+	}
 }
