@@ -152,7 +152,7 @@ public class DragGamesTests
 	}
 
 	[Fact]
-	public void PuzzleTurnedWholeThenAnsweredRightGivesThreeStars()
+	public void EachPuzzleTurnedWholeThenAnsweredRightGivesThreeStars()
 	{
 		PuzzleGameManager tGame = Start<PuzzleGameManager>("puzzle", (g, c) =>
 		{
@@ -161,21 +161,36 @@ public class DragGamesTests
 				.Set("fx_rotatePiece", ScriptableObject.CreateInstance<SimpleAudioEvent>());
 			PuzzleOption tOption = Scenes.Button("Option", null, null).gameObject.AddComponent<PuzzleOption>();
 			tOption.Set("text", tOption.GetComponentInChildren<TextMeshProUGUI>());
-			g.Set("puzzlePiecePrefab", tPiece).Set("puzzlePieceParent", Scenes.Ui("Pieces", c, typeof(GridLayoutGroup)).transform).Set("anim", g.gameObject.AddComponent<Animator>())
+			// The puzzle's animator and its clear clip's events: the pieces go, then the next puzzle is built.
+			GameObject tPieces = Scenes.Ui("Pieces", c, typeof(GridLayoutGroup), typeof(Animator), typeof(PuzzleAnimatorAuxiliary));
+			Animator tAnim = tPieces.GetComponent<Animator>();
+			tAnim.AddEvent("clear", "PuzzleClear", 0.5f);
+			tAnim.AddEvent("clear", "CreatePuzzle", 1f);
+			g.Set("puzzlePiecePrefab", tPiece).Set("puzzlePieceParent", tPieces.transform).Set("anim", tAnim)
 				.Set("questionPopup", Scenes.Ui("Question", c, typeof(UIElement)).GetComponent<UIElement>()).Set("questionText", Scenes.Text("QuestionText", c))
 				.Set("optionPrefab", tOption).Set("optionParent", Scenes.Ui("Options", c).transform);
 		});
-		foreach (PuzzlePiece p in ((Transform)tGame.Get("puzzlePieceParent")).GetComponentsInChildren<PuzzlePiece>())
+		// The puzzles come in any order; each is built once the one before is cleared.
+		System.Collections.Generic.List<string> tAsked = new System.Collections.Generic.List<string>();
+		Func<PuzzlePiece[]> tPieces = () => ((Transform)tGame.Get("puzzlePieceParent")).GetComponentsInChildren<PuzzlePiece>();
+		Func<string> tQuestion = () => ((TextMeshProUGUI)tGame.Get("questionText")).text;
+		while (tAsked.Count < GlobalValues.GameData.items.Length)
 		{
-			while (p.Position != 0)
+			Assert.True(EngineLoop.StepUntil(() => !tAsked.Contains(tQuestion()) && tPieces().Length > 0 && tPieces().All(p => p.ClickEnabled)));
+			CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, i => i.text == tQuestion());
+			tAsked.Add(tItem.text);
+			Assert.Equal(tItem.images.Length, tPieces().Length);
+			foreach (PuzzlePiece p in tPieces())
 			{
-				p.ClickRotate();
-				Assert.True(EngineLoop.StepUntil(() => !(bool)p.Get("isRotating")));
+				while (p.Position != 0)
+				{
+					p.ClickRotate();
+					Assert.True(EngineLoop.StepUntil(() => !(bool)p.Get("isRotating")));
+				}
 			}
+			Assert.True(EngineLoop.StepUntil(() => ((UIElement)tGame.Get("questionPopup")).isVisible));
+			((Transform)tGame.Get("optionParent")).GetComponentsInChildren<PuzzleOption>().First(o => o.GetComponentInChildren<TextMeshProUGUI>().text == tItem.options[tItem.correct[0]]).TryOption();
 		}
-		Assert.True(EngineLoop.StepUntil(() => ((UIElement)tGame.Get("questionPopup")).isVisible));
-		Assert.Equal("¿Qué animal es?", ((TextMeshProUGUI)tGame.Get("questionText")).text);
-		((Transform)tGame.Get("optionParent")).GetComponentsInChildren<PuzzleOption>().First(o => o.GetComponentInChildren<TextMeshProUGUI>().text == "Caballo").TryOption();
 		Assert.Equal(3, EndStars());
 	}
 

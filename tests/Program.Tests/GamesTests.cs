@@ -309,19 +309,27 @@ public class GamesTests
 				.Set("_image", tAnswer.GetComponent<Image>()).Set("_coloredObjs", new Graphic[] { tAnswer.GetComponent<Image>() });
 			g.Set("_optionsRoot", Scenes.Ui("Options", c).transform).Set("_optionPref", tChoice).Set("_questionTexts", new[] { Scenes.Text("Question", c) })
 				.Set("_images", new[] { Scenes.Ui("Image", c, typeof(Image)).GetComponent<Image>() }).Set("_answerPref", tAnswer.GetComponent<CAnswerObj>())
-				.Set("_answersRoot", Scenes.Ui("Answers", c).transform).Set("_loadingPanel", Scenes.Ui("Loading", c, typeof(UIElement)).GetComponent<UIElement>());
+				.Set("_answersRoot", Scenes.Ui("Answers", c).transform);
+			// The loading panel's in-animation loads the next question, as the scene wires it.
+			UIElement tLoading = Scenes.Ui("Loading", c, typeof(UIElement)).GetComponent<UIElement>();
+			tLoading.useInAnimationsStartEvents = true;
+			tLoading.onInAnimationsStart.AddListener(g.Refresh);
+			g.Set("_loadingPanel", tLoading);
 		});
-		CMultipleChoiceOption[] tOptions = (CMultipleChoiceOption[])tGame.Get("_options");
-		CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, i => i.text == ((TextMeshProUGUI[])tGame.Get("_questionTexts"))[0].text);
-		Assert.Equal(tItem.correct.Select(i => tItem.options[i]).OrderBy(t => t), tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
+		List<string> tAsked = new List<string>();
 		bool tWrong = true;
 		while (EngineLoop.StepUntil(() => tGame.buttonsEnabled || State() != "Playing") && State() == "Playing")
 		{
+			CMultipleChoiceOption[] tOptions = (CMultipleChoiceOption[])tGame.Get("_options");
+			CCourse.GameItem tItem = Array.Find(GlobalValues.GameData.items, i => i.text == ((TextMeshProUGUI[])tGame.Get("_questionTexts"))[0].text);
+			if (!tAsked.Contains(tItem.text)) tAsked.Add(tItem.text);
+			Assert.Equal(tItem.correct.Select(i => tItem.options[i]).OrderBy(t => t), tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
 			CMultipleChoiceOption tOption = tOptions[(int)tGame.Get("_currentOption")];
 			tGame.ButtonOption(tOption.IsCorrect() != tWrong);
 			tWrong = false;
 			Assert.True(EngineLoop.StepUntil(() => !tGame.buttonsEnabled));
 		}
+		Assert.Equal(GlobalValues.GameData.items.Select(i => i.text), tAsked);
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 
