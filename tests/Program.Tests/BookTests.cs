@@ -367,8 +367,8 @@ public class BookTests
 	}
 
 	// The book opens on a page of the reader's own though its narration has no clip, and builds each element without a
-	// fault: the touch image has its own hotspot only, three tabs take two rows, the animation without frames shows each
-	// image for the default time. Its page link turns to the page it names.
+	// fault: the touch image has its own hotspot only, three tabs take two rows, a missing image shows the placeholder,
+	// the animation without frames shows each image for the default time. Its page link turns to the page it names.
 	[Fact]
 	public void APageOfTheReadersOwnShowsEachElementAndItsLinkTurnsToThePageItNames()
 	{
@@ -379,6 +379,10 @@ public class BookTests
 		GridLayoutGroup tGrid = (GridLayoutGroup)tPage.GetComponentInChildren<CTabbedSpriteElement>().Get("_buttonsGrid");
 		Assert.Equal(2 * tGrid.cellSize.y + tGrid.spacing.y, ((RectTransform)tGrid.transform).sizeDelta.y);
 		Assert.Empty(s_Thrown);
+		// The image that does not exist shows the missing-image art.
+		Sprite tMissing = ((Image)tPage.GetComponentsInChildren<ImageElement>()[1].Get("_image")).sprite;
+		Assert.NotNull(tMissing);
+		Assert.Same(GlobalValues.MissingImage, tMissing);
 
 		CAnimationElement tAnimation = tPage.GetComponentInChildren<CAnimationElement>();
 		tAnimation.TogglePlay();

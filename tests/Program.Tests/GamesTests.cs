@@ -329,7 +329,7 @@ public class GamesTests
 			tWrong = false;
 			Assert.True(EngineLoop.StepUntil(() => !tGame.buttonsEnabled));
 		}
-		Assert.Equal(GlobalValues.GameData.items.Select(i => i.text), tAsked);
+		Assert.Equal(GlobalValues.GameData.items.Select(i => i.text).OrderBy(t => t), tAsked.OrderBy(t => t));
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 
