@@ -37,7 +37,7 @@ public class CQuestionPanel : MonoBehaviour
     // Elegida una opción
     public void Select(bool aCorrect) {
         for (int i = 0; i < _options.Count; i++)
-            _options[i].GetComponentInChildren<Button>().interactable = false;
+            _options[i].GetComponentInChildren<Button>(true).interactable = false;
 
         if (aCorrect) {
             CTriviaManager.Inst.ChangeCombo(aCorrect, _category);
@@ -68,7 +68,7 @@ public class CQuestionPanel : MonoBehaviour
 
         // Reasignar todas las opciones
         for (int i = 0; i < _options.Count; i++)
-            _options[i].GetComponentInChildren<Button>().interactable = true;
+            _options[i].GetComponentInChildren<Button>(true).interactable = true;
 
         // Primera opción (correcta, que después se cambia el indice random)
         CTriviaOption mainOption = _options[0];

@@ -188,7 +188,7 @@ public class CTriviaManager : MonoBehaviour
 
     // Comprueba si puedes subir de nivel
     public void CheckLevel() {     
-        if (_combo == _comboForNextLevel[_level]) {
+        if (_level < _comboForNextLevel.Length && _combo == _comboForNextLevel[_level]) {
             _level++;
 
             // Anadir delay al feedback de combo

@@ -1,7 +1,7 @@
 // The book's mini-games with scores and card rewards (true/false, classification, fill, multiple choice 1
 // and 2, memory, word complete): each game's scene is built here with GameUI and the game's prefabs, loads
 // the downloaded course's game data, and a play through to EndGame leaves the stars in CGameSave, queued for
-// the server, and the card reward in the end-game menu.
+// the server, and the card reward in the end-game menu. Trivia runs from its own scene on the TriviaData asset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,12 +21,7 @@ public class GamesTests
 	{
 		GameUI tUi = Scenes.Ui("GameUI", aCanvas).AddComponent<GameUI>();
 		Transform tEnd = Scenes.Ui("EndGameMenu", tUi.transform, typeof(UIElement)).transform;
-		FeedbackSystem tFeedback = Scenes.Ui("Feedback", tUi.transform, typeof(Animator)).AddComponent<FeedbackSystem>();
-		tFeedback.Set("_timeText", Scenes.Text("Time", tFeedback.transform)).Set("_timeObject", Scenes.Ui("TimeObject", tFeedback.transform))
-			.Set("_feedbackAnimator", tFeedback.GetComponent<Animator>()).Set("_progress", Scenes.Ui("Progress", tFeedback.transform, typeof(Image)).GetComponent<Image>())
-			.Set("_positiveParticles", Scenes.Ui("Positive", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
-			.Set("_negativeParticles", Scenes.Ui("Negative", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
-			.Set("_audioPositive", ScriptableObject.CreateInstance<SimpleAudioEvent>()).Set("_audioNegative", ScriptableObject.CreateInstance<SimpleAudioEvent>());
+		FeedbackSystem tFeedback = Feedback(tUi.transform);
 		GameObject tCard = TestScene.Inactive("CardPrefab");
 		tCard.AddComponent<RectTransform>();
 		tCard.AddComponent<Animator>();
@@ -50,6 +45,17 @@ public class GamesTests
 		tUi._noCardUnlocked = Scenes.Ui("NoCardUnlocked", tEnd);
 		tUi.AllCardsUnlocked = Scenes.Ui("AllCardsUnlocked", tEnd);
 		return tUi;
+	}
+
+	// The feedback system with its animator, particles and sounds.
+	private static FeedbackSystem Feedback(Transform aParent)
+	{
+		FeedbackSystem tFeedback = Scenes.Ui("Feedback", aParent, typeof(Animator)).AddComponent<FeedbackSystem>();
+		return tFeedback.Set("_timeText", Scenes.Text("Time", tFeedback.transform)).Set("_timeObject", Scenes.Ui("TimeObject", tFeedback.transform))
+			.Set("_feedbackAnimator", tFeedback.GetComponent<Animator>()).Set("_progress", Scenes.Ui("Progress", tFeedback.transform, typeof(Image)).GetComponent<Image>())
+			.Set("_positiveParticles", Scenes.Ui("Positive", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
+			.Set("_negativeParticles", Scenes.Ui("Negative", tFeedback.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>())
+			.Set("_audioPositive", ScriptableObject.CreateInstance<SimpleAudioEvent>()).Set("_audioNegative", ScriptableObject.CreateInstance<SimpleAudioEvent>());
 	}
 
 	// The activity scene: the camera over the game's bounds, the canvas with GameUI, and the game's manager that
@@ -380,5 +386,63 @@ public class GamesTests
 		Assert.True(((GameObject)tGame.Get("_continuePanel")).activeSelf);
 		tGame.Continue();
 		Assert.Equal(1, EndStars(GameUI.Inst.CardUnlocked));
+	}
+
+	// Trivia from its scene's start: the wheel picks a category and its question; the right option raises the combo,
+	// also on a question with fewer options than the panel holds, and past the last level. The best combo is kept.
+	[Fact]
+	public void TriviaRightAnswersRaiseTheComboPastTheLastLevelAndKeepTheRecord()
+	{
+		TestScene.LoadedCourse();
+		List<string> tErrors = new List<string>();
+		Application.LogCallback tLog = (m, t, k) => { if (k == LogType.Exception) tErrors.Add(m); };
+		Application.logMessageReceived += tLog;
+		GameObject tRoot = TestScene.Inactive("Trivia");
+		new GameObject("EventSystem", typeof(EventSystem)).transform.SetParent(tRoot.transform);
+		Transform tCanvas = Scenes.Ui("Canvas", tRoot.transform, typeof(Canvas)).transform;
+		Transform tPrefabs = TestScene.Inactive("Prefabs", tCanvas).transform;
+		CTriviaOption tOption = Scenes.Button("Option", tPrefabs, null).gameObject.AddComponent<CTriviaOption>().Set("_text", Scenes.Text("Text", tPrefabs));
+		GameObject tQuestion = Scenes.Ui("Question", tCanvas, typeof(UIElement));
+		CQuestionPanel tPanel = tQuestion.AddComponent<CQuestionPanel>().Set("_questionText", Scenes.Text("Text", tQuestion.transform)).Set("_optionPrefab", tOption)
+			.Set("_optionsRoot", Scenes.Ui("Options", tQuestion.transform).transform).Set("_questionImage", Scenes.Ui("Image", tQuestion.transform, typeof(Image)).GetComponent<Image>())
+			.Set("_questionWatermark", Scenes.Ui("Watermark", tQuestion.transform, typeof(Image)).GetComponent<Image>());
+		GameObject tBook = Scenes.Ui("Book", tPrefabs, typeof(Image), typeof(Animator), typeof(AudioSource));
+		tBook.AddComponent<CTriviaBook>().Set("_image", tBook.GetComponent<Image>()).Set("_sprites", new Sprite[1]).Set("anim", tBook.GetComponent<Animator>()).Set("fx", tBook.GetComponent<AudioSource>());
+		Transform tConfirm = Scenes.Ui("Confirm", tCanvas).transform;
+		GameObject tMeter = Scenes.Ui("Meter", tCanvas, typeof(Image), typeof(Animator));
+		CTriviaManager tTrivia = Scenes.Ui("Manager", tCanvas, typeof(AudioSource)).AddComponent<CTriviaManager>();
+		tTrivia.Set("_feedbackSystem", Feedback(tCanvas)).Set("_data", Scenes.Asset<CTriviaData>("TriviaData")).Set("_triesUntilGivingUpFindingQuestion", 10)
+			.Set("_catSelect", Scenes.Ui("CatSelect", tCanvas, typeof(UIElement)).GetComponent<UIElement>()).Set("_question", tQuestion.GetComponent<UIElement>())
+			.Set("_confirmMenu", tConfirm.gameObject.AddComponent<ConfirmMenu>().Set("_yesButton", Scenes.Button("Yes", tConfirm, null)).Set("_noButton", Scenes.Button("No", tConfirm, null)))
+			.Set("_levelText", Scenes.Ui("Level", tCanvas, typeof(TextMeshProUGUI), typeof(Animator)).GetComponent<TextMeshProUGUI>()).Set("_maxLevel", 2).Set("_comboForNextLevel", new[] { 2, 4 })
+			.Set("_partConfetti", Scenes.Ui("Confetti", tCanvas, typeof(ParticleSystem)).GetComponent<ParticleSystem>()).Set("_comboText", Scenes.Text("Combo", tCanvas))
+			.Set("_comboImage", Scenes.Ui("ComboImage", tCanvas, typeof(UIElement)).GetComponent<UIElement>()).Set("_comboFloor", Scenes.Ui("Floor", tCanvas).transform)
+			.Set("_bookPrefs", new[] { tBook, tBook, tBook }).Set("_comboMeter", tMeter.GetComponent<Image>()).Set("_comboMeterSprites", new Sprite[2])
+			.Set("_comboMeterFluid", Scenes.Ui("Fluid", tMeter.transform, typeof(Image)).GetComponent<Image>()).Set("_comboMeterAnimator", tMeter.GetComponent<Animator>())
+			.Set("_recordText", Scenes.Text("Record", tCanvas)).Set("_newRecordText", Scenes.Ui("NewRecord", tCanvas));
+		CCategoryWheel tWheel = Scenes.Ui("Wheel", tCanvas).AddComponent<CCategoryWheel>().Set("_nroDeGajos", 3);
+		tWheel.Set("_wheelTransform", tWheel.transform);
+		CCatSelect tSpin = tWheel.gameObject.AddComponent<CCatSelect>().Set("_wheel", tWheel).Set("_category0Gajos", new[] { 0 }).Set("_category1Gajos", new[] { 1 }).Set("_category2Gajos", new[] { 2 });
+		tRoot.AddComponent<StartSequencer>().Set("_objects", new[] { tTrivia.gameObject });
+		tRoot.SetActive(true);
+		Assert.True(EngineLoop.StepUntil(() => tTrivia.Get("_questionPanel") != null));
+
+		// Right answers until the combo is past the last level and a question with fewer options came before the last one.
+		int tCombo = 0, tFewerAt = 0;
+		while ((tCombo < 6 || tFewerAt == 0 || tFewerAt == tCombo) && tCombo < 40)
+		{
+			Assert.True(EngineLoop.StepUntil(() => tTrivia.GetCanSpin()));
+			tSpin.SelectCategory();
+			Assert.True(EngineLoop.StepUntil(() => !tTrivia.GetCanSpin(), 30f));
+			CTriviaOption[] tShown = tQuestion.GetComponentsInChildren<CTriviaOption>();
+			if (tFewerAt == 0 && tShown.Length < ((Transform)tPanel.Get("_optionsRoot")).childCount) tFewerAt = tCombo + 1;
+			tShown.Single(o => (bool)o.Get("_correct")).Select();
+			Assert.Equal(++tCombo, tTrivia.GetCombo());
+		}
+		Assert.True(EngineLoop.StepUntil(() => tTrivia.GetCanSpin()));
+		Application.logMessageReceived -= tLog;
+		Assert.Empty(tErrors);
+		Assert.Equal(2, tTrivia.GetLevel());
+		Assert.Equal(tCombo, SaveData.Inst.GetTriviaRecord());
 	}
 }
