@@ -264,7 +264,7 @@ public class NotificationTetris : GameManager
     public void MoveUp(NotificationElement aElement)
     {
         int ind = _stack.IndexOf(aElement);
-        if (_stack.Count > 1)
+        if (ind < _stack.Count - 1)
         {
             if (ind == 0)
             {

@@ -145,10 +145,16 @@ public class GamesTests
 	{
 		Assert.True(EngineLoop.StepUntil(() => aGame.Get("_currentCard").Get("_state").ToString() == "Idle"
 			&& aGame.GetComponentsInChildren<LateralSwipeController>().All(c => c.Get("_state").ToString() != "LEAVING")));
-		Input.mousePosition = new Vector2(Screen.width / 2, Screen.height / 2);
+		Slide(new Vector2(Screen.width / 2, Screen.height / 2), aRight);
+	}
+
+	// The pointer pressed at aScreen, dragged 500 pixels to the right or the left and let go.
+	private static void Slide(Vector3 aScreen, bool aRight)
+	{
+		Input.mousePosition = aScreen;
 		Input.SetMouseButton(0, true);
 		EngineLoop.Step();
-		Input.mousePosition = new Vector2(Screen.width / 2 + (aRight ? 500 : -500), Screen.height / 2);
+		Input.mousePosition = aScreen + Vector3.right * (aRight ? 500 : -500);
 		EngineLoop.Step();
 		Input.SetMouseButton(0, false);
 		EngineLoop.Step(2);
@@ -164,14 +170,46 @@ public class GamesTests
 		Assert.NotNull(GameObject.Find("CardHolder").GetComponentInChildren<TTCard>());
 	}
 
-	[Fact]
-	public void ClassificationSortsByTheCourseLabelsAndARetryCostsAStar()
+	// The classification scene: the notifications fall in a stack over the game area, under the category labels.
+	private static void ClassificationScene(NotificationTetris aGame, Transform aCanvas)
 	{
-		TrueFalseManager tGame = Play<TrueFalseManager>("classification", TrueFalseScene, "Classification");
-		TrueFalseCard tFirst = (TrueFalseCard)tGame.Get("_currentCard");
-		Swipe(tGame, !(bool)tFirst.Get("_value"));
-		for (int i = 0; i < 2; i++) Swipe(tGame, (bool)tGame.Get("_currentCard").Get("_value"));
-		Assert.Equal(GlobalValues.GameData.slot.Split(',')[1], ((TextMeshPro)tFirst.GetComponent<LateralSwipeController>().Get("_trueGraphic")).text);
+		GameObject tCard = TestScene.Inactive("Notification");
+		tCard.AddComponent<BoxCollider2D>().size = new Vector2(3, 2);
+		tCard.AddComponent<SpriteRenderer>();
+		GameObject tTextObject = Child<Transform>("TextObject", tCard).gameObject;
+		tCard.AddComponent<NotificationElement>().Set("_text", Child<TextMeshPro>("Text", tTextObject)).Set("_image", Child<SpriteRenderer>("Image", tCard)).Set("_textObject", tTextObject);
+		aGame.Set("_gameArea", aGame.Get("_cameraBounds")).Set("_notificationPref", tCard)
+			.Set("_textLeft", new GameObject("Left").AddComponent<TextMeshPro>()).Set("_textRight", new GameObject("Right").AddComponent<TextMeshPro>());
+	}
+
+	// Slides the notification to the side of its value (right is true) or the other, pressed where it shows in the
+	// upper half of the screen, once no other is held.
+	private static void Swipe(NotificationElement aCard, bool aRight)
+	{
+		Func<Vector3> tScreen = () => Camera.main.WorldToScreenPoint(aCard.GetPos());
+		Assert.True(EngineLoop.StepUntil(() => tScreen().y > Screen.height / 2 && tScreen().y < Screen.height - 100 && !(bool)GameManager.Inst.Get("_selected")));
+		Slide(tScreen(), aRight);
+		Assert.True(EngineLoop.StepUntil(() => !(bool)aCard.Get("_selected")));
+	}
+
+	// The course's categories label the sides. A notification slid to the wrong side goes on top of the stack and
+	// falls onto it again; it scores as a retry once slid right.
+	[Fact]
+	public void ClassificationSortsByTheCourseCategoriesAndAWrongSideComesBackOnTheStack()
+	{
+		NotificationTetris tGame = Play<NotificationTetris>("classification", ClassificationScene, "Classification");
+		Assert.Equal(GlobalValues.GameData.extra, new[] { ((TextMeshPro)tGame.Get("_textLeft")).text, ((TextMeshPro)tGame.Get("_textRight")).text });
+		List<NotificationElement> tStack = (List<NotificationElement>)tGame.Get("_stack");
+		NotificationElement tWrong = tStack.Last();
+		Swipe(tWrong, !tWrong.IsRight());
+		Assert.Same(tWrong, tStack.Last());
+		float tTop = tWrong.GetPos().y;
+		EngineLoop.Step(30);
+		Assert.True(tWrong.GetPos().y < tTop, tWrong.GetPos().y + " from " + tTop);
+		while (tStack.Count > 0)
+		{
+			Swipe(tStack.Last(), tStack.Last().IsRight());
+		}
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
 	}
 
