@@ -38,4 +38,25 @@ public class CacheTests
 
 		Assert.Equal(tServed.samples / 2, Narration(OpenBook()).samples);
 	}
+
+	[Fact]
+	public void TheSettingsFilesDataPathHoldsTheDownloadedCourses()
+	{
+		TestScene.Reset();
+		string tSettings = Path.Combine(Application.dataPath, "..", "settings.txt");
+		string tData = Path.Combine(TestScene.Folder, "data");
+		Directory.CreateDirectory(tData);
+		File.WriteAllText(tSettings, "data_path = " + tData + "\n");
+		try
+		{
+			TestScene.LoadedCourse();
+			Assert.Equal(tData, COptions.Inst.dataPath);
+			Assert.NotEmpty(Directory.GetFiles(Path.Combine(tData, CCourseRetriever.COURSES_FOLDER), "*.json"));
+			Assert.False(Directory.Exists(Path.Combine(Application.persistentDataPath, CCourseRetriever.COURSES_FOLDER)));
+		}
+		finally
+		{
+			File.Delete(tSettings);
+		}
+	}
 }
