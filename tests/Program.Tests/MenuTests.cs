@@ -192,7 +192,7 @@ public class MenuTests
 
 	// The main menu of the DoozyUI screens with its bottom bar and question panel, started by a StartSequencer as
 	// the scene starts its objects: 0 index, 1 work, 2 medals, 3 search, 4 more (the teacher's students).
-	private static MainMenu MainMenuScene()
+	internal static MainMenu MainMenuScene()
 	{
 		GlobalValues.menu = 0; // a first start, as for afterSearchButtons in Home
 		GameObject tRoot = TestScene.Inactive("MainMenuRoot");

@@ -11,7 +11,7 @@ using Xunit;
 public class SessionTests
 {
 	// What the server replacement holds, read (or posted) as the user of aToken.
-	private static JToken Api(string aPath, string aToken, Dictionary<string, string> aForm = null)
+	internal static JToken Api(string aPath, string aToken, Dictionary<string, string> aForm = null)
 	{
 		using (HttpClient tClient = new HttpClient())
 		{
