@@ -537,4 +537,37 @@ public class MenuTests
 		Assert.Empty(tMine.rectContent.GetComponentsInChildren<UIUnitThumbnail>());
 		Assert.True(EngineLoop.StepUntil(() => ProfileManager.Instance.GetGroups(new[] { tGroup.id })[0].selected_units.Count == 0));
 	}
+
+	// The teacher moves a unit of the group's own course: the new order reaches the server and comes back after a restart.
+	[Fact]
+	public void TeacherMovesAUnitInTheGroupsOwnCourseAndTheOrderComesBackAfterARestart()
+	{
+		CCourse tCourse = TestScene.LoadedCourse("profesora", "profe123");
+		CCourse.Unit tSecond = JsonUtility.FromJson<CCourse.Unit>(JsonUtility.ToJson(tCourse.units[0]));
+		tSecond.id = tCourse.units[0].id + 1;
+		tSecond.title = "Unidad 2: El bosque";
+		tCourse.units = new[] { tCourse.units[0], tSecond };
+		tCourse.Save();
+		UIUnitListManager tLists = Home().GetComponentInChildren<UIUnitListManager>();
+		foreach (UIUnitThumbnail t in tLists.GetListByName(tCourse.subject.title).rectContent.GetComponentsInChildren<UIUnitThumbnail>())
+		{
+			t.ClickUnit();
+			tLists.expandedList.ButtonAddToCustomList();
+		}
+		UIUnitList tMine = tLists.GetListByName("Mi Curso");
+		System.Func<string[]> tTitles = () => tMine.rectContent.GetComponentsInChildren<UIUnitThumbnail>().Select(t => t.textTitle.text).ToArray();
+		Assert.Equal(new[] { tCourse.units[0].title, tSecond.title }, tTitles());
+
+		tMine.rectContent.GetComponentInChildren<UIUnitThumbnail>().ClickUnit();
+		tLists.expandedList.ButtonMoveRight();
+		Assert.Equal(new[] { tSecond.title, tCourse.units[0].title }, tTitles());
+		int tGroup = Session.Instance.GetSelectedGroup().id;
+		Assert.True(EngineLoop.StepUntil(() => ProfileManager.Instance.GetGroups(new[] { tGroup })[0].selected_units.SequenceEqual(new[] { tSecond.id, tCourse.units[0].id })));
+
+		TestScene.Reset(aKeepFiles: true);
+		TestScene.StartApp();
+		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameHomeScene)));
+		tMine = Home().GetComponentInChildren<UIUnitListManager>().GetListByName("Mi Curso");
+		Assert.True(EngineLoop.StepUntil(() => tTitles().SequenceEqual(new[] { tSecond.title, tCourse.units[0].title })));
+	}
 }
