@@ -59,4 +59,24 @@ public class CacheTests
 			File.Delete(tSettings);
 		}
 	}
+
+	// GetImage takes a file saved under the data path before the one that the app ships in Resources.
+	[Fact]
+	public void AnImageSavedUnderTheDataPathIsTakenBeforeTheOneInResources()
+	{
+		TestScene.Reset();
+		TestScene.StartApp();
+		Sprite tSprite = null;
+		GlobalValues.GetImage("Default/whiteimage.png", s => tSprite = s);
+		Assert.True(EngineLoop.StepUntil(() => tSprite != null));
+		Assert.Equal(4, tSprite.texture.width);
+
+		string tSaved = Path.Combine(COptions.Inst.dataPath, GlobalValues.FilePathToLocal("Default/whiteimage.png"));
+		Directory.CreateDirectory(Path.GetDirectoryName(tSaved));
+		File.WriteAllBytes(tSaved, new Texture2D(8, 8).EncodeToPNG());
+		tSprite = null;
+		GlobalValues.GetImage("Default/whiteimage.png", s => tSprite = s);
+		Assert.True(EngineLoop.StepUntil(() => tSprite != null));
+		Assert.Equal(8, tSprite.texture.width);
+	}
 }
