@@ -79,4 +79,29 @@ public class CacheTests
 		Assert.True(EngineLoop.StepUntil(() => tSprite != null));
 		Assert.Equal(8, tSprite.texture.width);
 	}
+
+	// An image that the app ships with its meta is asked for with the meta's ETag: the server answers 304 and the
+	// file saved from the first download stays as it is.
+	[Fact]
+	public void ASecondDownloadAnsweredNotModifiedKeepsTheSavedFile()
+	{
+		TestScene.LoadedCourse();
+		string tSaved = Path.Combine(COptions.Inst.dataPath, GlobalValues.FilePathToLocal("u1_portada.png"));
+		string tShipped = Path.Combine(Application.dataPath, "Resources", GlobalValues.FilePathToLocal("u1_portada.png.meta.json"));
+		Directory.CreateDirectory(Path.GetDirectoryName(tShipped));
+		File.Copy(CConnection.ImageMetaFilePath(tSaved), tShipped);
+		try
+		{
+			DateTime tWritten = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			File.SetLastWriteTimeUtc(tSaved, tWritten);
+			bool tDone = false;
+			CConnection.Inst.StartCoroutine(CConnection.Inst.ConnectionGetImage("u1_portada.png", s => tDone = true, true));
+			Assert.True(EngineLoop.StepUntil(() => tDone));
+			Assert.Equal(tWritten, File.GetLastWriteTimeUtc(tSaved));
+		}
+		finally
+		{
+			File.Delete(tShipped);
+		}
+	}
 }
