@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -102,6 +103,34 @@ public class CacheTests
 		finally
 		{
 			File.Delete(tShipped);
+		}
+	}
+
+	// Courses that the app ships under Resources/courses are listed with the downloaded ones; a downloaded course
+	// takes the place of a shipped one of the same id.
+	[Fact]
+	public void CoursesShippedInResourcesAreListedAndADownloadedOneTakesThePlaceOfItsId()
+	{
+		CCourse tCourse = TestScene.LoadedCourse();
+		string tDownloaded = Path.Combine(COptions.Inst.dataPath, CCourseRetriever.COURSES_FOLDER, tCourse.id.ToString());
+		string tShipped = Path.Combine(Application.dataPath, "Resources", CCourseRetriever.COURSES_FOLDER);
+		Directory.CreateDirectory(tShipped);
+		try
+		{
+			foreach (int tId in new[] { tCourse.id, tCourse.id + 1 })
+			{
+				CCourse tOld = JsonUtility.FromJson<CCourse>(File.ReadAllText(tDownloaded + ".json"));
+				tOld.id = tId;
+				tOld.title = "Curso incluido " + tId;
+				File.WriteAllText(Path.Combine(tShipped, tId + ".json"), JsonUtility.ToJson(tOld));
+				File.Copy(tDownloaded + ".meta.json", Path.Combine(tShipped, tId + ".meta.json"));
+			}
+			CCourse[] tLocal = CCourseRetriever.GetLocalCourses();
+			Assert.Equal(new[] { tCourse.title, "Curso incluido " + (tCourse.id + 1) }, tLocal.OrderBy(c => c.id).Select(c => c.title));
+		}
+		finally
+		{
+			Directory.Delete(tShipped, true);
 		}
 	}
 }
