@@ -97,7 +97,7 @@ public class GridStretcher : MonoBehaviour
 
             if (_keepRatio)
             {
-                width *= _ratio;
+                width = height * _ratio;
             }
 
             _grid.cellSize = new Vector2(width, height);

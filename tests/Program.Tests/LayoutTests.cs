@@ -6,7 +6,8 @@ using Xunit;
 
 public class LayoutTests
 {
-	// Three rows and their gaps fill the 300-high grid; capped at 80, the padding above and below takes the rest.
+	// Three rows and their gaps fill the 300-high grid; capped at 80, the padding above and below takes the rest;
+	// kept at ratio 2, the cells stay 160 x 80 however often the grid is resized.
 	[Fact]
 	public void GridStretcherRowsFillTheAreaAndCappedRowsAreCentered()
 	{
@@ -25,6 +26,12 @@ public class LayoutTests
 		EngineLoop.Step();
 		Assert.Equal(80, tGrid.cellSize.y);
 		Assert.Equal(400, tGrid.padding.top + 3 * 80 + 20 + tGrid.padding.bottom);
+		tStretcher.Set("_keepRatio", true).Set("_ratio", 2f);
+		tGo.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 430);
+		EngineLoop.Step();
+		tGo.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 400);
+		EngineLoop.Step();
+		Assert.Equal(new Vector2(160, 80), tGrid.cellSize);
 	}
 
 	// A bottom bar 80 high raises the panel's bottom edge by 80, under a top bar 50 high.
