@@ -594,6 +594,7 @@ public class CBook : MonoBehaviour
 	{
 		GlobalValues.afterSearchButtons = false;
 		ResumePagination();
+		ResumePageUpdate();
 		_afterSearchPanel.Hide();
 		_pageScroll.EnableScrolling();
 		CBookMenu.Inst.EnableMenuButton();

@@ -212,10 +212,11 @@ public class BookTests
 	}
 
 	// The book of the course's first unit. With aPage, the course lists another unit before it and the unit's second
-	// page is aPage, where the book opens (as it does back from a game or a search).
-	internal static CBook OpenBook(string aPage = null)
+	// page is aPage, where the book opens (as it does back from a game or, with aFromSearch, a search).
+	internal static CBook OpenBook(string aPage = null, bool aFromSearch = false)
 	{
 		CCourse tCourse = TestScene.LoadedCourse();
+		GlobalValues.afterSearchButtons = aFromSearch;
 		if (aPage != null)
 		{
 			tCourse.units = new[] { new CCourse.Unit(null), GlobalValues.currentUnit };
@@ -395,6 +396,19 @@ public class BookTests
 		EngineLoop.Step(1);
 		Input.SetMouseButton(0, false);
 		Assert.True(EngineLoop.StepUntil(() => tBook.paginator.currentPage == 0 && !tBook.PageIsMoving()));
+	}
+
+	// Arrived from a search, the reader stays on the page: its time counts again.
+	[Fact]
+	public void ArrivedFromASearchTheReaderStaysOnThePageAndItsTimeCounts()
+	{
+		CBook tBook = OpenBook(OwnPage, true);
+		Assert.True(EngineLoop.StepUntil(() => !tBook.paginator.IsRunning()));
+		tBook.StayFromSearch();
+		TemplateBase tPage = tBook.GetCurrentPage();
+		float tSpent = (float)tPage.Get("_timeSpent");
+		EngineLoop.Step(10);
+		Assert.True((float)tPage.Get("_timeSpent") > tSpent);
 	}
 
 	// The URL that the app opens while aAction runs, or null.
