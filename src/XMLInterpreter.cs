@@ -222,8 +222,7 @@ public class XMLInterpreter : MonoBehaviour
 
         foreach (HtmlNode node in all)
         {
-            HtmlTextNode newNode = aDoc.CreateTextNode(node.InnerHtml);
-            node.ParentNode.ReplaceChild(newNode, node);
+            node.ParentNode.RemoveChild(node, true);
         }
     }
 }

@@ -197,9 +197,9 @@ public class BookTests
 		return tPrefabs;
 	}
 
-	// A page of the reader's own: h2; p with a page link, bold and italic; an image, and one that does not exist;
+	// A page of the reader's own: h2; p with a page link in nested spans, bold and italic; an image, and one that does not exist;
 	// three tabs; an animation without frames; a word complete; a touch image with one hotspot; a narration without a clip.
-	internal const string OwnPage = "<h2>Mi página</h2><p>Vuelve a <a href=\"pag:1\">la portada</a> con <strong>negrita</strong> y <em>cursiva</em>.</p><img src=\"u1_portada.png\"/><img src=\"no_existe.png\"/>"
+	internal const string OwnPage = "<h2>Mi página</h2><p><span>Vuelve a <span><a href=\"pag:1\">la portada</a></span></span> con <strong>negrita</strong> y <em>cursiva</em>.</p><img src=\"u1_portada.png\"/><img src=\"no_existe.png\"/>"
 		+ "<tabs><button src=\"u1_tab_dia.png\">Uno</button><button src=\"u1_tab_noche.png\">Dos</button><button src=\"u1_tab_dia.png\">Tres</button></tabs><animation images=\"u1_anim_1.png,u1_anim_2.png\"></animation>"
 		+ "<wordcomplete extra=\"perro\">El [gato] duerme.</wordcomplete><touch src=\"u1_granja.png\"><button text=\"El gato\" x=\"8\" y=\"8\" width=\"4\" height=\"4\">u1_gato.png</button></touch><narration></narration>";
 
