@@ -136,7 +136,10 @@ public class CAnimationElement : TextElement {
                 int i = DEFAULT_LENGTH;
                 for (int j = 0; j < len; j++)
                 {
-                    int.TryParse(temp[j], out i);
+                    if (!int.TryParse(temp[j], out i))
+                    {
+                        i = DEFAULT_LENGTH;
+                    }
                     tLengths[j] = i;
                 }
                 //si quedaron menos, se rellenan con el ultimo valor
@@ -248,7 +251,7 @@ public class CAnimationElement : TextElement {
             aMinWWidth = Screen.height / _canvas.scaleFactor;
         }
         float tAspectRatio = -1;
-        for (int i = 1; i < _frames.Length; i++)
+        for (int i = 0; i < _frames.Length; i++)
         {
             Sprite tSprite = _frames[i].sprite;
             if (tSprite != null)

@@ -369,11 +369,15 @@ public class BookTests
 
 	// The book opens on a page of the reader's own though its narration has no clip, and builds each element without a
 	// fault: the touch image has its own hotspot only, three tabs take two rows, a missing image shows the placeholder,
-	// the animation without frames shows each image for the default time. Its page link turns to the page it names.
+	// the animations without frames or with frames that do not parse show each image for the default time, and a wide
+	// first frame sets the height. Its page link turns to the page it names.
 	[Fact]
 	public void APageOfTheReadersOwnShowsEachElementAndItsLinkTurnsToThePageItNames()
 	{
-		CBook tBook = OpenBook(OwnPage);
+		TestScene.Reset();
+		System.IO.Directory.CreateDirectory(Application.streamingAssetsPath + "/assets");
+		System.IO.File.WriteAllBytes(Application.streamingAssetsPath + "/assets/u1_ancho.png", new Texture2D(16, 8).EncodeToPNG());
+		CBook tBook = OpenBook(OwnPage + "<animation images=\"u1_ancho.png,u1_anim_1.png\" frames=\"x\"></animation>");
 		TemplateBase tPage = tBook.GetCurrentPage();
 		Assert.Equal(1, tBook.paginator.currentPage);
 		Assert.Single((Array)tPage.GetComponentInChildren<CTouchElement>().Get("_buttons"));
@@ -385,11 +389,15 @@ public class BookTests
 		Assert.NotNull(tMissing);
 		Assert.Same(GlobalValues.MissingImage, tMissing);
 
-		CAnimationElement tAnimation = tPage.GetComponentInChildren<CAnimationElement>();
-		tAnimation.TogglePlay();
-		float tStart = Time.time;
-		Assert.True(EngineLoop.StepUntil(() => (int)tAnimation.Get("_curFrameNum") == 1));
-		Assert.InRange(Time.time - tStart, 0.041f, 0.1f);
+		CAnimationElement[] tAnimations = tPage.GetComponentsInChildren<CAnimationElement>();
+		foreach (CAnimationElement tAnimation in tAnimations)
+		{
+			tAnimation.TogglePlay();
+			float tStart = Time.time;
+			Assert.True(EngineLoop.StepUntil(() => (int)tAnimation.Get("_curFrameNum") == 1));
+			Assert.InRange(Time.time - tStart, 0.041f, 0.1f);
+		}
+		Assert.Equal(8f, ((RectTransform)tAnimations[1].transform).sizeDelta.y);
 
 		Input.mousePosition = LinkPoint(tPage.GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>());
 		Input.SetMouseButton(0, true);
