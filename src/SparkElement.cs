@@ -110,7 +110,7 @@ public class SparkElement : TextElement {
     public override void OnPageShow() {
         print("Spark OnPageShow");
         critterAnimator.Rebind();
-        critterAnimator.SetBool("show", false);
+        critterAnimator.SetBool("show", shown);
         textContainer.gameObject.SetActive(true);
         onCurrentPage = true;
     }
@@ -122,6 +122,10 @@ public class SparkElement : TextElement {
         critterAnimator.SetBool("show", false);
         textContainer.Hide(true);
         textContainer.gameObject.SetActive(false);
+        if (shown) {
+            sparkBackgroundButton.onClick.RemoveListener(OnClick);
+            FreezeAppSpark(shown);
+        }
         shown = false;
         onCurrentPage = false;
     }

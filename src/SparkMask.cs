@@ -1,5 +1,5 @@
 /*
- * Each frame the cursor is over this object's collider, calls OnPageShow on the SparkElement found
+ * When the cursor enters this object's collider, calls OnPageShow on the SparkElement found
  * on its grandparent.
  */
 using UnityEngine;
@@ -13,7 +13,7 @@ public class SparkMask : MonoBehaviour
         sparkElement = transform.parent.parent.GetComponent<SparkElement>();
     }
 
-    void OnMouseOver ()
+    void OnMouseEnter ()
     {
         sparkElement.OnPageShow();
     }

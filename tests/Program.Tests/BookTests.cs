@@ -313,8 +313,17 @@ public class BookTests
 		TMP_Text tParagraph = tBook.GetCurrentPage().GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>();
 		Assert.Equal("https://example.org/granja", OpenedUrl(() => tParagraph.GetComponent<LinkOpener>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = LinkPoint(tParagraph) })));
 
-		// The spark's tip holds the pages until its background is touched.
-		tBook.GetCurrentPage().GetComponentInChildren<SparkElement>().OnClick();
+		// The spark's tip holds the pages until its background is touched; the cursor resting on it leaves it open,
+		// and left with the page and opened again it closes with one touch.
+		SparkElement tSpark = tBook.GetCurrentPage().GetComponentInChildren<SparkElement>();
+		tSpark.OnClick();
+		GameObject tMask = Scenes.Ui("Hit", ((Canvas)tSpark.Get("mask")).transform).AddComponent<SparkMask>().gameObject;
+		EngineLoop.Step(1);
+		tMask.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+		for (int i = 0; i < 3; i++) tMask.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
+		Assert.True(((Dictionary<int, bool>)tSpark.Get("critterAnimator").Get("m_Bools"))[Animator.StringToHash("show")]);
+		tBook.GetCurrentPage().GetComponent<XMLInterpreter>().SendMsg("OnPageLeave");
+		tSpark.OnClick();
 		tBook.OnNext();
 		EngineLoop.Step(30);
 		Assert.Equal(0, tBook.paginator.currentPage);
