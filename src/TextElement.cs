@@ -28,13 +28,13 @@ public class TextElement : MonoBehaviour {
 
     protected virtual void Awake() {
         MobileEvents.AddOnScreenSizeChange(ApplyFont);
-        ApplyFont();
         if (_text == null && _tmp == null) {
             _text = GetComponent<Text>();
             if (_text == null) {
                 _tmp = GetComponent<TMPro.TextMeshProUGUI>();
             }
         }
+        ApplyFont();
         _transform = transform as RectTransform;
         _canvas = GetComponentInParent<Canvas>();
     }

@@ -486,6 +486,12 @@ public class BookTests
 		GlobalValues.ModifyFontSize(2);
 		GlobalValues.SetSmallCaps(true);
 		Assert.Equal((Color.white, Color.black, 14f, FontStyles.SmallCaps), (tParagraph.color, tBackground.color, tParagraph.fontSize, tParagraph.fontStyle));
+		// A text element whose text is not set in its prefab finds its own and takes the font at once.
+		GameObject tText = TestScene.Inactive("Text");
+		TextMeshProUGUI tTmp = tText.AddComponent<TextMeshProUGUI>();
+		tText.AddComponent<TextElement>().Set("_fontLandscape", ((FontData[])GlobalValues.Inst.Get("_contentFontDatas"))[0]);
+		tText.SetActive(true);
+		Assert.Equal(14f, tTmp.fontSize);
 	}
 
 	// Releasing the sequence's slider snaps it to the nearest image and lights the pointers up to it.
