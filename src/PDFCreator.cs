@@ -216,7 +216,7 @@ public class PDFCreator
         var image = paragraph.AddImage(imagePath);
         image.LockAspectRatio = true;
 
-        if (pWidth > pHeight && pWidth > 555)//ancho > largo e imagen supera los limites de la hoja
+        if (pWidth > 555 && pWidth * 802 >= pHeight * 555)//ancho supera el limite de la hoja en mayor proporcion que el largo
         {
             image.Width = 555;
 

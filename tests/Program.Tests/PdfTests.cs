@@ -34,6 +34,17 @@ public class PdfTests
 			Assert.Equal("Los animales de la granja Los animales de la granja En la granja viven muchos animales. El gato duerme al sol y la vaca da leche. Lee más en este enlace y busca la palabra granja.", tText);
 			Assert.Equal(new[] { "Segoe WP", "Segoe WP,Bold" }, new[] { "viven", "muchos" }.Select(t => tPdf.GetPage(1).GetWords().First(w => w.Text == t).Letters[0].FontName.Split('+').Last()));
 		}
+
+		// An image taller than wide but wider than the page takes the page's printable width.
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "assets"));
+		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "assets", "alta.png"), new Texture2D(600, 700).EncodeToPNG());
+		PDFCreator tCreator = new PDFCreator("Alta", "EDU");
+		tCreator.AddImage("alta.png");
+		tCreator.CreatePDF(Path.Combine(TestScene.Folder, "alta.pdf"));
+		using (PdfDocument tPdf = PdfDocument.Open(Path.Combine(TestScene.Folder, "alta.pdf")))
+		{
+			Assert.Equal(555, tPdf.GetPage(1).GetImages().Single().Bounds.Width, 1);
+		}
 	}
 
 	// The whole book goes to the desktop as its unit (the course's second), a missing image as the blank placeholder.
