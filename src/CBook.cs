@@ -508,6 +508,8 @@ public class CBook : MonoBehaviour
 		string fileName = CStrings.RemoveSpecialCharacters(_currentPage.pageTitle);
 		StandaloneFileBrowser.SaveFilePanelAsync("Guardar Pagina de la unidad", folder, fileName, "pdf", (path)=> {
 			Debug.Log("Path: "+path);
+			if (string.IsNullOrEmpty(path))
+				return;
 			PDFCreator tPDF = new PDFCreator(_currentPage.pageTitle, "EDU");
 			_currentPage.CreatePDF(tPDF).CreatePDF(path);
 		});
