@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using HtmlAgilityPack;
 using UnityEngine;
 
@@ -189,7 +190,8 @@ public class XMLInterpreter : MonoBehaviour
         if (all == null)
             return;
 
-        foreach (HtmlNode node in all)
+        // the inner ones first, so an outer one takes their colors as text
+        foreach (HtmlNode node in all.Reverse())
         {
             HtmlAttribute colorAttribute = node.Attributes["color"];
             if (colorAttribute != null)
