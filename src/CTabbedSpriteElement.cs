@@ -119,7 +119,7 @@ public class CTabbedSpriteElement : TextElement {
 
         float tRatio = -1;
 
-        for (int i = 1; i < _sprites.Length; i++) {
+        for (int i = 0; i < _sprites.Length; i++) {
             Sprite item = _sprites[i];
             if (item != null) {
                 if (item.rect.width < tMinHeight) {
@@ -135,8 +135,8 @@ public class CTabbedSpriteElement : TextElement {
         if (tRatio <= 0)
             tRatio = 1;
 
-        // The image height is worked out as in the sequence element, and the grid height is added
-        // below it.
+        // The image height is worked out as in the sequence element, the base image counted too, and
+        // the grid height is added below it.
         _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinHeight / tRatio + newHeight);
 
 
