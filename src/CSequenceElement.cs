@@ -204,8 +204,7 @@ public class CSequenceElement : TextElement
 
         tMinHeight -= _barHeight;
 
-        // The scan starts at index 1, so the first image's size does not take part.
-        for (int i = 1; i < _sprites.Length; i++) {
+        for (int i = 0; i < _sprites.Length; i++) {
             Sprite item = _sprites[i];
             if (item != null) {
                 if (item.rect.width < tMinHeight) {

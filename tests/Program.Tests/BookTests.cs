@@ -379,15 +379,15 @@ public class BookTests
 	// The book opens on a page of the reader's own though its narration has no clip, and builds each element without a
 	// fault: the touch image has its own hotspot only, three tabs take two rows, a missing image shows the placeholder,
 	// the animations without frames or with frames that do not parse show each image for the default time, and a wide
-	// first frame sets the height, as a wide base image does for tabs; a color within a color keeps both. Its page link
-	// turns to the page it names.
+	// first frame sets the height, as a wide base image does for tabs and a wide first image for a sequence; a color
+	// within a color keeps both. Its page link turns to the page it names.
 	[Fact]
 	public void APageOfTheReadersOwnShowsEachElementAndItsLinkTurnsToThePageItNames()
 	{
 		TestScene.Reset();
 		System.IO.Directory.CreateDirectory(Application.streamingAssetsPath + "/assets");
 		System.IO.File.WriteAllBytes(Application.streamingAssetsPath + "/assets/u1_ancho.png", new Texture2D(16, 8).EncodeToPNG());
-		CBook tBook = OpenBook(OwnPage + "<animation images=\"u1_ancho.png,u1_anim_1.png\" frames=\"x\"></animation><tabs src=\"u1_ancho.png\"><button src=\"u1_tab_dia.png\">Uno</button></tabs><p><font color=\"#0000aa\">Azul <font color=\"#aa0000\">y rojo</font></font></p>");
+		CBook tBook = OpenBook(OwnPage + "<animation images=\"u1_ancho.png,u1_anim_1.png\" frames=\"x\"></animation><tabs src=\"u1_ancho.png\"><button src=\"u1_tab_dia.png\">Uno</button></tabs><sequence images=\"u1_ancho.png,u1_anim_1.png\"></sequence><p><font color=\"#0000aa\">Azul <font color=\"#aa0000\">y rojo</font></font></p>");
 		TemplateBase tPage = tBook.GetCurrentPage();
 		Assert.Equal(1, tBook.paginator.currentPage);
 		Assert.Single((Array)tPage.GetComponentInChildren<CTouchElement>().Get("_buttons"));
@@ -410,6 +410,7 @@ public class BookTests
 		Assert.Equal(8f, ((RectTransform)tAnimations[1].transform).sizeDelta.y);
 		CTabbedSpriteElement tWideTabs = tPage.GetComponentsInChildren<CTabbedSpriteElement>()[1];
 		Assert.Equal(8f + tGrid.cellSize.y, ((RectTransform)tWideTabs.transform).sizeDelta.y);
+		Assert.Equal(8f, ((RectTransform)tPage.GetComponentInChildren<CSequenceElement>().transform).sizeDelta.y);
 		Assert.Equal("<color=#0000aa>Azul <color=#aa0000>y rojo</color></color>", tPage.GetComponent<XMLInterpreter>().Elements.Last().Content);
 
 		Input.mousePosition = LinkPoint(tPage.GetComponent<XMLInterpreter>().Elements[1].GetComponent<TMP_Text>());
