@@ -744,8 +744,9 @@ public class CConnection : MonoBehaviour, IDownloader
 
 
     public void AuthConnection(string aURL, Dictionary<string, string> aForm, Action<UnityWebRequest> aCallback) {
-        aForm[AUTH_HEADER] = "Bearer " + Token.access_token;
-        StartCoroutine(ConnectionPost(aURL, aForm, aCallback));
+        Dictionary<string, string> tHeaders = new Dictionary<string, string>();
+        tHeaders[AUTH_HEADER] = "Bearer " + Token.access_token;
+        StartCoroutine(ConnectionPostHeaders(aURL, aForm, tHeaders, aCallback));
     }
 
     public void Get(string aURL, System.Action<UnityWebRequest> aCallback) {
@@ -758,9 +759,10 @@ public class CConnection : MonoBehaviour, IDownloader
     public void Post(string aURL, Dictionary<string, string> aForm, Action<UnityWebRequest> aCallback) {
         aForm[CLIENT_ID_HEADER] = _connectionData.client_id;
         aForm[CLIENT_SECRET_HEADER] = _connectionData.client_secret;
-        aForm[AUTH_HEADER] = "Bearer " + Token.access_token;
-        aForm[CONTENT_TYPE_HEADER] = "application/json";
-        StartCoroutine(ConnectionPost(aURL, aForm, aCallback));
+        Dictionary<string, string> tHeaders = new Dictionary<string, string>();
+        tHeaders[AUTH_HEADER] = "Bearer " + Token.access_token;
+        tHeaders[CONTENT_TYPE_HEADER] = "application/json";
+        StartCoroutine(ConnectionPostHeaders(aURL, aForm, tHeaders, aCallback));
     }
 
     public void Put(string aURL, string aBodyData, Action<UnityWebRequest> aCallback)

@@ -179,10 +179,10 @@ public class Req
 
 	public string Header(string name) => Raw.Headers[name];
 
-	// The app sends its Bearer token as a header on GET/PUT and as an "Authorization" form field on POST.
+	// The app sends its Bearer token as a header.
 	public string Bearer()
 	{
-		string auth = Header("Authorization") ?? Field("Authorization");
+		string auth = Header("Authorization");
 		if (auth == null || !auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
 			return null;
 		string token = auth.Substring(7).Trim();
