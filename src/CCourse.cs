@@ -134,7 +134,7 @@ public class CCourse
     }
 
     public void ApplyData(UnityWebRequest aRequest) {
-        if (aRequest.isNetworkError) {
+        if (aRequest.isNetworkError || aRequest.isHttpError) {
             failed = true;
             return;
         }
@@ -313,7 +313,7 @@ public class CCourse
         }
 
         public void ApplyData(UnityWebRequest aRequest) {
-            if (aRequest.isNetworkError) {
+            if (aRequest.isNetworkError || aRequest.isHttpError) {
                 failed = true;
                 return;
             }
@@ -471,10 +471,10 @@ public class CCourse
                     lines = new string[0];
                 }
 
-                contentType = ContentType.TextPopup;
+                contentType = ContentType.Dialogue;
             } else if (ListUtils.Contains(POPUPS, type)) {
                 text = _data[TEXT];
-                contentType = ContentType.Dialogue;
+                contentType = ContentType.TextPopup;
             }
         }
     }
@@ -729,6 +729,8 @@ public class CCourse
                     tList[i] = arr[i].AsInt;
                 }
                 GetGamesList(tList);
+            } else {
+                games = new Game[0];
             }
 
             tNd = _data[PAGES];
@@ -739,6 +741,8 @@ public class CCourse
                     tList[i] = arr[i].AsInt;
                 }
                 GetPagesList(tList);
+            } else {
+                pages = new Page[0];
             }
         }
 
@@ -969,7 +973,7 @@ public class CCourse
                     }
 
                     if (itData[POSITION] != null) {
-                        newItem.position = new Vector2();
+                        newItem.position = new Vector2(itData[POSITION][POS_X].AsFloat, itData[POSITION][POS_Y].AsFloat);
                     }
 
                     var tSlots = itData[SLOTS];

@@ -158,7 +158,7 @@ public class CCourseRetriever {
         int tFinished = 0;
         Action tCallback = () => {
             tFinished++;
-            if (tFinished >= tURL.Count) {
+            if (tFinished >= new HashSet<string>(tURL).Count) {
                 if (aCallback != null)
                 {
                     aCallback();
@@ -292,7 +292,7 @@ public class CCourseRetriever {
     }
 
     private void OnGetCourse(UnityWebRequest aRequest, Action<CCourse> aCallback) {
-        if (aRequest.isNetworkError) {
+        if (aRequest.isNetworkError || aRequest.isHttpError) {
             Debug.LogWarning(aRequest.error);
             IsError = true;
             Error = aRequest.error;

@@ -253,7 +253,7 @@ public class CGameSave
 	{
 		public CGameSave.GameData GetData(int unit, int game)
 		{
-			return CGameSave.initDictFor<int, CGameSave.GameData>(CGameSave.initDictFor<int, Dictionary<int, CGameSave.GameData>>(this.games, unit), game);
+			return CGameSave.initDictFor<int, CGameSave.GameData>(CGameSave.initDictFor<int, Dictionary<int, CGameSave.GameData>>(this.games ??= new Dictionary<int, Dictionary<int, CGameSave.GameData>>(), unit), game);
 		}
 
 		public Dictionary<int, Dictionary<int, CGameSave.GameData>> games = new Dictionary<int, Dictionary<int, CGameSave.GameData>>();

@@ -189,7 +189,7 @@ public class SaveData
 
         public void setVocabularyData(int id, VocabularyData data)
         {
-            int index = vocabulary.FindIndex(v => v.id == id);
+            int index = Vocabulary.FindIndex(v => v.id == id);
             if (index >= 0)
             {
                 Vocabulary[index] = data;

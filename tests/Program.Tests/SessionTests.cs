@@ -71,6 +71,7 @@ public class SessionTests
 		SaveData.PageData tPage = new SaveData.PageData { seenOnce = true, timeSpent = 12.5f };
 		tPage.setVocabularyData(4, new SaveData.VocabularyData { id = 4, positions = { new Vector2(1f, 2f) }, drops = { 3 } });
 		SaveData.Inst.SetData(1, 2, tPage);
+		SaveData.Inst.SetData(1, 3, new SaveData.PageData { vocabulary = null });
 		SaveData.Inst.nightMode = true;
 		SaveData.Save();
 		CGameSave.Inst.ttData.Deck[0] = 7;
@@ -85,5 +86,44 @@ public class SessionTests
 		Assert.Equal(3, tKept.vocabularyDataForId(4).drops[0]);
 		Assert.Equal(7, CGameSave.Inst.ttData.Deck[0]);
 		Assert.Equal(3, CGameSave.Inst.GameScore(1, 3));
+		// A page kept without its vocabulary list takes one, and games kept as null count no stars.
+		SaveData.Inst.GetData(1, 3).setVocabularyData(5, new SaveData.VocabularyData { id = 5 });
+		Assert.Equal(5, SaveData.Inst.GetData(1, 3).vocabularyDataForId(5).id);
+		CGameSave.Inst.saves[CConnection.UserProfile.id].games = null;
+		Assert.Equal(0, CGameSave.Inst.TotalScore());
+	}
+
+	// Each part of a course reads its own fields; an answer with an error status fails its download, and a
+	// teacher whose two course lists are one address gets them once.
+	[Fact]
+	public void CourseDataIsReadIntoItsPartsAndErrorStatusesFailTheirDownloads()
+	{
+		TestScene.SaveSession("profesora", "profe123");
+		CCourse.ExtraContent tDialogue = new CCourse.ExtraContent(CConnection.Inst);
+		tDialogue.ApplyData(SimpleJSON.JSON.Parse("{\"type\": \"dialogue\", \"lines\": [{\"line\": \"Hola\"}]}"));
+		CCourse.ExtraContent tPopup = new CCourse.ExtraContent(CConnection.Inst);
+		tPopup.ApplyData(SimpleJSON.JSON.Parse("{\"type\": \"curiosity\", \"text\": \"Dato\"}"));
+		Assert.Equal(CCourse.ExtraContent.ContentType.Dialogue, tDialogue.contentType);
+		Assert.Equal(CCourse.ExtraContent.ContentType.TextPopup, tPopup.contentType);
+		CCourse.Game tGame = new CCourse.Game(CConnection.Inst);
+		tGame.ApplyData(SimpleJSON.JSON.Parse("{\"items\": [{\"position\": {\"x\": 3, \"y\": 4}}]}"));
+		Assert.Equal(new Vector2(3f, 4f), tGame.items[0].position);
+		CCourse.Unit tUnit = new CCourse.Unit(CConnection.Inst);
+		tUnit.ApplyData(SimpleJSON.JSON.Parse("{\"id\": 9}"));
+		Assert.True(tUnit.Loaded);
+		Assert.False(tUnit.Failed());
+
+		CCourse.Page tPage = new CCourse.Page(CConnection.Inst);
+		CConnection.Inst.Get(CConnection.Inst.PageUrl(999), r => tPage.ApplyData(r));
+		CCourse tMissing = new CCourse(CConnection.Inst) { id = 999 };
+		tMissing.ReDownload();
+		CCourse tCourse = null;
+		bool tAnswered = false;
+		CCourseRetriever.Inst.GetCourse(999, c => { tCourse = c; tAnswered = true; });
+		typeof(CConnection).GetField("_coursesAsTeacherDir", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, CConnection.CoursesAsStudentDir);
+		bool tListed = false;
+		CCourseRetriever.Inst.GetAssignedCourses(() => tListed = true, null, null);
+		Assert.True(EngineLoop.StepUntil(() => tPage.failed && tMissing.failed && tAnswered && tListed));
+		Assert.Null(tCourse);
 	}
 }
