@@ -98,6 +98,7 @@ public class CacheManager : MonoBehaviour {
             } else {
                 filename = GetFileName(aUrl);
             }
+            filename = _data.Count + "_" + filename; // Urls may end in the same file name
 
             CacheData nData = new CacheData() { // Store nData on file map
                 url = aUrl,

@@ -383,7 +383,7 @@ public class GlobalValues : MonoBehaviour
                     aDone();
             });
         }
-        if (tSteps >= tTotal)
+        if (tTotal == 0)
             aDone();
     }
     IEnumerator downloadImagesCoroutine(List<string> list, Action stepCallback)
@@ -534,9 +534,9 @@ public class GlobalValues : MonoBehaviour
             }
             else if (aThumbnail) //If thumbnail does not exist then download the image and generate it
             {
-                yield return GetImage(aName, (tSprite) => {
-                    GetImage(aName, aCallback, true);
-                }, false);//this will generate the thumbnail now
+                yield return Inst.StartCoroutine(CConnection.Inst.ConnectionGetImage(aName, (tSprite) => {
+                    GetImage(aName, aCallback, FileInDisk(aName, out _));
+                }, true));//this will generate the thumbnail now, or give the image when it could not be downloaded
             }
             else
             {

@@ -79,6 +79,12 @@ public class CacheTests
 		GlobalValues.GetImage("Default/whiteimage.png", s => tSprite = s);
 		Assert.True(EngineLoop.StepUntil(() => tSprite != null));
 		Assert.Equal(8, tSprite.texture.width);
+
+		// A thumbnail of a served image that is not saved yet comes once the image is downloaded.
+		Sprite tThumb = null;
+		GlobalValues.GetImage("u1_portada.png", s => tThumb = s, true);
+		Assert.True(EngineLoop.StepUntil(() => tThumb != null));
+		Assert.True(File.Exists(Path.Combine(COptions.Inst.dataPath, GlobalValues.FilePathToLocal("u1_portada.png"))));
 	}
 
 	// An image that the app ships with its meta is asked for with the meta's ETag: the server answers 304 and the
@@ -99,11 +105,46 @@ public class CacheTests
 			CConnection.Inst.StartCoroutine(CConnection.Inst.ConnectionGetImage("u1_portada.png", s => tDone = true, true));
 			Assert.True(EngineLoop.StepUntil(() => tDone));
 			Assert.Equal(tWritten, File.GetLastWriteTimeUtc(tSaved));
+			// The course's images, all saved, end their download once.
+			foreach (string i in CCourseRetriever.GetAllImages(GlobalValues.currentCourse).Select(GlobalValues.FilePathToLocal))
+			{
+				if (!File.Exists(Path.Combine(COptions.Inst.dataPath, i))) File.WriteAllBytes(Path.Combine(COptions.Inst.dataPath, i), new Texture2D(4, 4).EncodeToPNG());
+			}
+			int tEnded = 0;
+			GlobalValues.DownloadCoursesImages(new[] { GlobalValues.currentCourse }, t => { }, null, () => tEnded++);
+			EngineLoop.StepUntil(() => false, 1f);
+			Assert.Equal(1, tEnded);
 		}
 		finally
 		{
 			File.Delete(tShipped);
 		}
+	}
+
+	// Two addresses whose paths end in the same file name keep their textures apart in the cache.
+	[Fact]
+	public void TexturesOfTwoAddressesEndingInTheSameFileNameAreCachedApart()
+	{
+		TestScene.Reset();
+		TestScene.StartApp();
+		string[] tUrls = new string[2];
+		for (int i = 0; i < tUrls.Length; i++)
+		{
+			string tFile = Path.Combine(TestScene.Folder, "site" + i, "image.png");
+			Directory.CreateDirectory(Path.GetDirectoryName(tFile));
+			File.WriteAllBytes(tFile, new Texture2D(4 * (i + 1), 4).EncodeToPNG());
+			tUrls[i] = new Uri(tFile).AbsoluteUri;
+			Texture2D tServed = null;
+			CacheManager.LoadTexture(tUrls[i], t => tServed = t);
+			Assert.True(EngineLoop.StepUntil(() => tServed != null));
+			File.Delete(tFile);
+		}
+		int[] tWidths = new int[2];
+		for (int i = 0; i < tUrls.Length; i++)
+		{
+			CacheManager.LoadTexture(tUrls[i], t => tWidths[i] = t.width);
+		}
+		Assert.Equal(new[] { 4, 8 }, tWidths);
 	}
 
 	// Courses that the app ships under Resources/courses are listed with the downloaded ones; a downloaded course
