@@ -177,6 +177,11 @@ public class Session : MonoBehaviour
 
     public void GetUsersOnSelectedGroup(Action<List<CConnection.Profile>> downloadedCallback, Action onErrorDownload)
     {
+        if (GetSelectedGroup() is null)
+        {
+            onErrorDownload();
+            return;
+        }
         CConnection.Inst.Get
         (
             CConnection.GroupStudentsUrl(GetSelectedGroup().id), 

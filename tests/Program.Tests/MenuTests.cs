@@ -395,6 +395,12 @@ public class MenuTests
 		Assert.Equal("Unidad A. " + tCourse.units[0].title, tBox.Find("Title/TMPHeader").GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal("2/" + tCourse.units[0].games.Length, tBox.Find("Data/Right/FinishedActivities/TMPFinishedActivities").GetComponent<TextMeshProUGUI>().text);
 		Assert.Equal("4/" + tCourse.units[0].games.Length * 3, tBox.Find("Data/Left/Stars/TMPStars").GetComponent<TextMeshProUGUI>().text);
+
+		// Without a group the students are not asked for: the error is reported.
+		CConnection.UserProfile.groups_as_teacher = CConnection.UserProfile.groups_as_student = new int[0];
+		bool tError = false;
+		Session.Instance.GetUsersOnSelectedGroup(u => { }, () => tError = true);
+		Assert.True(tError);
 	}
 
 	[Fact]
