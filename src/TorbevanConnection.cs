@@ -263,6 +263,7 @@ public class TorbevanConnection : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            errorCallback(www.responseCode, www.error);
         }
         else
         {

@@ -8,13 +8,14 @@ using Xunit;
 public class OldLoginTests
 {
 	// The portal connection as a scene would hold it, its addresses pointed at the server replacement's portal.
-	private static (long, string) PortalLogin(string aUser, string aPassword)
+	private static (long, string) PortalLogin(string aUser, string aPassword, string aUserInfo = "")
 	{
 		TestScene.Reset();
 		TestScene.StartApp();
 		string tPortal = "http://127.0.0.1:" + TestScene.Port + "/portal";
 		TorbevanConnection tConnection = new GameObject("TorbevanConnection").AddComponent<TorbevanConnection>();
-		tConnection.LoginApiURL = tConnection.UserInfoApiURL = tPortal;
+		tConnection.LoginApiURL = tPortal;
+		tConnection.UserInfoApiURL = tPortal + aUserInfo;
 		(long, string) tError = (0, null);
 		bool tDone = false;
 		tConnection.Login(aUser, aPassword, () => tDone = true, (c, m) => tError = (c, m));
@@ -32,9 +33,10 @@ public class OldLoginTests
 	}
 
 	[Fact]
-	public void AWrongPortalPasswordEndsInThePortalsCode()
+	public void AWrongPortalPasswordOrAFailedTokenRequestEndsInItsCode()
 	{
 		Assert.Equal((401L, "401"), PortalLogin("estudiante.portal", "otra"));
+		Assert.Equal(404L, PortalLogin("docente.portal", "docente123", "/none").Item1);
 	}
 
 	// The older login menu with its content loader, in the main menu scene whose index lists the courses by unit.
