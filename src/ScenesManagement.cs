@@ -246,6 +246,8 @@ public class ScenesManagement : MonoBehaviour
             SceneManager.UnloadSceneAsync(scenesToUnload[i]);
             yield return new WaitForSecondsRealtime(0.05f);
         }
+        if (scenesToUnload.Count == 0)
+            yield return EndLoadingScreen();
     }
 
     void FinishedUnloading(Scene scene)

@@ -64,4 +64,18 @@ public class LoginTests
 		Assert.True(EngineLoop.StepUntil(() => !string.IsNullOrEmpty(tMessage.text)));
 		Assert.Equal("Hay una versión nueva disponible.\nTe recomendamos descargarla ahora.", tMessage.text);
 	}
+
+	// A scene loaded while the loader shows over no other scene ends the loader, so the next change is taken.
+	[Fact]
+	public void ASceneLoadedOverTheLoaderAloneEndsTheLoader()
+	{
+		TestScene.Reset();
+		TestScene.StartApp();
+		SceneManager.LoadScene(ScenesManagement.nameLoadingScene);
+		Assert.True(EngineLoop.StepUntil(() => SceneManager.sceneCount == 1 && SceneManager.GetSceneAt(0).name == ScenesManagement.nameLoadingScene));
+		UILoader.Start(UILoaderComponents.PanelType.PopUp, UILoaderComponents.ContentType.Wheel);
+		ScenesManagement.Instance.GoToLogIn();
+		Assert.True(EngineLoop.StepUntil(() => !(bool)ScenesManagement.Instance.Get("loadingScene") && UILoader.CurrentState == UILoader.UILoaderState.Null));
+		Assert.True(SceneManager.GetSceneByName(ScenesManagement.nameLoginScene).IsValid());
+	}
 }
