@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using DoozyUI;
 using TMPro;
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 public class CLoadContent : MonoBehaviour
@@ -251,7 +252,9 @@ public class CLoadContent : MonoBehaviour
         ShowLoading(_downloadingImgMsg, 0);
         UseFillBar();
 
-        GlobalValues.DownloadImageList(CCourseRetriever.GetAllUnitImages(aUnit), OnProgress, () =>
+        List<string> tImages = CCourseRetriever.GetAllUnitImages(aUnit);
+        _progressTotal = tImages.Count;
+        GlobalValues.DownloadImageList(tImages, OnProgress, () =>
         {
             Screen.sleepTimeout = tTimeout;
             Application.runInBackground = false;

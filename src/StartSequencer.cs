@@ -15,7 +15,10 @@ public class StartSequencer : MonoBehaviour
 		// Desactivar los objetos.
 		for(int i = 0; i < _objects.Length; i++)
 		{
-			_objects[i].SetActive(false);
+			if(_objects[i] != null)
+			{
+				_objects[i].SetActive(false);
+			}
 		}
 
 		StartCoroutine(AwakeSequence());
@@ -33,8 +36,10 @@ public class StartSequencer : MonoBehaviour
 			{
 				Debug.LogError("The object " + i + " is null");
 			}
-
-			tObject.SetActive(true);
+			else
+			{
+				tObject.SetActive(true);
+			}
 
 			yield return null;
 		}
