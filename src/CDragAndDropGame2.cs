@@ -69,7 +69,7 @@ public class CDragAndDropGame2 : GameManager
 		_checked = false;
 		if(_gSpawners == null) _gSpawners = new List<CDNDSpawner>();
 		
-		GlobalValues.GetImage(_data.title, (aSprite)=>{
+		yield return GlobalValues.GetImage(_data.title, (aSprite)=>{
 			_background.sprite = aSprite;
 		});
         //Tamaño del fondo
@@ -93,8 +93,10 @@ public class CDragAndDropGame2 : GameManager
         _gSlots.Clear();
         foreach(CCourse.GameItem lItem in _data.items)
         {
+        	Sprite tItemSprite = null;
+        	yield return GlobalValues.GetImage(lItem.image, (aSprite)=>{ tItemSprite = aSprite; });
         	CDNDSpawner lSpawner = Instantiate(_spawnerPref, _background.transform, false);
-        	GlobalValues.GetImage(lItem.image, (aSprite)=>{ lSpawner.sprite = aSprite; });
+        	lSpawner.sprite = tItemSprite;
 		    lSpawner.SetId(tCount);
 		    Vector2 tPos = lItem.position;
 		    Debug.Log("Pos: " + tPos);

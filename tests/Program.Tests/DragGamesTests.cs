@@ -224,12 +224,14 @@ public class DragGamesTests
 		Assert.Equal(3, EndStars());
 	}
 
-	// Each item's shadow hands out copies to drag onto that item's slots; the extra slot stays empty.
+	// Each item's shadow hands out copies to drag onto that item's slots; the extra slot stays empty. The background
+	// and the items' images are read from their files over frames (no raw copy kept), and still show.
 	[Fact]
 	public void DragAndDropTwoWithEachAnimalOnItsOwnSlotGivesThreeStars()
 	{
 		CDragAndDropGame2 tGame = Start<CDragAndDropGame2>("draganddrop", (g, c) =>
 		{
+			foreach (string f in GlobalValues.GameData.items.Select(i => i.image).Append(GlobalValues.GameData.title)) System.IO.File.Delete(COptions.Inst.dataPath + "/" + GlobalValues.FilePathToLocal(f) + ".raw");
 			Transform tPrefabs = TestScene.Inactive("Prefabs", c).transform;
 			GameObject tItem = Scenes.Ui("Item", tPrefabs, typeof(CanvasGroup), typeof(CSpawnedItem));
 			Scenes.Ui("Image", tItem.transform, typeof(Image));
@@ -241,6 +243,7 @@ public class DragGamesTests
 		foreach (CDNDSpawner s in (System.Collections.Generic.List<CDNDSpawner>)tGame.Get("_gSpawners"))
 		{
 			Assert.NotNull(s.GetComponent<Image>().sprite);
+			Assert.NotNull(s.GetComponentInChildren<CSpawnedItem>().GetComponentInChildren<Image>().sprite);
 			DragTo(s.GetComponentInChildren<CSpawnedItem>().gameObject, tSlots.Single(z => z.GetId() == s.GetId()));
 		}
 		tGame.CheckResult();
