@@ -35,7 +35,7 @@ public class CRawInputTester : MonoBehaviour
         {
             _joystickNum = 0;
         }
-        else if (_joystickNum >= joysticksNames.Length)
+        if (_joystickNum >= joysticksNames.Length)
         {
             _joystickNum = joysticksNames.Length - 1;
         }

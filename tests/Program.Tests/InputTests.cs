@@ -62,6 +62,13 @@ public class InputTests
 		Input.SetKey(KeyCode.Joystick2Button1, false);
 		Input.SetAxis("Joystick2Axis1", 0f);
 		Input.SetJoystickNames();
+		// With no joystick left, the raw panel draws frame after frame without one.
+		int tThrown = 0;
+		Application.LogCallback tLog = (m, t, k) => { if (k == LogType.Exception) tThrown++; };
+		Application.logMessageReceived += tLog;
+		EngineLoop.Step(2);
+		Application.logMessageReceived -= tLog;
+		Assert.Equal(0, tThrown);
 	}
 
 	// With XInput on, the four XInput pads come first, each read through the shared Xbox map: the second pad,
