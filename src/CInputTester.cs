@@ -137,8 +137,8 @@ public class CInputTester : MonoBehaviour
             {
                 
                 axis = axisList[i];
-                // A mapped axis value of 0 or less reads as no axis.
-                isAxis = joystick.GetMap().GetAxis(axis) > 0;
+                // A mapped axis value below 0 reads as no axis.
+                isAxis = joystick.GetMap().GetAxis(axis) >= 0;
                 isButton = joystick.GetButtonKey(axis) != KeyCode.None;
                 GUI.Label(pos, joystick.GetAxisHumanName(axis) + ": " + isAxis.ToString() + " - " + isButton.ToString());
                 pos.y += LINE_HEIGHT;

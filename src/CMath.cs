@@ -252,10 +252,10 @@ public class CMath{
     public static void Shuffle<T>(ref T[] aList) {
         int randomIndex;
         T temp;
-        // Swaps each position with a random position anywhere in the array, possibly itself,
-        // permuting it in place.
+        // Swaps each position with a random position at or after it, possibly itself,
+        // permuting it in place with every order equally likely.
         for (int i = 0; i < aList.Length; i++) {
-            randomIndex = RandInt(0, aList.Length - 1);
+            randomIndex = RandInt(i, aList.Length - 1);
             temp = aList[randomIndex];
             aList[randomIndex] = aList[i];
             aList[i] = temp;
