@@ -171,7 +171,6 @@ public class CMultipleChoice2Manager : GameManager {
             Debug.Log("NEXT QUESTION");
             _loadingPanel.gameObject.SetActive(true);
             _loadingPanel.Show();
-            _blockAnswer = false;
         }
         else {
             SetState(State.EndGame);
@@ -197,6 +196,7 @@ public class CMultipleChoice2Manager : GameManager {
 
     public void SetCurrentOptionValue(bool aValue) {
         if (_blockAnswer) return;
+        _blockAnswer = true;
         GlobalValues.ExecuteNextFrame(() => {
             CMultipleChoiceOption tOption = _options[_currentOption];
             if (tOption.IsCorrect() == aValue) {
@@ -244,6 +244,7 @@ public class CMultipleChoice2Manager : GameManager {
             if (!_answered.Contains(tPos)) {
                 _options[tPos].PlayShow(0, null);
                 _currentOption = tPos;
+                _blockAnswer = false;
                 return true;
             }
         }

@@ -370,6 +370,8 @@ public class GamesTests
 			Assert.Equal(tItem.correct.Select(i => tItem.options[i]).OrderBy(t => t), tOptions.Where(o => o.IsCorrect()).Select(o => o._text.text).OrderBy(t => t));
 			CMultipleChoiceOption tOption = tOptions[(int)tGame.Get("_currentOption")];
 			tGame.ButtonOption(tOption.IsCorrect() != tWrong);
+			// A second press in the same frame counts once.
+			tGame.ButtonOption(tOption.IsCorrect() != tWrong);
 			tWrong = false;
 			Assert.True(EngineLoop.StepUntil(() => !tGame.buttonsEnabled));
 		}
