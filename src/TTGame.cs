@@ -416,11 +416,11 @@ public class TTGame : MonoBehaviour
     {
         int tCount = boardSlots.Sum(slot => slot.Card.Owner == Deck1 ? 1 : 0);
         int tPlayer = 0;
-        if (tCount > (boardSlots.Count/2))
+        if (tCount > (boardSlots.Count/2f))
         {
             tPlayer = 1;
         }
-        else if (tCount < (boardSlots.Count / 2))
+        else if (tCount < (boardSlots.Count / 2f))
         {
             tPlayer = -1;
         }
