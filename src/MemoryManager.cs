@@ -118,7 +118,7 @@ public class MemoryManager : GameManager
                     - _gameArea.bounds.extents
                     + new Vector3(
                         _border + breakX * i + _cardSize.x * (i + 0.5f),
-                        _border + breakY * j + _cardSize.x * (j + 0.5f));
+                        _border + breakY * j + _cardSize.y * (j + 0.5f));
             }
         }
     }

@@ -260,8 +260,10 @@ public class GamesTests
 			tOption.Set("_text", Child<TextMeshPro>("Text", tOption.gameObject)).transform.position = new Vector3(0, -2, 0);
 			tQuestion.AddComponent<QuestionCard>().Set("_frontCard", Child<Transform>("Front", tQuestion)).Set("_backCard", Child<Transform>("Back", tQuestion)).Set("_halfFlipTime", 0.1f)
 				.Set("_image", Child<SpriteRenderer>("Image", tQuestion)).Set("_options", new[] { tOption }).Set("_question", Child<TextMeshPro>("Question", tQuestion));
-			g.Set("_cardPrefab", tCard).Set("_cardsRoot", g.transform).Set("_gameArea", g.Get("_cameraBounds")).Set("_questionCard", tQuestion.GetComponent<QuestionCard>());
+			g.Set("_cardPrefab", tCard).Set("_cardsRoot", g.transform).Set("_gameArea", g.Get("_cameraBounds")).Set("_questionCard", tQuestion.GetComponent<QuestionCard>()).Set("_cardSize", new Vector2(2.5f, 2f));
 		});
+		// Cards 2 high in three rows fit the area 9 high.
+		Assert.All((Vector3[])tGame.Get("_positions"), p => Assert.InRange(p.y, -3.5f, 3.5f));
 		MemoryCard[] tCards = (MemoryCard[])tGame.Get("_cards");
 		int[] tPairs = (int[])tGame.Get("_cardsIndex");
 		Func<string> tGameState = () => tGame.Get("_gameState").ToString();
