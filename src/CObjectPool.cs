@@ -59,6 +59,7 @@ public class CObjectPool<T> where T : MonoBehaviour {
                 T obj;
                 for(int i = 0; i < _objectList.Count; i++) {
                     obj = _objectList[i];
+                    obj.gameObject.SetActive(false);
                     obj.transform.SetParent(_availableRoot);
                     _availableList.Add(obj);
                 }

@@ -211,6 +211,11 @@ public class GamesTests
 			Swipe(tStack.Last(), tStack.Last().IsRight());
 		}
 		Assert.Equal(2, EndStars(GameUI.Inst.CardUnlocked));
+		// The pool started again without a purge takes back a notification handed out, hidden.
+		CObjectPool<NotificationElement> tPool = (CObjectPool<NotificationElement>)tGame.Get("_pool");
+		NotificationElement tOut = tPool.GetObject();
+		tPool.APIInit(((Collider2D)tGame.Get("_gameArea")).transform, false);
+		Assert.False(tOut.gameObject.activeSelf);
 	}
 
 	// The options light up in turn; the scene's button takes the lit one, marked in the right or wrong colour.
