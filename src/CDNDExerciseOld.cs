@@ -283,10 +283,7 @@ public class CDNDExerciseOld : MonoBehaviour
         }
         _excerciseText = aText;
         _description.text = aDescription;
-        if (aDescription == null || aDescription.Trim() == "")
-        {
-            _descriptionContainer.SetActive(false);
-        }
+        _descriptionContainer.SetActive(aDescription != null && aDescription.Trim() != "");
 
         _audioButton.SetActive(false);
         if (aAudio != null && aAudio.Trim() != "")

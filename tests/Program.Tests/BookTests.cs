@@ -373,6 +373,12 @@ public class BookTests
 		tWord.OnEndDrag(tDrag);
 		tExercise.CheckValidityWordCompleteBook();
 		Assert.Equal(1, tExercise.GetCorrects());
+		// One without clause or description hides the description box; the page's, opened again, shows it.
+		GameObject tDescription = (GameObject)tExercise.Get("_descriptionContainer");
+		ActivityButtons.Inst.ShowVocabulary(new Vocabulary.BaseData { Text = "El [gato] duerme." });
+		Assert.False(tDescription.activeSelf);
+		tBook.GetCurrentPage().GetComponentInChildren<CWordCompleteElement>().Show();
+		Assert.True(tDescription.activeSelf);
 		Assert.Empty(s_Thrown);
 	}
 
