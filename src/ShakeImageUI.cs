@@ -52,8 +52,8 @@ public class ShakeImageUI : MonoBehaviour
                     StopShake();
                 }
                 
-                // The color is restored even when no tint was asked for; originalColor then holds
-                // white or the color saved by the last ChangeColor.
+                // The color is restored even when no tint was asked for; originalColor holds the
+                // color saved when the feedback started.
                 image.color = originalColor;
                 isFeedbackActive = false;
             }
@@ -65,6 +65,7 @@ public class ShakeImageUI : MonoBehaviour
         if(!isFeedbackActive){
             elapsed = 0;
             isFeedbackActive = true;
+            originalColor = image.color;
             if (shake) {
                 StartShake();
             }

@@ -30,6 +30,22 @@ public class WidgetTests
 		Assert.True(tObject.IsShown() && tFront.gameObject.activeSelf && !tBack.gameObject.activeSelf);
 	}
 
+	// Feedback that only shakes an image leaves it in its own colour.
+	[Fact]
+	public void ShakeOnlyFeedbackKeepsTheImagesColour()
+	{
+		EngineLoop.Reset();
+		GameObject tGo = TestScene.Inactive("Option");
+		Image tImage = Scenes.Ui("Image", tGo.transform, typeof(Image)).GetComponent<Image>();
+		tImage.color = Color.blue;
+		tGo.AddComponent<ShakeImageUI>().go = tImage.gameObject;
+		tGo.SetActive(true);
+		EngineLoop.Step();
+		tGo.GetComponent<ShakeImageUI>().StartFeedback(true);
+		EngineLoop.Step(30);
+		Assert.Equal(Color.blue, tImage.color);
+	}
+
 	// Pointing at the selected button tints its icon with the selected colour.
 	[Fact]
 	public void MultiImageButtonSelectedTintsItsIcons()
