@@ -37,8 +37,8 @@ public class CompartidosCarousel : Carousel
             instantiated.GetComponent<UnitContentCarousel>().SetUnitContent(courseOfSection, allCourses.FindCourse(unitID.course).id);
         }
 
-        //if we have no child, we instantiate the gameoject that send to the IA-request panel
-        if (carousel.transform.childCount > 0)
+        //if we have no unit, we instantiate the gameoject that send to the IA-request panel
+        if (courses.Value.Count > 0)
         {
             firstUnitID = SetFirstUnitID();
         }

@@ -479,6 +479,12 @@ public class MenuTests
 		CompartidosCarousel tSharedCarousel = tFiller.scrollArea.GetComponentInChildren<CompartidosCarousel>();
 		Assert.Equal(new[] { "Unit(Clone)" }, tSharedCarousel.carousel.transform.Cast<Transform>().Select(t => t.name));
 		Assert.Equal(tCourse.id, tSharedCarousel.carousel.GetComponentInChildren<UnitContentCarousel>().GetCourse().id);
+
+		// Emptied, the shared list shows the add-content tile; its old unit goes only at the frame's end.
+		tShared.Value.Clear();
+		tSharedCarousel.LoadUnits();
+		EngineLoop.Step(1);
+		Assert.Equal(new[] { "AddContent(Clone)" }, tSharedCarousel.carousel.transform.Cast<Transform>().Select(t => t.name));
 	}
 
 	[Fact]
