@@ -126,6 +126,11 @@ public class UIUnitListExpanded : MonoBehaviour
     {
         List<string> bannerPath = new List<string>();
         CCourseRetriever.GetImages(sourceUnit.GetPage(0).text, ref bannerPath, false, false);
+        if (bannerPath.Count == 0)
+        {
+            BannerLoaded(null);
+            return;
+        }
 
         StartCoroutine(GlobalValues.GetImageRoutine(bannerPath[0], (Sprite aSprite) => { BannerLoaded(aSprite); }));
     }

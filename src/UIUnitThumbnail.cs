@@ -115,11 +115,10 @@ public class UIUnitThumbnail : MonoBehaviour
     {
         List<string> images = new List<string>();
 
-        // Expects the first page to contain at least one image; with none, indexing the empty list
-        // throws.
+        // Null when the first page holds no image.
         CCourseRetriever.GetImages(unit.GetPage(aIndex: 0).text, ref images);
 
-        return images[0];
+        return images.Count > 0 ? images[0] : null;
     }
 
     #endregion
@@ -127,6 +126,7 @@ public class UIUnitThumbnail : MonoBehaviour
     private void LoadThumbnail()
     {
         string imgPath = GetUnitImageForThumbnail(this.source);
+        if (imgPath == null) return;
 
         string scaledImgPath = GlobalValues.GetScaledImagePath(imgPath, ThumbnailWidth);
 

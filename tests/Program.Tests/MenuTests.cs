@@ -338,6 +338,13 @@ public class MenuTests
 		Assert.True(tLists.expandedList.gameObject.activeSelf);
 		Assert.Equal(tCourse.units[0].title, tLists.expandedList.textTitle.text);
 		Assert.True(EngineLoop.StepUntil(() => tLists.expandedList.imageUnitBanner.sprite != null));
+		// A unit whose first page holds no image gets its thumbnail, and the details drop the last unit's banner.
+		CCourse.Unit tPlain = new CCourse.Unit(null) { id = 99, title = "Sin imagen", temario = new string[0], pages = new[] { new CCourse.Page(null) { text = "<p>Texto</p>" } } };
+		tLists.AddUnitToList(tPlain, tCourse, "Mi Curso");
+		Assert.Equal("Sin imagen", tLists.GetListByName("Mi Curso").rectContent.GetComponentInChildren<UIUnitThumbnail>().textTitle.text);
+		tLists.expandedList.SetUnitExpandedInfo(tPlain, tCourse);
+		Assert.Null(tLists.expandedList.imageUnitBanner.sprite);
+		tLists.expandedList.SetUnitExpandedInfo(tCourse.units[0], tCourse);
 		GlobalValues.currentUnit = null;
 		tLists.expandedList.buttonsUnitStart[2].onClick.Invoke();
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
