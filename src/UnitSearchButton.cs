@@ -117,7 +117,6 @@ public class UnitSearchButton : UnitButton
                 {
                     if (_spriteApplied && i != null && i.sprite != null)
                     {
-                        Destroy(i.sprite.texture);
                         i.sprite = null;
                     }
                 }

@@ -363,6 +363,9 @@ public class MenuTests
 		TextMeshProUGUI tNotice = (TextMeshProUGUI)Screen<SearchMenu>("Search").Get("textNotification");
 		Assert.True(tNotice.gameObject.activeInHierarchy);
 		Assert.Equal("ERROR: la búsqueda debe tener al menos 3 caracteres.", tNotice.text);
+		UnitSearchButton tPrefab = (UnitSearchButton)Screen<SearchMenu>("Search").Get("_unitButtonPrefab");
+		Sprite tIcon = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+		tPrefab.Set("_images", new[] { ((GameObject)tPrefab.Get("_content")).AddComponent<Image>() }).Set("_sprites", new[] { tIcon });
 		tBar.inputFieldSearch.text = "granja";
 		Assert.True(EngineLoop.StepUntil(() => Screen<PageResultButton>("Search") != null && Screen<PageResultButton>("Search").gameObject.activeInHierarchy));
 		Assert.Equal("Se encontraron 1 resultados.", tNotice.text);
@@ -370,6 +373,19 @@ public class MenuTests
 		Assert.Equal(new[] { "<b>" + tCourse.units[0].pages[0].title + " - </b>Pág. 01" }, tPages.Select(p => ((TextMeshProUGUI)p.Get("pageTitleMesh")).text));
 		// The page's last words, the link's address ending in the word found, close the snippet.
 		Assert.Equal("... busca la palabra <b>granja</b>. https://example. <b>org/granja</b>", ((TextMeshProUGUI)tPages[0].Get("pageSnippetMesh")).text);
+		// The result scrolled out of view and back shows its icon again: hiding leaves the shared icon's texture alone.
+		UnitSearchButton tResult = Screen<SearchMenu>("Search").GetComponentInChildren<UnitSearchButton>();
+		Image tIconImage = ((Image[])tResult.Get("_images"))[0];
+		Assert.True(EngineLoop.StepUntil(() => tIconImage.sprite == tIcon));
+		ScrollRect tResults = (ScrollRect)Screen<SearchMenu>("Search").Get("_scroll");
+		Vector3 tShown = tResult.transform.position;
+		tResult.transform.position = tShown - Vector3.up * 10000;
+		tResults.onValueChanged.Invoke(Vector2.zero);
+		Assert.Null(tIconImage.sprite);
+		EngineLoop.Step(1);
+		tResult.transform.position = tShown;
+		tResults.onValueChanged.Invoke(Vector2.zero);
+		Assert.True(tIconImage.sprite != null && tIconImage.sprite.texture != null);
 
 		tPages[0].GoToPage();
 		Assert.True(EngineLoop.StepUntil(() => Loaded(ScenesManagement.nameUnitScene)));
