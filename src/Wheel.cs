@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class Wheel : MonoBehaviour,
-    IDragHandler, IEndDragHandler, IPointerDownHandler
+    IDragHandler, IPointerUpHandler, IPointerDownHandler
 {
     public event Action OnReleaseCB, OnDragCB;
 
@@ -107,7 +107,7 @@ public class Wheel : MonoBehaviour,
         }
     }
 
-    public void OnEndDrag(PointerEventData eventData)
+    public void OnPointerUp(PointerEventData eventData)
     {
         OnDrag(eventData);
         wheelBeingHeld = false;

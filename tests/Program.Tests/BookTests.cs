@@ -522,7 +522,8 @@ public class BookTests
 		Assert.Equal(new[] { true, true, false }, ((Image[])tSequence.Get("_pointers")).Select(p => p.sprite == tLit));
 	}
 
-	// The sequence's wheel, pressed at its top and dragged to its right, turns a quarter round.
+	// The sequence's wheel, pressed at its top and dragged to its right, turns a quarter round; pressed and let go
+	// without a drag, it is let go too.
 	[Fact]
 	public void TheSequenceWheelDraggedFromItsTopToItsRightTurnsAQuarter()
 	{
@@ -531,8 +532,14 @@ public class BookTests
 		tWheel.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = tCenter + Vector2.up * 100 });
 		UnityEngine.EventSystems.PointerEventData tDrag = new UnityEngine.EventSystems.PointerEventData(null) { position = tCenter + Vector2.right * 100 };
 		tWheel.OnDrag(tDrag);
-		tWheel.OnEndDrag(tDrag);
+		// On release the engine sends pointer up, and end drag after a drag, to the handlers the wheel has.
+		foreach (UnityEngine.EventSystems.IPointerUpHandler h in tWheel.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(tDrag);
+		foreach (UnityEngine.EventSystems.IEndDragHandler h in tWheel.GetComponents<UnityEngine.EventSystems.IEndDragHandler>()) h.OnEndDrag(tDrag);
 		Assert.Equal(90f, tWheel.GetAngle(), 3);
+
+		tWheel.OnPointerDown(tDrag);
+		foreach (UnityEngine.EventSystems.IPointerUpHandler h in tWheel.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>()) h.OnPointerUp(tDrag);
+		Assert.False((bool)tWheel.Get("wheelBeingHeld"));
 	}
 
 	// The page's GIF (three frames of 0.2 s) plays its frames in turn and starts over.
