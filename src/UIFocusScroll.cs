@@ -59,6 +59,6 @@ public class UIFocusScroll : MonoBehaviour
         bool v = scrollTarget.vertical;
         float containerSize = v ? rectContainer.sizeDelta.y : rectContainer.sizeDelta.x;
         float val = Mathf.Abs(v ? element.anchoredPosition.y : element.anchoredPosition.x) / containerSize;
-        Focus(val);
+        Focus(v ? 1 - val : val);
     }
 }

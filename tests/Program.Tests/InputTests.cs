@@ -239,5 +239,14 @@ public class InputTests
 		tScroll.horizontalNormalizedPosition = 0.1f;
 		EngineLoop.Step(5);
 		Assert.Equal(0.1f, tScroll.horizontalNormalizedPosition, 2);
+
+		// In a vertical list, whose position runs from 1 at the top, the unit near the bottom is scrolled to.
+		tScroll.vertical = true;
+		tView.sizeDelta = new Vector2(100, 400);
+		tContent.sizeDelta = new Vector2(100, 1600);
+		tUnit.anchoredPosition = new Vector2(0, -1400);
+		tFocus.FocusOnElement(tUnit);
+		EngineLoop.Step(60);
+		Assert.InRange(tScroll.verticalNormalizedPosition, 0.12f, 0.13f);
 	}
 }
