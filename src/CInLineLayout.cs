@@ -180,6 +180,7 @@ public class CInLineLayout : MonoBehaviour
 
         _sizes = new Vector2[_transform.childCount];
         _positions = new Vector2[_transform.childCount];
+        int tShown = 0;
 
         for (int i = 0; i < _transform.childCount; i++)
         {
@@ -204,10 +205,11 @@ public class CInLineLayout : MonoBehaviour
                     startPos += Vector2.Scale(tmpChild.sizeDelta, dir * 0.5f) + dir * _spacing;
                 else
                     startPos = tmpChild.anchoredPosition + Vector2.Scale(tmpChild.sizeDelta, dir) + dir * _spacing;
-            }
 
-            _sizes[i] = tmpChild.sizeDelta;
-            _positions[i] = tmpChild.anchoredPosition;
+                _sizes[i] = tmpChild.sizeDelta;
+                _positions[i] = tmpChild.anchoredPosition;
+                tShown++;
+            }
         }
 
         Vector2 sizeDelta = Vector2.zero;
@@ -221,7 +223,7 @@ public class CInLineLayout : MonoBehaviour
                 sizeDelta.x += tmpSize.x;
             }
 
-            sizeDelta.x += _spacing * (_sizes.Length - 1);
+            sizeDelta.x += _spacing * (tShown - 1);
         }
         else
         {
@@ -233,7 +235,7 @@ public class CInLineLayout : MonoBehaviour
                 sizeDelta.y += tmpSize.y;
             }
 
-            sizeDelta.y += _spacing * (_sizes.Length - 1);
+            sizeDelta.y += _spacing * (tShown - 1);
         }
 
         if (_forceExpandHeight == false)

@@ -57,7 +57,7 @@ public class LayoutTests
 		Assert.Equal(470, tRect.rect.height);
 	}
 
-	// From the upper and the lower left corner, the first child starts at the left padding.
+	// From the upper and the lower left corner, the first child starts at the left padding; a hidden child takes no room.
 	[Theory]
 	[InlineData(TextAnchor.UpperLeft)]
 	[InlineData(TextAnchor.LowerLeft)]
@@ -68,8 +68,11 @@ public class LayoutTests
 		tGo.AddComponent<RectTransform>();
 		RectTransform tFirst = Scenes.Ui("First", tGo.transform).GetComponent<RectTransform>();
 		Scenes.Ui("Second", tGo.transform);
-		tGo.AddComponent<CInLineLayout>().Set("_padding", new RectOffset { left = 10, right = 30 }).Set("_alignment", aAlignment).Set("_horizontal", true);
+		Scenes.Ui("Hidden", tGo.transform).SetActive(false);
+		tGo.AddComponent<CInLineLayout>().Set("_padding", new RectOffset { left = 10, right = 30 }).Set("_alignment", aAlignment).Set("_horizontal", true).Set("_spacing", 5f);
 		tGo.SetActive(true);
 		Assert.Equal(10, tFirst.anchoredPosition.x);
+		// The row is as wide as its shown children and the one gap between them.
+		Assert.Equal(2 * tFirst.sizeDelta.x + 5, ((RectTransform)tGo.transform).sizeDelta.x);
 	}
 }
