@@ -8,6 +8,6 @@ public class TextUrlButton : TextElement {
     /// Go to url.
     /// </summary>
     public void GoTo() {
-        Application.OpenURL(_text.text);
+        Application.OpenURL(_text != null ? _text.text : _tmp.text);
     }
 }

@@ -439,6 +439,16 @@ public class BookTests
 		Assert.True((float)tPage.Get("_timeSpent") > tSpent);
 	}
 
+	// A URL button whose text is a TextMeshPro text opens the URL it shows.
+	[Fact]
+	public void AUrlButtonWithATextMeshProTextOpensItsUrl()
+	{
+		EngineLoop.Reset();
+		TextUrlButton tButton = Scenes.Ui("Url", null, typeof(TextMeshProUGUI)).AddComponent<TextUrlButton>();
+		tButton.GetComponent<TextMeshProUGUI>().text = "https://example.org/granja";
+		Assert.Equal("https://example.org/granja", OpenedUrl(tButton.GoTo));
+	}
+
 	// The URL that the app opens while aAction runs, or null.
 	private static string OpenedUrl(Action aAction)
 	{
