@@ -34,14 +34,14 @@ public class ShowAllContentButton : MonoBehaviour
         {
             mostrarText.SetActive(false);
             ocultarText.SetActive(true);
-            addedCoursesActive.Value = false;
+            addedCoursesActive.Value = true;
 
         }
         else
         {
             ocultarText.SetActive(false);
             mostrarText.SetActive(true);
-            addedCoursesActive.Value = true;
+            addedCoursesActive.Value = false;
         }
     }
 }

@@ -348,7 +348,8 @@ public class TabbedContent : MonoBehaviour {
     /// </summary>
     /// <param name="aTab"></param>
     public void SwitchTo(int aTab) {
-        if (_selected != aTab) SwitchTabs();
+        // The transition ends on the tab after _selected.
+        if (_selected != aTab) { _selected = aTab - 1; SwitchTabs(); }
     }
 
     /// <summary>

@@ -98,7 +98,7 @@ public class TiledSprite : MonoBehaviour
 
 	private bool DetectChanges()
 	{
-		if(_mesh == null || _mesh == _filter.mesh)
+		if(_mesh == null || _mesh != _filter.mesh)
 		{
 			GenerateMesh();
 			return true;

@@ -19,6 +19,7 @@ public class ZoomOpen : MonoBehaviour
         // frame.
         transform.localScale = Vector3.zero;
         gameObject.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(OpenTransition(aSource.position, Vector3.zero, TransformLocalPos(openPosition), openScale));
     }
 

@@ -1,5 +1,5 @@
-// Widgets as the scenes hold them: a card that flips between its back and front, and a button that tints
-// every graphic under it.
+// Widgets as the scenes hold them: a card that flips between its back and front, a button that tints every
+// graphic under it, a panel that zooms open and closed, a tiled sprite, tabbed content and the show-all button.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -62,5 +62,94 @@ public class WidgetTests
 		tButton.OnPointerEnter(new PointerEventData(EventSystem.current));
 		EngineLoop.Step(10);
 		Assert.Equal(tButton.colors.selectedColor, tIcon.canvasRenderer.GetColor());
+	}
+
+	// A panel opened again while it zooms closed stays open at its full size.
+	[Fact]
+	public void ZoomPanelReopenedWhileClosingStaysOpen()
+	{
+		EngineLoop.Reset();
+		RectTransform tButton = new GameObject("Button").AddComponent<RectTransform>();
+		ZoomOpen tZoom = new GameObject("Panel").AddComponent<ZoomOpen>();
+		tZoom.openScale = Vector3.one;
+		tZoom.Open(tButton);
+		EngineLoop.Step(60);
+		tZoom.Close(tButton);
+		EngineLoop.Step(2);
+		tZoom.Open(tButton);
+		EngineLoop.Step(60);
+		Assert.True(tZoom.gameObject.activeSelf);
+		Assert.Equal(Vector3.one, tZoom.transform.localScale);
+	}
+
+	// A tiled sprite makes its mesh and material once, not again each frame.
+	[Fact]
+	public void TiledSpriteKeepsItsMeshAndMaterial()
+	{
+		EngineLoop.Reset();
+		GameObject tGo = TestScene.Inactive("Tiled");
+		MeshFilter tFilter = tGo.AddComponent<MeshFilter>();
+		MeshRenderer tRenderer = tGo.AddComponent<MeshRenderer>();
+		tGo.AddComponent<TiledSprite>().Set("_sprite", Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f)).Set("_tileX", true);
+		tGo.SetActive(true);
+		EngineLoop.Step(1);
+		Mesh tMesh = tFilter.mesh;
+		Material tMaterial = tRenderer.sharedMaterial;
+		EngineLoop.Step(3);
+		Assert.Same(tMesh, tFilter.mesh);
+		Assert.Same(tMaterial, tRenderer.sharedMaterial);
+	}
+
+	// On a portrait screen, switching from the first tab to the third ends on the third.
+	[Fact]
+	public void TabbedContentSwitchesToTheTabAskedFor()
+	{
+		TestScene.Reset();
+		Screen.width = 720;
+		Screen.height = 1280;
+		GameObject tCanvas = Scenes.Ui("Canvas", null, typeof(Canvas), typeof(CanvasScaler));
+		tCanvas.SetActive(false);
+		TabsConfig tConfig = ScriptableObject.CreateInstance<TabsConfig>();
+		tConfig.tabs = new TabsConfig.Tab[3];
+		TabbedContent.Tab[] tTabs = new TabbedContent.Tab[3];
+		for (int i = 0; i < 3; i++)
+		{
+			tConfig.tabs[i] = new TabsConfig.Tab { content = Scenes.Ui("Content" + i, null) };
+			tTabs[i] = new TabbedContent.Tab { obj = Scenes.Ui("Tab" + i, tCanvas.transform), title = Scenes.Button("Title" + i, tCanvas.transform, null) };
+			tTabs[i].renderer = tTabs[i].title.GetComponent<Image>();
+		}
+		TabbedContent tTabbed = tCanvas.AddComponent<TabbedContent>().Set("_tabsConfig", tConfig).Set("_tabs", tTabs);
+		tTabbed.Set("_content", Scenes.Ui("Tabs", tCanvas.transform).transform).Set("_titles", Scenes.Ui("Titles", tCanvas.transform).transform);
+		tCanvas.SetActive(true);
+		EngineLoop.Step(2);
+		Assert.True(tTabbed.TabMode());
+		tTabbed.SwitchTo(2);
+		for (int i = 0; i < 60; i++)
+		{
+			tTabbed.ApiUpdate();
+			EngineLoop.Step(1);
+		}
+		Screen.width = 1280;
+		Screen.height = 720;
+		Assert.Equal(2, tTabbed.GetTab());
+	}
+
+	// The show-all button says, in its flag, whether the added content is shown.
+	[Fact]
+	public void ShowAllContentButtonFlagsTheContentShown()
+	{
+		EngineLoop.Reset();
+		GameObject tGo = TestScene.Inactive("ShowAll");
+		ShowAllContentButton tButton = tGo.AddComponent<ShowAllContentButton>();
+		tButton.addedCoursesActive = ScriptableObject.CreateInstance<BoolVariable>();
+		GameObject tShow = new GameObject("Mostrar");
+		GameObject tHide = new GameObject("Ocultar");
+		tButton.Set("mostrarText", tShow).Set("ocultarText", tHide);
+		tGo.SetActive(true);
+		EngineLoop.Step(1);
+		tButton.ToggleText();
+		Assert.True(tHide.activeSelf && tButton.addedCoursesActive.Value);
+		tButton.ToggleText();
+		Assert.True(tShow.activeSelf && !tButton.addedCoursesActive.Value);
 	}
 }
