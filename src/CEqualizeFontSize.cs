@@ -24,21 +24,21 @@ public class CEqualizeFontSize : MonoBehaviour
 				TextMeshProUGUI tText = _texts[i];
 				tText.enableAutoSizing = true;
 				tText.ForceMeshUpdate();
+
+				if(tText.fontSizeMin > tMaxMin)
+				{
+					tMaxMin = tText.fontSizeMin;
+				}
+				if(tText.fontSizeMax < tMinMax)
+				{
+					tMinMax = tText.fontSizeMax;
+				}
 			}
 		}
 
 		for(int i = 0; i < _texts.Length; i++)
 		{
 			TextMeshProUGUI tText = _texts[i];
-
-			if(tText.fontSizeMin > tMaxMin)
-			{
-				tMaxMin = tText.fontSizeMin;
-			}
-			if(tText.fontSizeMax < tMinMax)
-			{
-				tMinMax = tText.fontSizeMax;
-			}
 
 			float tFontSize = tText.fontSize;
 			if(tFontSize < tMaxMin)
