@@ -38,6 +38,7 @@ public class PopupMessage : MonoBehaviour
     {
         if (_shown)
         {
+            StopAllCoroutines();
             StartCoroutine(HideCoroutine());
         }
     }
