@@ -3,8 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
 
-using vMembers = MemoryManager;
-
 public class MemoryCard : MonoBehaviour
 {
     [SerializeField]
@@ -12,7 +10,7 @@ public class MemoryCard : MonoBehaviour
     [SerializeField]
     private GameObject _matchFront;
 
-    vMembers.CardData _data;
+    MemoryManager.CardData _data;
     CardObject _cardObj;
     Collider2D _collider;
 
@@ -22,7 +20,7 @@ public class MemoryCard : MonoBehaviour
         _collider = GetComponent<Collider2D>();
     }
 
-    public void SetData(vMembers.CardData aData)
+    public void SetData(MemoryManager.CardData aData)
     {
         _data = aData;
         _image.sprite = aData.image;
@@ -37,7 +35,7 @@ public class MemoryCard : MonoBehaviour
         _cardObj.Hide(false);
     }
 
-    public vMembers.CardData GetData()
+    public MemoryManager.CardData GetData()
     {
         return _data;
     }

@@ -4,8 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
 
-using vMembers = MemoryManager;
-
 public class QuestionCard : CardObject
 {
 
@@ -18,7 +16,7 @@ public class QuestionCard : CardObject
 
     int _correctOption;
 
-    public void SetData(vMembers.CardData aData)
+    public void SetData(MemoryManager.CardData aData)
     {
         _image.sprite = aData.image;
 
@@ -75,7 +73,7 @@ public class QuestionCard : CardObject
                     _options[tOpt].SetActive();
                     GlobalValues.ExecuteAfterTime(() =>
                     {
-                        vMembers.Game.Chosen(tOpt == _correctOption);
+                        MemoryManager.Game.Chosen(tOpt == _correctOption);
                     }, 0.2f);
                 }
             }
