@@ -93,7 +93,7 @@ public class CDragAndDropGame1 : GameManager
 					aSprite = lDefaultSprite;
 				}
 				lSpawnedItem.name = lSpawnedItem.name + " - " + aSprite.name;
-				Vector2 lSize = new Vector2((float)aSprite.rect.width / _background.sprite.rect.width * lBGTransform.rect.width, (float)aSprite.rect.height / _background.sprite.rect.height * lBGTransform.rect.height);
+				Vector2 lSize = new Vector2(aSprite.rect.width / _background.sprite.rect.width * lBGTransform.rect.width, aSprite.rect.height / _background.sprite.rect.height * lBGTransform.rect.height);
 				
 				lSpawnedItem.SetData(lSpawnedDrop, aSprite, lSize);
 			});
@@ -149,9 +149,9 @@ public class CDragAndDropGame1 : GameManager
 
 	public static void AnchorImageToParent(RectTransform aChild, Sprite aImageParent, Sprite aImageChild, Vector2 aPos)
 	{
-		aPos.x /= (float)aImageParent.rect.width;
-		aPos.y = ((float)(aImageParent.rect.height) - aPos.y) / (float)aImageParent.rect.height;
-		Vector2 lSizeChild = new Vector2((float)aImageChild.rect.width / aImageParent.rect.width, (float) aImageChild.rect.height / aImageParent.rect.height);
+		aPos.x /= aImageParent.rect.width;
+		aPos.y = (aImageParent.rect.height - aPos.y) / aImageParent.rect.height;
+		Vector2 lSizeChild = new Vector2(aImageChild.rect.width / aImageParent.rect.width, aImageChild.rect.height / aImageParent.rect.height);
 		
 		aChild.anchorMax = aPos + lSizeChild * 0.5f;
 		aChild.anchorMin = aPos - lSizeChild * 0.5f;
