@@ -80,8 +80,8 @@ public class CRawInputTester : MonoBehaviour
         float height = pos.height;
         // The content width estimates how many 150-wide columns each group needs. With height 400,
         // 20 buttons need ceil(400/400) = 1 column and 28 axes need ceil(560/400) = 2.
-        float len1 = Mathf.Ceil(20 * 20 / height) * LINE_WIDTH;
-        float len2 = Mathf.Ceil(28 * 20 / height) * LINE_WIDTH;
+        float len1 = Mathf.Ceil(20 * LINE_HEIGHT / height) * LINE_WIDTH;
+        float len2 = Mathf.Ceil(28 * LINE_HEIGHT / height) * LINE_WIDTH;
 
         // Begin the ScrollView
         using(var scrollView = new GUI.ScrollViewScope(pos, _scrollPos, new Rect( 0, 0, len1 + len2, pos.height - 25 ) ))
