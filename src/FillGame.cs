@@ -48,7 +48,7 @@ public class FillGame : GameManager
 
     Sprite defaultImage;
 
-    string st = "ABCDEFGHIJKLMNÑOPQRSTUVWXYZ";
+    string alphabet = "ABCDEFGHIJKLMNÑOPQRSTUVWXYZ";
 
     protected override void ApiStart ()
     {
@@ -199,7 +199,7 @@ public class FillGame : GameManager
             int count = word.Length;
             for( int i = 0; i < keys.Count - count; i++ )
             {
-                char c = st [UnityEngine.Random.Range (0, st.Length)];
+                char c = alphabet [UnityEngine.Random.Range (0, alphabet.Length)];
                 letterKeys.Add(c.ToString () ?? "");
             }
         }
