@@ -178,9 +178,9 @@ public class NotificationElement : MonoBehaviour
                     {
                         _target = _fromPos;
                         _target.x = Mathf.Sign(_transform.position.x) * aux * 3;
-                        bool aux2 = _transform.position.x > 0 == _right ? true : false;
-                        gameManager.Swiped(this, aux2);
-                        if (aux2)
+                        bool correct = _transform.position.x > 0 == _right ? true : false;
+                        gameManager.Swiped(this, correct);
+                        if (correct)
                         {
                             if (_transform.position.x > 0)
                             {
@@ -255,9 +255,9 @@ public class NotificationElement : MonoBehaviour
             color.a = aAlpha;
             aux.color = color;
         }
-        Color color2 = _text.color;
-        color2.a = aAlpha;
-        _text.color = color2;
+        Color textColor = _text.color;
+        textColor.a = aAlpha;
+        _text.color = textColor;
     }
 
     public bool IsDead()
