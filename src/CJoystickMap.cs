@@ -121,8 +121,8 @@ public class CJoystickMap : ScriptableObject
             int button = GetValue( this.buttonList, axis );
             _buttonsMap[ axisInt ] = button;
   
-            int axes2 = GetValue( this.axisList, axis );
-            _axesMap[ axisInt ] = axes2;
+            int axisIndex = GetValue( this.axisList, axis );
+            _axesMap[ axisInt ] = axisIndex;
 
             _axesMultipliers[ axisInt ] = GetValue( axisMultiplierList, axis );
             _names[ axisInt ]           = GetValue( namesList, axis );
@@ -132,7 +132,7 @@ public class CJoystickMap : ScriptableObject
             if ( button >= 0 )
                 buttonList.Add( axis );
 
-            if ( axes2 >= 0)
+            if ( axisIndex >= 0)
                 axisList.Add( axis );
 
         }
