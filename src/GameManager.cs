@@ -217,7 +217,7 @@ public class GameManager : MonoBehaviour
         {
             int index = 0;
             bool found = false;
-            bool unchecked1 = false;
+            bool stillLocked = false;
             bool allActivities = true;
             for (int i = 1; i <= GlobalValues.Inst.GetCardData().pool.Length; i++)
             {
@@ -236,8 +236,8 @@ public class GameManager : MonoBehaviour
                 {
                     index = CMath.RandInt(1, GlobalValues.Inst.GetCardData().pool.Length);
                     bool activityUnlock = GlobalValues.Inst.GetCardData().pool.First(c => c.id == index).activityUnlockable;
-                    unchecked1 = !CGameSave.Inst.ttData.UnlockedCardIndex[index];
-                    if (activityUnlock && unchecked1)
+                    stillLocked = !CGameSave.Inst.ttData.UnlockedCardIndex[index];
+                    if (activityUnlock && stillLocked)
                     {
                         found = true;
                     }
