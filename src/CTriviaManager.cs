@@ -215,22 +215,22 @@ public class CTriviaManager : MonoBehaviour
             _comboImage.Show(false);
 
             // Asignar un libro en función de la categoria
-            int it = 0;
+            int bookIndex = 0;
             switch (category) {
                 case ("Tiempo"):
-                    it = 0;
+                    bookIndex = 0;
                     break;
 
                 case ("Ciudadanía"):
-                    it = 1;
+                    bookIndex = 1;
                     break;
 
                 case ("Espacio"):
-                    it = 2;
+                    bookIndex = 2;
                     break;
             }
 
-            GameObject book = Instantiate(_bookPrefs[it], _comboFloor);
+            GameObject book = Instantiate(_bookPrefs[bookIndex], _comboFloor);
 
             // Mover al fondo
             book.transform.localPosition = new Vector3(0, _bookVerticalSeparation * _comboBooks.Count, 0);
