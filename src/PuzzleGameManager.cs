@@ -245,15 +245,15 @@ public class PuzzleGameManager : GameManager
         }
         else
         {
-            int tTmpValue = 0;
+            int tRightAnswers = 0;
             foreach (Question q in questions)
             {
-                tTmpValue += 1;
+                tRightAnswers += 1;
             }
-            if (tTmpValue > wrongAnswers)
+            if (tRightAnswers > wrongAnswers)
             {
-                tTmpValue -= wrongAnswers;
-                for (var i = 1; i <= tTmpValue; i++)
+                tRightAnswers -= wrongAnswers;
+                for (var i = 1; i <= tRightAnswers; i++)
                 {
                     RegisterRightAnswer();
                 }
