@@ -226,8 +226,8 @@ public class TTPlayer : MonoBehaviour
             //set draggables component
             foreach (var drag in drags)
             {
-                Drop l = drag.LastDrop;
-                if (!l || l.CurrentDrag != drag || !l.GetComponent<BoardSlot>())
+                Drop lastDrop = drag.LastDrop;
+                if (!lastDrop || lastDrop.CurrentDrag != drag || !lastDrop.GetComponent<BoardSlot>())
                 {
                     drag.enabled = true;
                 }
