@@ -33,7 +33,7 @@ public class COptions
 	public static void Load()
 	{
 		COptions._inst = new COptions();
-		CSaveLoad.Load<COptions>(ref COptions._inst, "options");
+		CSaveLoad.Load<COptions>(ref COptions._inst, FILENAME);
 		if (COptions._inst.usernames == null)
 		{
 			COptions._inst.usernames = new List<string>();
@@ -67,7 +67,7 @@ public class COptions
 
 	public static void Save()
 	{
-		CSaveLoad.Save<COptions>(COptions._inst, "options");
+		CSaveLoad.Save<COptions>(COptions._inst, FILENAME);
 	}
 
 	public static void Reset()
@@ -95,15 +95,12 @@ public class COptions
 			StreamReader streamReader = File.OpenText(Application.dataPath + "/../settings.txt");
 			while (streamReader.Peek() >= 0)
 			{
-				string text = streamReader.ReadLine();
-				Debug.Log(text);
-				string[] array = text.Split(new char[]
+				string line = streamReader.ReadLine();
+				Debug.Log(line);
+				string[] keyValue = line.Split('=');
+				if (keyValue.Length >= 2)
 				{
-					'='
-				});
-				if (array.Length >= 2)
-				{
-					this.ApplyItem(array);
+					this.ApplyItem(keyValue);
 				}
 			}
 			streamReader.Close();
@@ -112,12 +109,12 @@ public class COptions
 
 	private void ApplyItem(string[] items)
 	{
-		string text = items[0].Trim();
-		string text2 = items[1].Trim();
-		Debug.Log("Key: " + text + ", Value: " + text2);
-		if (text == "data_path")
+		string key = items[0].Trim();
+		string value = items[1].Trim();
+		Debug.Log("Key: " + key + ", Value: " + value);
+		if (key == DATA_PATH)
 		{
-			this.dataPath = text2;
+			this.dataPath = value;
 			string pathRoot = Path.GetPathRoot(this.dataPath);
 			if (string.IsNullOrEmpty(this.dataPath.Trim()) || !Directory.Exists(pathRoot))
 			{
@@ -140,45 +137,39 @@ public class COptions
 
 	public static int CompareVersions(string version1, string version2, bool compareLastDigit)
 	{
-		string[] array = version1.Split(new char[]
-		{
-			'.'
-		});
-		string[] array2 = version2.Split(new char[]
-		{
-			'.'
-		});
-		int num = 0;
-		int num2 = 0;
-		if (!int.TryParse(array[0], out num))
+		string[] parts1 = version1.Split('.');
+		string[] parts2 = version2.Split('.');
+		int number1 = 0;
+		int number2 = 0;
+		if (!int.TryParse(parts1[0], out number1))
 		{
 			return 1;
 		}
-		if (!int.TryParse(array2[0], out num2))
+		if (!int.TryParse(parts2[0], out number2))
 		{
 			return -1;
 		}
-		if (num < num2)
+		if (number1 < number2)
 		{
 			return 1;
 		}
-		if (num > num2)
+		if (number1 > number2)
 		{
 			return -1;
 		}
-		if (!int.TryParse(array[1].ToString(), out num))
+		if (!int.TryParse(parts1[1], out number1))
 		{
 			return 1;
 		}
-		if (!int.TryParse(array2[1].ToString(), out num2))
+		if (!int.TryParse(parts2[1], out number2))
 		{
 			return -1;
 		}
-		if (num < num2)
+		if (number1 < number2)
 		{
 			return 1;
 		}
-		if (num > num2)
+		if (number1 > number2)
 		{
 			return -1;
 		}
@@ -186,19 +177,19 @@ public class COptions
 		{
 			return 0;
 		}
-		if (!int.TryParse(array[2].ToString(), out num))
+		if (!int.TryParse(parts1[2], out number1))
 		{
 			return 1;
 		}
-		if (!int.TryParse(array2[2].ToString(), out num2))
+		if (!int.TryParse(parts2[2], out number2))
 		{
 			return -1;
 		}
-		if (num < num2)
+		if (number1 < number2)
 		{
 			return 1;
 		}
-		if (num <= num2)
+		if (number1 <= number2)
 		{
 			return 0;
 		}
