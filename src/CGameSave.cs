@@ -43,7 +43,7 @@ public class CGameSave
 	public static void Load()
 	{
 		CGameSave._inst = new CGameSave();
-		CGameSave.currentFileName = "game";
+		CGameSave.currentFileName = FILENAME;
 		CSaveLoad.Load<CGameSave>(ref CGameSave._inst, CGameSave.currentFileName);
 		if (CGameSave._inst.saves == null)
 		{
@@ -118,7 +118,7 @@ public class CGameSave
 	{
 		if (!dict.ContainsKey(key) || dict[key] == null)
 		{
-			dict[key] = Activator.CreateInstance<TValue>();
+			dict[key] = new TValue();
 		}
 		return dict[key];
 	}
@@ -128,18 +128,18 @@ public class CGameSave
 		CGameSave.ProfileSaveGame profileSaveGame = this.dataForCurrentProfile();
 		Dictionary<int, Dictionary<int, CGameSave.GameData>> games = profileSaveGame.games;
 		CGameSave.GameData data = profileSaveGame.GetData(unit, game);
-		bool flag = false;
+		bool improved = false;
 		if (stars > data.stars)
 		{
-			flag = true;
+			improved = true;
 			data.stars = stars;
 		}
 		if (score > data.score)
 		{
-			flag = true;
+			improved = true;
 			data.score = score;
 		}
-		if (flag)
+		if (improved)
 		{
 			profileSaveGame.pendingGameStatsSend.Add(new CGameSave.UnitGame
 			{
@@ -156,27 +156,27 @@ public class CGameSave
 		Dictionary<string, string> postData = new Dictionary<string, string>
 		{
 			{
-				"profile",
+				PROFILE,
 				CConnection.UserProfile.id.ToString()
 			},
 			{
-				"unit",
+				UNIT,
 				unit.ToString()
 			},
 			{
-				"game",
+				GAME,
 				game.ToString()
 			},
 			{
-				"stars",
+				STARS,
 				stars.ToString()
 			},
 			{
-				"score",
+				SCORE,
 				score.ToString()
 			},
 			{
-				"time_spent",
+				TIME_SPENT,
 				"0"
 			}
 		};
@@ -217,28 +217,28 @@ public class CGameSave
 			{
 				return;
 			}
-			SimpleJSON.JSONNode t = SimpleJSON.JSON.Parse(aRequest.downloadHandler.text);
-			if (t.IsArray)
+			SimpleJSON.JSONNode json = SimpleJSON.JSON.Parse(aRequest.downloadHandler.text);
+			if (json.IsArray)
 			{
-				foreach (SimpleJSON.JSONNode aNode in t.AsArray)
+				foreach (SimpleJSON.JSONNode aNode in json.AsArray)
 				{
-					SimpleJSON.JSONNode jsonnode = aNode["unit"];
-					SimpleJSON.JSONNode jsonnode2 = aNode["game"];
-					if (!(jsonnode == null) && jsonnode.IsNumber && !(jsonnode2 == null) && jsonnode2.IsNumber)
+					SimpleJSON.JSONNode unitNode = aNode[UNIT];
+					SimpleJSON.JSONNode gameNode = aNode[GAME];
+					if (unitNode != null && unitNode.IsNumber && gameNode != null && gameNode.IsNumber)
 					{
-						SimpleJSON.JSONNode jsonnode3 = aNode["stars"];
-						int aStars = 0;
-						if (jsonnode3 != null && jsonnode3.IsNumber)
+						SimpleJSON.JSONNode starsNode = aNode[STARS];
+						int stars = 0;
+						if (starsNode != null && starsNode.IsNumber)
 						{
-							aStars = jsonnode3.AsInt;
+							stars = starsNode.AsInt;
 						}
-						SimpleJSON.JSONNode jsonnode4 = aNode["score"];
-						int aScore = 0;
-						if (jsonnode4 != null && jsonnode4.IsNumber)
+						SimpleJSON.JSONNode scoreNode = aNode[SCORE];
+						int score = 0;
+						if (scoreNode != null && scoreNode.IsNumber)
 						{
-							aScore = jsonnode4.AsInt;
+							score = scoreNode.AsInt;
 						}
-						this.SetGameStars(jsonnode.AsInt, jsonnode2.AsInt, aStars, aScore);
+						this.SetGameStars(unitNode.AsInt, gameNode.AsInt, stars, score);
 					}
 				}
 				CGameSave.Save();
