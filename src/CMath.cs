@@ -60,8 +60,8 @@ public class CMath{
     /// distance to the ray's whole line because Ray keeps its direction normalized; points behind
     /// the origin are measured too.
     /// </summary>
-    public static float DistFromVector2Ray( Vector3 aVector, Ray aRay ){
-        return Vector3.Cross(aRay.direction, aVector - aRay.origin).magnitude;
+    public static float DistFromPointToRay( Vector3 aPoint, Ray aRay ){
+        return Vector3.Cross(aRay.direction, aPoint - aRay.origin).magnitude;
     }
 
     /// <summary>
@@ -84,9 +84,9 @@ public class CMath{
     /// instead of dividing first. Example: from (0,0,0) to (4,0,0) with point (1,2,0), t = 4,
     /// squaredMag = 16, and the result is (1,0,0).
     /// </summary>
-    public static Vector3 ClosestFromVector2ToSegment( Vector3 aVector2, Vector3 aBeginning, Vector3 aEnd ){
+    public static Vector3 ClosestFromPointToSegment( Vector3 aPoint, Vector3 aBeginning, Vector3 aEnd ){
         Vector3 dir = aEnd - aBeginning;
-        float t = Vector3.Dot(aVector2 - aBeginning, dir);
+        float t = Vector3.Dot(aPoint - aBeginning, dir);
         if (t <= 0){
             return aBeginning;
         }
@@ -158,10 +158,10 @@ public class CMath{
     /// <summary>
     /// Bounds are strict, so a point lying exactly on a face counts as outside.
     /// </summary>
-    public static bool Vector2InCube(Vector3 aVector2, Vector3 aCenter, Vector3 aSize) {
-        return (aVector2.x > aCenter.x - aSize.x * 0.5f && aVector2.x < aCenter.x + aSize.x * 0.5f
-            && aVector2.y > aCenter.y - aSize.y * 0.5f && aVector2.y < aCenter.y + aSize.y * 0.5f 
-            && aVector2.z > aCenter.z - aSize.z * 0.5f && aVector2.z < aCenter.z + aSize.z *0.5f);
+    public static bool PointInCube(Vector3 aPoint, Vector3 aCenter, Vector3 aSize) {
+        return (aPoint.x > aCenter.x - aSize.x * 0.5f && aPoint.x < aCenter.x + aSize.x * 0.5f
+            && aPoint.y > aCenter.y - aSize.y * 0.5f && aPoint.y < aCenter.y + aSize.y * 0.5f 
+            && aPoint.z > aCenter.z - aSize.z * 0.5f && aPoint.z < aCenter.z + aSize.z *0.5f);
     }
 
     /// <summary>
