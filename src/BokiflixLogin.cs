@@ -240,7 +240,7 @@ public class BokiflixLogin : MonoBehaviour
     void DownloadCourses()
     {
         UILoader.UpdateText("Cargando cursos");
-        int _progressTotal = 100; //Initially 100, amount of courses changed at runtime
+        int progressTotal = 100; //Initially 100, amount of courses changed at runtime
         int tTimeout = Screen.sleepTimeout;
 
         var currentDownloaded = 0;
@@ -260,7 +260,7 @@ public class BokiflixLogin : MonoBehaviour
                 },
                 (int aTotal) =>
                 {
-                    _progressTotal = aTotal;
+                    progressTotal = aTotal;
                 },
                 () =>
                 {
@@ -270,7 +270,7 @@ public class BokiflixLogin : MonoBehaviour
                     {
                         UILoader.UpdateContentType(UILoaderComponents.ContentType.ProgressBar);
                     }
-                    UILoader.UpdateProgressBar((float)currentDownloaded / (float)_progressTotal);
+                    UILoader.UpdateProgressBar((float)currentDownloaded / progressTotal);
                 }
             );
         }
@@ -345,7 +345,7 @@ public class BokiflixLogin : MonoBehaviour
     public void DownloadAllImages(CCourse[] tCourses, Action<int> totalImagesCallback, Action imageDownloadedCallback, Action aCallback)
     {
         var tTimeout = Screen.sleepTimeout;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.runInBackground = true;
         bool tCallbackCalled = false;
 

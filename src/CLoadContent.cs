@@ -106,7 +106,7 @@ public class CLoadContent : MonoBehaviour
         {
             _state = _progressTotal;
         }
-        _loadingBarFill.fillAmount = (float)_state / (float)_progressTotal;
+        _loadingBarFill.fillAmount = (float)_state / _progressTotal;
     }
 
     public void ShowLoading(string aMsg, int animation)

@@ -467,7 +467,7 @@ public class GlobalValues : MonoBehaviour
         }
         try
         {
-            Texture tTexture = Resources.Load<Texture>(Path.ChangeExtension(aName, null)) as Texture;
+            Texture tTexture = Resources.Load<Texture>(Path.ChangeExtension(aName, null));
             spr = Sprite.Create(tTexture as Texture2D, new Rect(0, 0, tTexture.width, tTexture.height), Vector2.one * 0.5f);
         }
         catch(Exception ex) { 
@@ -610,7 +610,7 @@ public class GlobalValues : MonoBehaviour
         if (www.texture != null)
         {
             Texture2D originalTexture = www.texture;
-            float ratio = (float)originalTexture.width / (float)originalTexture.height;
+            float ratio = (float)originalTexture.width / originalTexture.height;
             int height = (int)(width / ratio);
             yield return runner.StartCoroutine(ScaleTexture(originalTexture, width, height, (newTexture) =>
             {
@@ -690,7 +690,7 @@ public class GlobalValues : MonoBehaviour
                 yield return null;
                 if (tTexture.width > Inst._thumbnailMaxWidth)
                 {
-                    float ratio = (float)tTexture.width / (float)tTexture.height;
+                    float ratio = (float)tTexture.width / tTexture.height;
                     int height = Mathf.RoundToInt(Inst._thumbnailMaxWidth / ratio);
                     yield return Inst.StartCoroutine(
                         GlobalValues.ScaleTexture(tTexture, Inst._thumbnailMaxWidth, height, (aTexture) =>

@@ -49,7 +49,7 @@ public class LoadContentBokiflix : MonoBehaviour
 
         _tryingToLogin = false;
         int tTimeout = Screen.sleepTimeout;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Application.runInBackground = true;
         CCourseRetriever.Inst.GetAssignedCourses
         (
