@@ -982,7 +982,7 @@ public class CCourse
                         newItem.slots = new Vector2[tSlots.Count];
                         for(int j = 0; j < newItem.slots.Length; j++) {
                             var slot = sArr[j];
-                            newItem.slots[j] = new Vector2(slot["x"], slot["y"]);
+                            newItem.slots[j] = new Vector2(slot[POS_X], slot[POS_Y]);
                         }
                     }
                     items[i] = newItem;
