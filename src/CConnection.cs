@@ -898,15 +898,15 @@ public class CConnection : MonoBehaviour, IDownloader
     public static int parseResponseCode(string statusLine)
     {
         int code;
-        string[] units = statusLine.Split(new char[] { ' ' });
-        if (units.Length < 3)
+        string[] parts = statusLine.Split(new char[] { ' ' });
+        if (parts.Length < 3)
         {
             Debug.LogError("invalid response status: " + statusLine);
             code = 0;
         }
-        else if (!int.TryParse(units[1], out code))
+        else if (!int.TryParse(parts[1], out code))
         {
-            Debug.LogError("invalid response code: " + units[1]);
+            Debug.LogError("invalid response code: " + parts[1]);
         }
         return code;
     }
@@ -941,11 +941,11 @@ public class CConnection : MonoBehaviour, IDownloader
 
         var existingMeta = GlobalValues.TryGettingResourcesMeta(aURL);
 
-        Dictionary<string, string> Myheaders = new Dictionary<string, string>();
+        Dictionary<string, string> headers = new Dictionary<string, string>();
 
         if (existingMeta != null)
         {
-            Myheaders["If-None-Match"] = existingMeta.etag;
+            headers["If-None-Match"] = existingMeta.etag;
         }
 
         var url = _connectionData.image_server;
@@ -955,7 +955,7 @@ public class CConnection : MonoBehaviour, IDownloader
         }
         url += aURL;
 
-        using (WWW www = new WWW(url, null, Myheaders))
+        using (WWW www = new WWW(url, null, headers))
         {
             Debug.Log("downloading image " + url + " " + aURL + " " + _connectionData.image_server);
             float timer = 0;
@@ -1005,7 +1005,7 @@ public class CConnection : MonoBehaviour, IDownloader
                 var rawURL = aURL + ".raw";
 
                 var path = COptions.Inst.dataPath + "/" + aURL;
-                var path2 = COptions.Inst.dataPath + "/" + rawURL;
+                var rawPath = COptions.Inst.dataPath + "/" + rawURL;
 
                 var tex = new Texture2D(www.texture.width, www.texture.height, TextureFormat.RGBA32, false);
                 www.LoadImageIntoTexture(tex);
@@ -1024,9 +1024,9 @@ public class CConnection : MonoBehaviour, IDownloader
                     etag = etag
                 };
 
-                if (IsInsideDataPath(path) && IsInsideDataPath(path2))
+                if (IsInsideDataPath(path) && IsInsideDataPath(rawPath))
                 {
-                    SaveImage(path2, tex.GetRawTextureData(), rawMeta);
+                    SaveImage(rawPath, tex.GetRawTextureData(), rawMeta);
                     SaveImage(path, www.bytes, imgMeta);
                 }
 

@@ -434,9 +434,9 @@ public class CCourseRetriever {
         var tNodes = tDoc.DocumentNode.SelectNodes("//img");
         if (tNodes != null) {
             foreach (HtmlNode tNode in tNodes) {
-                var tInnerState = tNode.Attributes["src"];
-                if (tInnerState != null) {
-                    aList.Add(tInnerState.Value);
+                var tAttribute = tNode.Attributes["src"];
+                if (tAttribute != null) {
+                    aList.Add(tAttribute.Value);
                     if(aOnlyOne==true)
                         return;
                 }
@@ -447,9 +447,9 @@ public class CCourseRetriever {
         var tSeqNodes = tDoc.DocumentNode.SelectNodes("//sequence");
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["images"];
-                if (tInnerState != null) {
-                    string[] tList = tInnerState.Value.Split(',');
+                var tAttribute = tNode.Attributes["images"];
+                if (tAttribute != null) {
+                    string[] tList = tAttribute.Value.Split(',');
                     aList.AddRange(tList);
                     if( tList.Length>0 && aOnlyOne == true)
                         return;
@@ -460,9 +460,9 @@ public class CCourseRetriever {
         tSeqNodes = tDoc.DocumentNode.SelectNodes("//animation");
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["images"];
-                if (tInnerState != null) {
-                    string[] tList = tInnerState.Value.Split(',');
+                var tAttribute = tNode.Attributes["images"];
+                if (tAttribute != null) {
+                    string[] tList = tAttribute.Value.Split(',');
                     aList.AddRange(tList);
                     if (tList.Length > 0 && aOnlyOne == true)
                         return;
@@ -473,9 +473,9 @@ public class CCourseRetriever {
         tSeqNodes = tDoc.DocumentNode.SelectNodes("//touch");
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["src"];
-                if (tInnerState != null) {
-                    aList.Add(tInnerState.Value);
+                var tAttribute = tNode.Attributes["src"];
+                if (tAttribute != null) {
+                    aList.Add(tAttribute.Value);
                     if (aOnlyOne == true)
                         return;
                 }
@@ -485,9 +485,9 @@ public class CCourseRetriever {
         tSeqNodes = tDoc.DocumentNode.SelectNodes("//button");
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["img"];
-                if (tInnerState != null) {
-                    aList.Add(tInnerState.Value);
+                var tAttribute = tNode.Attributes["img"];
+                if (tAttribute != null) {
+                    aList.Add(tAttribute.Value);
                     if (aOnlyOne == true)
                         return;
                 }
@@ -495,9 +495,9 @@ public class CCourseRetriever {
         }
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["audio"];
-                if (tInnerState != null) {
-                    aList.Add(tInnerState.Value);
+                var tAttribute = tNode.Attributes["audio"];
+                if (tAttribute != null) {
+                    aList.Add(tAttribute.Value);
                     if (aOnlyOne == true)
                         return;
                 }
@@ -506,9 +506,9 @@ public class CCourseRetriever {
         tSeqNodes = tDoc.DocumentNode.SelectNodes("//wordcomplete");
         if (tSeqNodes != null) {
             foreach (HtmlNode tNode in tSeqNodes) {
-                var tInnerState = tNode.Attributes["audio"];
-                if (tInnerState != null) {
-                    aList.Add(tInnerState.Value);
+                var tAttribute = tNode.Attributes["audio"];
+                if (tAttribute != null) {
+                    aList.Add(tAttribute.Value);
                     if (aOnlyOne == true)
                         return;
                 }

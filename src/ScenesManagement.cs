@@ -90,9 +90,9 @@ public class ScenesManagement : MonoBehaviour
       {
         if (instance == null)
         {
-          var cameraManagerObject = new GameObject("ScenesManagement", typeof (ScenesManagement));
-          DontDestroyOnLoad(cameraManagerObject);
-          instance = cameraManagerObject.GetComponent<ScenesManagement>();
+          var scenesManagementObject = new GameObject("ScenesManagement", typeof (ScenesManagement));
+          DontDestroyOnLoad(scenesManagementObject);
+          instance = scenesManagementObject.GetComponent<ScenesManagement>();
         }
         return instance;
       }

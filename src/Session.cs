@@ -219,14 +219,14 @@ public class Session : MonoBehaviour
         var result = new List<CCourse.Tuple>();
         var courses = GetAllCourses();
 
-        foreach (var units in group.selected_units)
+        foreach (var unitId in group.selected_units)
         {
             bool found = false;
             for (int i = 0; i < courses.Length; i++)
             {
                 for (int j = 0; j < courses[i].units.Length; j++)
                 {
-                    if (courses[i].units[j].id == units)
+                    if (courses[i].units[j].id == unitId)
                     {
                         result.Add(new CCourse.Tuple(courses[i].units[j], courses[i]));
                         found = true;
@@ -282,11 +282,11 @@ public class Session : MonoBehaviour
 
     public List<CCourse> GetGroupCurriculaCourses()
     {
-        var result = GetSelectedGroup();
-        if (result is null)
+        var group = GetSelectedGroup();
+        if (group is null)
             return null;
 
-        var curricula = result.curricula;
+        var curricula = group.curricula;
         if (curricula is null || curricula.courses is null || curricula.courses.Count == 0)
             return null;
 
