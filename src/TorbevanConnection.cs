@@ -186,13 +186,13 @@ public class TorbevanConnection : MonoBehaviour
             using (HttpWebResponse response = req.GetResponse() as HttpWebResponse)
             {
                 result = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                print(("TORBEVAN LOGIN RESULT: " + result));
+                print("TORBEVAN LOGIN RESULT: " + result);
                 loginResponse = JsonUtility.FromJson<LoginResponse>(result);
             }
         }
         catch (Exception e)
         {
-            print(("TORBEVAN LOGIN ERROR:"));
+            print("TORBEVAN LOGIN ERROR:");
             print(e.Message);
             errorCallback(-1, e.Message);
             return;
@@ -273,7 +273,7 @@ public class TorbevanConnection : MonoBehaviour
             }
             catch (Exception e)
             {
-                print(("TORBEVAN TOKEN ERROR:"));
+                print("TORBEVAN TOKEN ERROR:");
                 print(e.Message);
             }
 
@@ -283,7 +283,7 @@ public class TorbevanConnection : MonoBehaviour
             }
             catch (Exception e)
             {
-                print(("TORBEVAN GET USER INFORMATION ERROR:"));
+                print("TORBEVAN GET USER INFORMATION ERROR:");
                 print(e.Message);
             }
         }
@@ -307,14 +307,14 @@ public class TorbevanConnection : MonoBehaviour
             using (HttpWebResponse response = req.GetResponse() as HttpWebResponse)
             {
                 result = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                print(("TORBEVAN GET USER INFORMATION RESULT: " + result));
+                print("TORBEVAN GET USER INFORMATION RESULT: " + result);
                 userInformationString = result;
                 userInformationResponse = JsonUtility.FromJson<UserInformationResponse>(result);
             }
         }
         catch (Exception e)
         {
-            print(("TORBEVAN GET USER INFORMATION ERROR:"));
+            print("TORBEVAN GET USER INFORMATION ERROR:");
             print(e.Message);
             errorCallback(-1, e.Message);
             return;
@@ -368,7 +368,7 @@ public class TorbevanConnection : MonoBehaviour
         string user = string.Format(BokiUserName, grade, rol);
         string pass = string.Format(BokiPassword, grade, rol);
 
-        print(("TORBEVAN BOKI LOGIN: " + user));
+        print("TORBEVAN BOKI LOGIN: " + user);
 
         CConnection.Inst.Login(user, pass, callback, errorCallback, true);
 
