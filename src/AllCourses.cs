@@ -15,15 +15,15 @@ public class AllCourses : ScriptableObject {
     }
     //based in a integer id we find the unit we need looking trough every course units
     public CCourse.Unit FindUnit(UnitsID IDs) {
-        CCourse.Unit courseToReturn = null;
+        CCourse.Unit unitToReturn = null;
 
         foreach (var item in FindCourse(IDs.course).units) {
             if (item.id == IDs.unit) {
-                courseToReturn = item;
+                unitToReturn = item;
                 break;
             }
         }
-        return courseToReturn;
+        return unitToReturn;
     } 
     //find a course in our collection based in it's integer id
     public CCourse FindCourse(int ID) {

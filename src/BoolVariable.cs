@@ -21,7 +21,7 @@ public class BoolVariable : ScriptableObject
     //in the device, this is, if the app has been open before, if so, 
     //we take the last state of our scriptable object
         if (PlayerPrefs.HasKey(name)) {
-            int saver = PlayerPrefs.GetInt((name));
+            int saver = PlayerPrefs.GetInt(name);
 
             Value = saver == 0 ? false : true;
         }

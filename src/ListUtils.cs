@@ -24,10 +24,10 @@ public static class ListUtils
         for ( int i = 0 ; i < aList.Count ; i++ )
         {
             int r = UnityEngine.Random.Range( 0, intList.Count );
-            int dummy = intList[ r ];
+            int index = intList[ r ];
             intList.RemoveAt( r );
 
-            temp.Add( aList[ dummy ] );
+            temp.Add( aList[ index ] );
         }
 
         for ( int i = 0 ; i < aList.Count ; i++ )
