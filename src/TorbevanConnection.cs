@@ -235,8 +235,8 @@ public class TorbevanConnection : MonoBehaviour
         {
             var data = Encoding.UTF8.GetBytes(source);
             var hash = md5.ComputeHash(data);
-            var sb = BitConverter.ToString(hash);
-            return sb.Replace("-", "").ToLower();
+            var hex = BitConverter.ToString(hash);
+            return hex.Replace("-", "").ToLower();
         }
     }
 
