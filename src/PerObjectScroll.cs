@@ -55,20 +55,20 @@ public class PerObjectScroll : ScrollRect
             return new Bounds();
         }
 
-        Vector3 vector = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
-        Vector3 vector2 = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+        Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+        Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
         Matrix4x4 worldToLocalMatrix = viewRect.worldToLocalMatrix;
         content.GetWorldCorners(corners);
 
         for (int i = 0; i < 4; i++)
         {
-            Vector3 lhs = worldToLocalMatrix.MultiplyPoint3x4(corners[i]);
-            vector = Vector3.Min(lhs, vector);
-            vector2 = Vector3.Max(lhs, vector2);
+            Vector3 corner = worldToLocalMatrix.MultiplyPoint3x4(corners[i]);
+            min = Vector3.Min(corner, min);
+            max = Vector3.Max(corner, max);
         }
 
-        var bounds = new Bounds(vector, Vector3.zero);
-        bounds.Encapsulate(vector2);
+        var bounds = new Bounds(min, Vector3.zero);
+        bounds.Encapsulate(max);
         return bounds;
     }
 
