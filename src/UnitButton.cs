@@ -120,10 +120,10 @@ public class UnitButton : MonoBehaviour
 
     public static Rect RectTransformToScreenSpace(RectTransform aTransform)
     {
-        Vector2 temp = Vector2.Scale(aTransform.rect.size, aTransform.lossyScale);
-        Rect rect = new Rect(aTransform.position.x, Screen.height - aTransform.position.y, temp.x, temp.y);
-        rect.x -= (aTransform.pivot.x * temp.x);
-        rect.y -= ((1.0f - aTransform.pivot.y) * temp.y);
+        Vector2 size = Vector2.Scale(aTransform.rect.size, aTransform.lossyScale);
+        Rect rect = new Rect(aTransform.position.x, Screen.height - aTransform.position.y, size.x, size.y);
+        rect.x -= (aTransform.pivot.x * size.x);
+        rect.y -= ((1.0f - aTransform.pivot.y) * size.y);
         return rect;
     }
 
@@ -133,10 +133,10 @@ public class UnitButton : MonoBehaviour
         try
         {
             
-            Vector2 temp = Vector2.Scale(_transform.rect.size, this.transform.lossyScale);
-            float y = Screen.height - _transform.position.y - ((1.0f - _transform.pivot.y) * temp.y);
+            Vector2 size = Vector2.Scale(_transform.rect.size, this.transform.lossyScale);
+            float y = Screen.height - _transform.position.y - ((1.0f - _transform.pivot.y) * size.y);
 
-            return (y + temp.y) > maskRect.y && y < (maskRect.y + maskRect.height);
+            return (y + size.y) > maskRect.y && y < (maskRect.y + maskRect.height);
         }
         catch (Exception e)
         {
@@ -162,8 +162,8 @@ public class UnitButton : MonoBehaviour
         while (dividend > 0)
         {
             modulo = (dividend - 1) % 26;
-            columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-            dividend = (int)((dividend - modulo) / 26);
+            columnName = Convert.ToChar('A' + modulo).ToString() + columnName;
+            dividend = (dividend - modulo) / 26;
         }
 
         return columnName;
