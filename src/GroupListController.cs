@@ -87,16 +87,16 @@ public class GroupListController : MonoBehaviour
 
         var listWidth = listContainer.sizeDelta.x;
         var listCenterPosition = listCenter.anchoredPosition;
-        var buttonWidth = buttonPrefab.GetComponent<RectTransform>().sizeDelta;
-        var distanceMax = listWidth * 0.5f - (buttonWidth.x * 0.5f);
+        var buttonSize = buttonPrefab.GetComponent<RectTransform>().sizeDelta;
+        var distanceMax = listWidth * 0.5f - (buttonSize.x * 0.5f);
 
         // Pre calculate fixed values for each button
         fixedButtonsPositions = new float[groupsList.Length];
         for (int i = 0; i < fixedButtonsPositions.Length; i++)
         {
-            fixedButtonsPositions[i] = ((listCenterPosition.x + distanceMax) - buttonWidth.x * i);
+            fixedButtonsPositions[i] = ((listCenterPosition.x + distanceMax) - buttonSize.x * i);
         }
-        buttonTargetIndex = (int) Mathf.Clamp(Mathf.Ceil((float)groupsList.Length / 2f) - 1, 0, groupsList.Length - 1);
+        buttonTargetIndex = (int) Mathf.Clamp(Mathf.Ceil(groupsList.Length / 2f) - 1, 0, groupsList.Length - 1);
         loaded = true;
     }
 

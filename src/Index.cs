@@ -119,11 +119,11 @@ public class Index : MonoBehaviour
                 });
                 tCourseButton.SetImage(false);
                 //Unidades do curso
-                for(int b = 0; b < course.units.Length; b++)
+                for(int i = 0; i < course.units.Length; i++)
                 {
                     UnitButton tButton = UnityEngine.Object.Instantiate(_unitButtonPrefab, _unitsRoot, false);
                     tButton.Mask = _scroll.viewport;
-                    tButton.SetUnit(tCount, course.units[b], course);
+                    tButton.SetUnit(tCount, course.units[i], course);
                     _buttons.Add(tButton);
                     _scroll.onValueChanged.AddListener((Vector2 aPos) =>
                     {
@@ -143,11 +143,11 @@ public class Index : MonoBehaviour
             {
                 _extraRoot.gameObject.SetActive(true);
                 tCount = 0;
-                for(int c = 0; c < tUnits.Length; c++)
+                for(int i = 0; i < tUnits.Length; i++)
                 {
                     UnitButton tButton = UnityEngine.Object.Instantiate(_unitButtonPrefab, _extraRoot, false);
                     
-                    tButton.SetUnit(tCount, tUnits[c], null);
+                    tButton.SetUnit(tCount, tUnits[i], null);
                     _buttons.Add(tButton);
                     tCount++;
                 }
@@ -257,7 +257,7 @@ public class Index : MonoBehaviour
         float tPercentile = 0f;
         if(Screen.width > Screen.height)
         {
-            float tScreenRatio = (float)Screen.width/(float)Screen.height;
+            float tScreenRatio = (float)Screen.width/Screen.height;
             if(tScreenRatio >= 1.7277778f)//16:9 
             {
                 tPercentile = percentile_16_9;
@@ -292,8 +292,8 @@ public class Index : MonoBehaviour
         MobileEvents.RemoveOnScreenSizeChange(OnScreenSizeChange);
     }
 
-    public Sprite CCNNCourseImage(int anInt)
+    public Sprite CCNNCourseImage(int aGrade)
     {
-        return CCNN_CourseImages[anInt - 1];
+        return CCNN_CourseImages[aGrade - 1];
     }
 }

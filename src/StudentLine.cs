@@ -41,7 +41,7 @@ public class StudentLine : MonoBehaviour
         initialize();
 
         Score.text = profile.activities_played + "/" + (profile.total_stars / 3);
-        StarFullMask.sizeDelta = new Vector2(startDelta.x, startDelta.y * (float)((float)profile.earned_stars / (float)profile.total_stars));
+        StarFullMask.sizeDelta = new Vector2(startDelta.x, startDelta.y * ((float)profile.earned_stars / profile.total_stars));
         this.profile = profile;
         Name.text = textTemplate.Replace("<nombre>", profile.first_name).Replace("<apellido>", profile.last_name);
     }
