@@ -69,8 +69,7 @@ public class SearchMenu : MonoBehaviour {
 
         if (SimplifyForOrthography(CStrings.RemoveWhitespaces(textToSearch)).Length < _minWordSize)
         {
-            string tSize = errorText.Replace("[X]", _minWordSize.ToString());
-            textNotification.text = tSize;
+            textNotification.text = errorText.Replace("[X]", _minWordSize.ToString());
             textNotification.gameObject.SetActive(true);
             loadingGameObject.SetActive(false);
             return;
@@ -153,8 +152,7 @@ public class SearchMenu : MonoBehaviour {
             int resultados = 0;
             foreach (UnitSearchButton tUnit in _tempButtons)
                 resultados += tUnit.PageResultCount();
-            string rs = resultadosText.Replace("[X]", resultados.ToString());
-            textNotification.text = rs;
+            textNotification.text = resultadosText.Replace("[X]", resultados.ToString());
             textNotification.gameObject.SetActive(false);
             InstantiateFoundUnitButtons();
         }
@@ -174,7 +172,7 @@ public class SearchMenu : MonoBehaviour {
     /// <param name="isTag">If set to <c>true</c> is tag.</param>
     private string SnipText(string text, string[] keywords, bool isTag)
     {
-        int t = 0;
+        int tMatchIndex = 0;
         string tText = TransformarTodasTags(text);
         int toSnip = _wordsInSnippet;
         tText = tText.Replace("\r\n", " ");
@@ -194,7 +192,7 @@ public class SearchMenu : MonoBehaviour {
             {
                 if (tOrthography[i].Contains(keywords[j]))
                 {
-                    t = i;
+                    tMatchIndex = i;
                     if (tTextArray[i].Length == tOrthography[i].Length)
                         tTextArray[i] = "<b>" + tTextArray[i] + "</b>";
                     else
@@ -209,7 +207,7 @@ public class SearchMenu : MonoBehaviour {
                 }
             }
         }
-        if (t == 0)
+        if (tMatchIndex == 0)
         {
             for (int j = 0; j < keywords.Length; ++j)
             {
@@ -224,39 +222,39 @@ public class SearchMenu : MonoBehaviour {
         if (isTag)
             toSnip = _maxTagsShown;
 
-        if (t - (toSnip / 2) >= 0)
+        if (tMatchIndex - (toSnip / 2) >= 0)
         {
             //Antes
-            for (int i = t - (toSnip / 2); i < t; ++i)
+            for (int i = tMatchIndex - (toSnip / 2); i < tMatchIndex; ++i)
                 tText = tText + tTextArray[i] + " ";
         }
         else
         {
-            for (int i = 0; i < t; ++i)
+            for (int i = 0; i < tMatchIndex; ++i)
                 tText = tText + tTextArray[i] + " ";
         }
 
-        if (t + (toSnip / 2) < tTextArray.Length)
+        if (tMatchIndex + (toSnip / 2) < tTextArray.Length)
         {
             //Despues
-            if (t - (toSnip / 2) <= 0)
+            if (tMatchIndex - (toSnip / 2) <= 0)
             {
                 string[] tArray = tText.Split(' ');
-                int limit = t + toSnip - tArray.Length;
+                int limit = tMatchIndex + toSnip - tArray.Length;
                 if (limit < tTextArray.Length)
                 {
-                    for (int i = t; i < limit; ++i)
+                    for (int i = tMatchIndex; i < limit; ++i)
                         tText = tText + tTextArray[i] + " ";
                 }
                 else
                 {
-                    for (int i = t; i < tTextArray.Length; ++i)
+                    for (int i = tMatchIndex; i < tTextArray.Length; ++i)
                         tText = tText + tTextArray[i] + " ";
                 }
             }
             else
             {
-                for (int i = t; i < t + (toSnip / 2); ++i)
+                for (int i = tMatchIndex; i < tMatchIndex + (toSnip / 2); ++i)
                     tText = tText + tTextArray[i] + " ";
             }
             if (!isTag)
@@ -264,7 +262,7 @@ public class SearchMenu : MonoBehaviour {
         }
         else
         {
-            for (int i = t; i < tTextArray.Length; ++i)
+            for (int i = tMatchIndex; i < tTextArray.Length; ++i)
                 tText = tText + tTextArray[i] + " ";
             tText = tText.Remove(tText.LastIndexOf(' '));
             if (isTag)
