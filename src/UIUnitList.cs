@@ -18,7 +18,7 @@ public class UIUnitList : MonoBehaviour
         }
 
         public static bool operator ==(UnitID a, UnitID b) => a.idUnit == b.idUnit && a.idCourse == b.idCourse;
-        public static bool operator !=(UnitID a, UnitID b) => a.idUnit != b.idUnit || !(a.idCourse == b.idCourse);
+        public static bool operator !=(UnitID a, UnitID b) => a.idUnit != b.idUnit || a.idCourse != b.idCourse;
 
         public override bool Equals(object obj)
         {
@@ -511,8 +511,8 @@ public class UIUnitList : MonoBehaviour
 
         public void ClearUnits()
         {
-            int c = listUnits.Count;
-            for (int i = 0; i < c; i++)
+            int count = listUnits.Count;
+            for (int i = 0; i < count; i++)
             {
                 RemoveUnit(listUnits[0].idUnit, listUnits[0].idCourse);
             }

@@ -56,11 +56,11 @@ public class UIUnitListManager : SingletonMonoBehaviour<UIUnitListManager>
         {
             bool containsList = false;
 
-            foreach (UIUnitList.ListSource clen in cleanedLists)
+            foreach (UIUnitList.ListSource cleanedList in cleanedLists)
             {
-                if (clen.Name == newLists[i].Name)
+                if (cleanedList.Name == newLists[i].Name)
                 {
-                    clen.MergeList(newLists[i]);
+                    cleanedList.MergeList(newLists[i]);
                     containsList = true;
                     break;
                 }
