@@ -59,8 +59,8 @@ public class CarouselLoop : MonoBehaviour
     public void Next()
     {
         if (Time.time > nextButtonPush) {
-            int temp = carousel.transform.GetChild(0).gameObject.GetComponent<UnitContentCarousel>().UnitID();
-            contentCarousel.FirstToLast(temp);
+            int firstUnitID = carousel.transform.GetChild(0).gameObject.GetComponent<UnitContentCarousel>().UnitID();
+            contentCarousel.FirstToLast(firstUnitID);
             contentCarousel.DeleteFirstUnit();
             //we set our offensive next
             nextButtonPush = Time.time + cooldown;
@@ -73,9 +73,9 @@ public class CarouselLoop : MonoBehaviour
         if (Time.time > nextButtonPush)
         {
 
-            int temp = carousel.transform.GetChild(carousel.transform.childCount-1).gameObject.GetComponent<UnitContentCarousel>().UnitID();
+            int lastUnitID = carousel.transform.GetChild(carousel.transform.childCount-1).gameObject.GetComponent<UnitContentCarousel>().UnitID();
             //we do inverse instantiation
-            contentCarousel.LastToFirst(temp);
+            contentCarousel.LastToFirst(lastUnitID);
             contentCarousel.DeleteLastUnit();
             //we set our offensive next
             nextButtonPush = Time.time + cooldown;
@@ -122,13 +122,13 @@ public class CarouselLoop : MonoBehaviour
                 nextButton.SetActive(true);
             }
 
-            var unid = carousel.transform.GetChild(0).gameObject.GetComponent<UnitContentCarousel>().GetBothIDS();
+            var firstShownIDs = carousel.transform.GetChild(0).gameObject.GetComponent<UnitContentCarousel>().GetBothIDS();
             //we get the first unit ever
             firstChildEverIDS = contentCarousel.GetFirstUnitID();
 
             //but also in the back we need to check our first unit on screen IS NOT EQUAL to the first unit ever, 
             //if we donst's do it we can't have a endless loop
-            if ((unid.course != firstChildEverIDS.course || (unid.unit != firstChildEverIDS.unit)) & shouldActiveNextBut)
+            if ((firstShownIDs.course != firstChildEverIDS.course || (firstShownIDs.unit != firstChildEverIDS.unit)) & shouldActiveNextBut)
             {
                 backButton.SetActive(true);
 

@@ -160,8 +160,7 @@ public class TabbedContent : MonoBehaviour {
     private void GetTabs() {
         _tabTransforms = new RectTransform[_tabsConfig.tabs.Length];
         for (int a = 0; a < _tabsConfig.tabs.Length; a++) {
-            RectTransform tA = _tabs[a].obj.GetComponent<RectTransform>();
-            _tabTransforms[a] = tA;
+            _tabTransforms[a] = _tabs[a].obj.GetComponent<RectTransform>();
         }
     }
 
