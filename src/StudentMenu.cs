@@ -63,19 +63,19 @@ public class StudentMenu : MonoBehaviour
         {
             CCourse currentCourse = null;
             CCourse.Unit unit = units[i];
-            int course_index = -1;
+            int unit_index = -1;
             foreach (var course in allCourses)
             {
-                course_index = -1;
+                unit_index = -1;
                 for (int j = 0; j < course.units.Length; j++)
                 {
                     if (course.units[j].id == unit.id)
                     {
-                        course_index = j;
+                        unit_index = j;
                     }
 
                 }
-                if (course_index >= 0)
+                if (unit_index >= 0)
                 {
                     currentCourse = course;
                     break;
@@ -97,7 +97,7 @@ public class StudentMenu : MonoBehaviour
                 card = cards[i];
             }
             card.gameObject.SetActive(true);
-            card.SetData(course_index, currentCourse, unit.title, unitAccomplishment, unitNumGames, areCompleted);
+            card.SetData(unit_index, currentCourse, unit.title, unitAccomplishment, unitNumGames, areCompleted);
         }
         _loading.SetActive(false);
     }

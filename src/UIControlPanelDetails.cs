@@ -43,7 +43,7 @@ public class UIControlPanelDetails : MonoBehaviour
     }
 
     private GameObject[] visibleControls;
-    private void setContrlsActive(bool active)
+    private void setControlsActive(bool active)
     {
         foreach(GameObject c in visibleControls)
         {
@@ -65,7 +65,7 @@ public class UIControlPanelDetails : MonoBehaviour
     public void SetContent(CConnection.Profile source)
     {
         if (loading) return;
-        setContrlsActive(false);
+        setControlsActive(false);
         loadingCoroutine = StartCoroutine(Load(source));
     }
 
@@ -106,12 +106,12 @@ public class UIControlPanelDetails : MonoBehaviour
 
         UpdateHeaderContent();
 
-        for (int a = 0; a < unitStatsList.Count; a++)
+        for (int i = 0; i < unitStatsList.Count; i++)
         { 
-            AddDetailBox(unitStatsList[a]);
+            AddDetailBox(unitStatsList[i]);
         }
 
-        setContrlsActive(true);
+        setControlsActive(true);
         yield return null;
 
         rectContent.SetLayoutVertical();
@@ -143,7 +143,7 @@ public class UIControlPanelDetails : MonoBehaviour
 
     private void AddDetailBox(UnitStats stats)
     {
-        GameObject instance = Instantiate(prefabDetailBox, prefabDetailBox.transform.parent) as GameObject;
+        GameObject instance = Instantiate(prefabDetailBox, prefabDetailBox.transform.parent);
         instance.SetActive(true);
 
         instance.transform.Find("Title/TMPHeader").GetComponent<TextMeshProUGUI>().text = "Unidad " + UnitButton.GetUnitNumber(stats.unitIndex) + ". " + stats.unit.title;
@@ -262,11 +262,11 @@ public class UIControlPanelDetails : MonoBehaviour
             }
 
             var currentUnitStats = stats.Where(s => s.unit == unit.id);
-            int totalStars = currentUnitStats.Sum(s => s.stars);
-            int totalActivities = unit.games.Count() * 3;
-            int unitTotalActivities = currentUnitStats.Count();
+            int stars = currentUnitStats.Sum(s => s.stars);
+            int totalStars = unit.games.Count() * 3;
+            int totalActivities = currentUnitStats.Count();
 
-            unitStatsList.Add(new UnitStats(course, unit, unitIndex, totalStars, totalActivities, unitTotalActivities));
+            unitStatsList.Add(new UnitStats(course, unit, unitIndex, stars, totalStars, totalActivities));
         }
 
         doneLoadingUnitsStats = true;
