@@ -100,9 +100,9 @@ public class ActivityButtons : MonoBehaviour
 
 	private ButtonData GetButtonData(string aTag)
 	{
-		for (int It = 0; It < _buttonData.Length; It++)
+		for (int i = 0; i < _buttonData.Length; i++)
 		{
-			ButtonData bData = _buttonData[It];
+			ButtonData bData = _buttonData[i];
 			if (bData.tag == aTag)
 				return bData;
 		}

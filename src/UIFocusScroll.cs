@@ -23,9 +23,9 @@ public class UIFocusScroll : MonoBehaviour
             if (elements == null || rectContainer.childCount != elements.Length)
             {
                 elements = new RectTransform[rectContainer.childCount];
-                for (int a = 0; a < elements.Length; a++)
+                for (int i = 0; i < elements.Length; i++)
                 {
-                    elements[a] = rectContainer.GetChild(a).GetComponent<RectTransform>();
+                    elements[i] = rectContainer.GetChild(i).GetComponent<RectTransform>();
                 }
             }
             return elements;

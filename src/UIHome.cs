@@ -30,7 +30,7 @@ public class UIHome : MonoBehaviour
 
     public void Initialize()
     {
-        SingletonMonoBehaviour<UIPanelController>.Instance.GetPanelByName("TopBar").gameObject.GetComponent<UITopBar>().onChangedSelectedGroup += OnGhangedSelectedGroup;
+        SingletonMonoBehaviour<UIPanelController>.Instance.GetPanelByName("TopBar").gameObject.GetComponent<UITopBar>().onChangedSelectedGroup += OnChangedSelectedGroup;
         SingletonMonoBehaviour<UIPanelController>.Instance.GetPanelByName("Home").OnHide.AddListener(OnPanelHide);
 
         buttonShowMore.onClick.AddListener(OnShowMoreButtonPressed);
@@ -86,7 +86,7 @@ public class UIHome : MonoBehaviour
 
     //---------------------------------------------------Event Handling---------------------------------------------------//
     
-    private void OnGhangedSelectedGroup()
+    private void OnChangedSelectedGroup()
     {
         if (!SingletonMonoBehaviour<UIPanelController>.Instance.GetPanelByName("Home").Showing)
         {
@@ -168,9 +168,9 @@ public class UIHome : MonoBehaviour
         foreach(var c in courses)
         {
             List<CCourse.Tuple> tuples = new List<CCourse.Tuple>();
-            for(int a = 0; a < c.units.Length; a++)
+            for(int i = 0; i < c.units.Length; i++)
             {
-                tuples.Add(new CCourse.Tuple(c.units[a], c));
+                tuples.Add(new CCourse.Tuple(c.units[i], c));
             }
 
             var courseName = c.subject.title;
@@ -186,20 +186,20 @@ public class UIHome : MonoBehaviour
     {
         CCourse[] courses = Session.Instance.GetAllCourses();
 
-        for (int a = 0; a < courses.Length; a++)
+        for (int i = 0; i < courses.Length; i++)
         {
-            if (listsCoursesManager.GetListByName(courses[a].title) == null)
+            if (listsCoursesManager.GetListByName(courses[i].title) == null)
             {
-                listsCoursesManager.AddList(courses[a]);
+                listsCoursesManager.AddList(courses[i]);
             }
             else
             {
                 List<CCourse.Tuple> tuples = new List<CCourse.Tuple>();
-                for (int u = 0; u < courses[a].units.Length; u++)
+                for (int u = 0; u < courses[i].units.Length; u++)
                 {
-                    tuples.Add(new CCourse.Tuple(courses[a].units[u], courses[a]));
+                    tuples.Add(new CCourse.Tuple(courses[i].units[u], courses[i]));
                 }
-                listsCoursesManager.SetUnitsToList(tuples, courses[a].title);
+                listsCoursesManager.SetUnitsToList(tuples, courses[i].title);
             }
         }
     }
