@@ -206,8 +206,8 @@ public class IndexDetails : MonoBehaviour
     public void LoadThumbnail(CCourse.Unit unit) {
         //gets the correct thumbnail for the unit and assign it to our
         //detail in our user interface to 
-       var unity =  CCourseRetriever.GetFirstUnitImage(unit);
-        var sprite = GlobalValues.GetSpriteFromResources(Path.ChangeExtension("covers/" + unity, null) + " _thumbnail");
+       var imageName =  CCourseRetriever.GetFirstUnitImage(unit);
+        var sprite = GlobalValues.GetSpriteFromResources(Path.ChangeExtension("covers/" + imageName, null) + " _thumbnail");
 
         if (sprite == null) {
             return;

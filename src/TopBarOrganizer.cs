@@ -20,10 +20,10 @@ public class TopBarOrganizer : MonoBehaviour
             return;
         }
 
-        float aux = (Mathf.Abs(_anchorLeft.position.x - _anchorRight.position.x) - _middleWidth) * 0.5f - _margin;
-        if (aux != _textWidth)
+        float width = (Mathf.Abs(_anchorLeft.position.x - _anchorRight.position.x) - _middleWidth) * 0.5f - _margin;
+        if (width != _textWidth)
         {
-            _textWidth = aux;
+            _textWidth = width;
             _textLeft.sizeDelta = new Vector2(_textWidth, _anchorLeft.localScale.y);
             _textLeft.position = _anchorLeft.position + Vector3.right * (_textWidth * 0.5f + _margin);
             _textRight.sizeDelta = new Vector2(_textWidth, _anchorLeft.localScale.y);

@@ -40,10 +40,10 @@ public class UIController : MonoBehaviour
 
     private void CheckIfScrolled()
     {
-        bool b = scrollViewDistance.Value > scrollingDistanceToFit ? true : false;
+        bool scrolled = scrollViewDistance.Value > scrollingDistanceToFit;
 
-        hasChanged = hasScrolled.Value != b;
+        hasChanged = hasScrolled.Value != scrolled;
 
-        hasScrolled.Value = b;
+        hasScrolled.Value = scrolled;
     }
 }

@@ -123,8 +123,8 @@ public class UIUserList : MonoBehaviour
         {
             // The template lives in the container itself; each clone is switched on explicitly,
             // and the template is hidden once all clones exist.
-            var obj = Instantiate(userPrefab, listContainer.transform);
-            var btn = obj.GetComponent<Button>();
+            var item = Instantiate(userPrefab, listContainer.transform);
+            var btn = item.GetComponent<Button>();
             
 
             btn.gameObject.SetActive(true);
@@ -132,10 +132,10 @@ public class UIUserList : MonoBehaviour
             //We disable all tooltips but the first to optimize performance
             if(i != 0)
             {
-                var tt = btn.GetComponentInChildren<Tooltip>();
-                if(tt)
+                var tooltip = btn.GetComponentInChildren<Tooltip>();
+                if(tooltip)
                 {
-                    tt.ForceDisable();
+                    tooltip.ForceDisable();
                 }
             }
 
@@ -143,7 +143,7 @@ public class UIUserList : MonoBehaviour
             uiUsersList.Add(userList[i], btn);
 
             //Actualizate item values
-            UpdateItemList(userList[i], obj);
+            UpdateItemList(userList[i], item);
 
             // Copying i gives each listener its own index; capturing the loop variable directly
             // would make every button report the final value.
