@@ -82,8 +82,8 @@ public class StudentMenu : MonoBehaviour
                 }
             }
             int unitAccomplishment = stats.Where(s => s.unit == unit.id).Sum(s => s.stars);
-            int unitNumGames = unit.games.Count() * 3;
-            int areCompleted = stats.Count(s => s.unit == unit.id);
+            int unitTotalStars = unit.games.Count() * 3;
+            int unitActivitiesPlayed = stats.Count(s => s.unit == unit.id);
 
             StudentUnitCard card;
             if (i >= cards.Count)
@@ -97,7 +97,7 @@ public class StudentMenu : MonoBehaviour
                 card = cards[i];
             }
             card.gameObject.SetActive(true);
-            card.SetData(unit_index, currentCourse, unit.title, unitAccomplishment, unitNumGames, areCompleted);
+            card.SetData(unit_index, currentCourse, unit.title, unitAccomplishment, unitTotalStars, unitActivitiesPlayed);
         }
         _loading.SetActive(false);
     }
