@@ -323,8 +323,8 @@ public class UITopBar : MonoBehaviour
 		}
 
 		//Load from session
-		var menuGroups = Session.Instance.GetAllUserGroups();
-		if (menuGroups == null || menuGroups.Count == 0)
+		var groups = Session.Instance.GetAllUserGroups();
+		if (groups == null || groups.Count == 0)
 		{
 			Debug.LogWarning("BOKI WARNING: There is no groups to load!");
 			return;
@@ -333,19 +333,19 @@ public class UITopBar : MonoBehaviour
 		var selectedGroup = Session.Instance.GetSelectedGroup();
 		bool isSelected = false;
 
-		for (int i = 0; i < menuGroups.Count; i++)
+		for (int i = 0; i < groups.Count; i++)
 		{
 			if (selectedGroup != null)
-				isSelected = menuGroups[i].id == selectedGroup.id;
+				isSelected = groups[i].id == selectedGroup.id;
 			
 			GameObject instance = Instantiate(prefabMenuGroupsGroupButton, prefabMenuGroupsGroupButton.transform.parent);
 			
 			TextMeshProUGUI text = instance.transform.Find("TMPGroupName").GetComponent<TextMeshProUGUI>();
-			text.text = menuGroups[i].Title;
+			text.text = groups[i].Title;
 			text.color = isSelected ? colorButtonGroupActive : colorButtonGroupIdle;
 			text.fontStyle = (isSelected ? FontStyles.Bold | FontStyles.UpperCase : FontStyles.UpperCase);
 
-			int groupID = menuGroups[i].id;
+			int groupID = groups[i].id;
 			instance.GetComponent<Button>().onClick.AddListener(() => PressMenuGroupsGroupButton(groupID));
 
 			menuGroupsGroupButtonInstances.Add(instance.GetComponent<Button>());
