@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 [RequireComponent (typeof(ContentSizeFitter))]
 public class ContentSizeFitterFix : MonoBehaviour {
-	private float t;
+	private float elapsed;
 	private ContentSizeFitter csf;
     
     void Start () {
@@ -17,14 +17,14 @@ public class ContentSizeFitterFix : MonoBehaviour {
 		//if the CSF is enabled, wait 1 second and then disable it
 		//if the CSF is disabled, wait 0,2 seconds and then enable it
 		//repeat
-		t += Time.deltaTime;
-		if (csf.enabled && t > 1f){
+		elapsed += Time.deltaTime;
+		if (csf.enabled && elapsed > 1f){
 			csf.enabled = false;
-			t = 0;
+			elapsed = 0;
 		}
-		else if (!csf.enabled && t > 0.2f){
+		else if (!csf.enabled && elapsed > 0.2f){
 			csf.enabled = true;
-			t = 0;
+			elapsed = 0;
 		}
 	}
 }

@@ -41,11 +41,11 @@ public class ScrollViewIndex : MonoBehaviour
     //calculates the vector to interpoles in the variable velocity distance
     private void FocusNewPosition()
     {
-        Vector2 giveScrollPosition = new Vector2(0, scrollViewDistanceTraveled.Value);
+        Vector2 currentScrollPosition = new Vector2(0, scrollViewDistanceTraveled.Value);
         Vector2 toScrollPosition = new Vector2(0, newScrollViewPosition.Value);
 
 
-        gameObject.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(giveScrollPosition, toScrollPosition, speedToFocus);
+        gameObject.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(currentScrollPosition, toScrollPosition, speedToFocus);
     }
 
 

@@ -81,9 +81,9 @@ public class UnitSearchButton : UnitButton
 
         for (int i = 0; i < _pageNumbers.Count; i++)
         {
-            PageResultButton prb = Instantiate(pageResultPrefab, resultsParent);
-            prb.SetData(_pageNumbers[i], _pageTitles[i], _pageSnippets[i], _pageTags[i], _course, _unit);
-            children.Add(prb.gameObject.transform as RectTransform);
+            PageResultButton pageResult = Instantiate(pageResultPrefab, resultsParent);
+            pageResult.SetData(_pageNumbers[i], _pageTitles[i], _pageSnippets[i], _pageTags[i], _course, _unit);
+            children.Add(pageResult.gameObject.transform as RectTransform);
         }
         SetSize();
         GlobalValues.ExecuteNextFrame(CheckIfVisible);
