@@ -63,27 +63,27 @@ public class StudentMenu : MonoBehaviour
         {
             CCourse currentCourse = null;
             CCourse.Unit unit = units[i];
-            int course_index = -1;
+            int unit_index = -1;
             foreach (var course in allCourses)
             {
-                course_index = -1;
+                unit_index = -1;
                 for (int j = 0; j < course.units.Length; j++)
                 {
                     if (course.units[j].id == unit.id)
                     {
-                        course_index = j;
+                        unit_index = j;
                     }
 
                 }
-                if (course_index >= 0)
+                if (unit_index >= 0)
                 {
                     currentCourse = course;
                     break;
                 }
             }
             int unitAccomplishment = stats.Where(s => s.unit == unit.id).Sum(s => s.stars);
-            int unitNumGames = unit.games.Count() * 3;
-            int areCompleted = stats.Count(s => s.unit == unit.id);
+            int unitTotalStars = unit.games.Count() * 3;
+            int unitActivitiesPlayed = stats.Count(s => s.unit == unit.id);
 
             StudentUnitCard card;
             if (i >= cards.Count)
@@ -97,7 +97,7 @@ public class StudentMenu : MonoBehaviour
                 card = cards[i];
             }
             card.gameObject.SetActive(true);
-            card.SetData(course_index, currentCourse, unit.title, unitAccomplishment, unitNumGames, areCompleted);
+            card.SetData(unit_index, currentCourse, unit.title, unitAccomplishment, unitTotalStars, unitActivitiesPlayed);
         }
         _loading.SetActive(false);
     }
