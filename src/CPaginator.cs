@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using UnityEngine.Events;
-using UnityEngine.UI;
 
 public class CPaginator : MonoBehaviour
 {
@@ -271,7 +269,7 @@ public class CPaginator : MonoBehaviour
 		// Componentes de las paginas
 		for (int It = 0; It < _pages.Length; It++)
 		{
-			RectTransform page = _pages[It] as RectTransform;
+			RectTransform page = _pages[It];
 			page.SetParent(_content);
 			page.localScale = Vector3.one;
 			page.anchorMin = Vector2.zero;
