@@ -84,20 +84,20 @@ public class FontData : ScriptableObject
 
 	public void Apply(TextMeshPro aText)
 	{
-		TMP_FontAsset tmp_FontAsset = null;
+		TMP_FontAsset fontAsset = null;
 		if (this.useSavedConfig && this.useSavedFont)
 		{
-			TMP_FontAsset tmpfontAsset = GlobalValues.GetTMPFontAsset(SaveData.Inst.font);
-			if (tmpfontAsset != null)
+			TMP_FontAsset savedFontAsset = GlobalValues.GetTMPFontAsset(SaveData.Inst.font);
+			if (savedFontAsset != null)
 			{
-				tmp_FontAsset = tmpfontAsset;
+				fontAsset = savedFontAsset;
 			}
 		}
-		if (tmp_FontAsset == null)
+		if (fontAsset == null)
 		{
-			tmp_FontAsset = this.tmpFont;
+			fontAsset = this.tmpFont;
 		}
-		aText.font = tmp_FontAsset;
+		aText.font = fontAsset;
 		if (this.applyFontSize)
 		{
 			aText.fontSize = (float)(this.fontSize + ((this.useSavedConfig && this.useSavedFontSize) ? SaveData.Inst.fontSizeMod : 0));
@@ -139,26 +139,26 @@ public class FontData : ScriptableObject
 
 	public void Apply(TextMeshProUGUI aText)
 	{
-		TMP_FontAsset tmp_FontAsset = null;
+		TMP_FontAsset fontAsset = null;
 		if (this.useSavedConfig && this.useSavedFont)
 		{
-			TMP_FontAsset tmpfontAsset = GlobalValues.GetTMPFontAsset(SaveData.Inst.font);
-			if (tmpfontAsset != null)
+			TMP_FontAsset savedFontAsset = GlobalValues.GetTMPFontAsset(SaveData.Inst.font);
+			if (savedFontAsset != null)
 			{
-				tmp_FontAsset = tmpfontAsset;
+				fontAsset = savedFontAsset;
 			}
 		}
-		if (tmp_FontAsset == null)
+		if (fontAsset == null)
 		{
-			tmp_FontAsset = this.tmpFont;
+			fontAsset = this.tmpFont;
 		}
 		if (aText != null)
 		{
-			aText.font = tmp_FontAsset;
-			foreach (TMP_SubMeshUI tmp_SubMeshUI in aText.GetComponentsInChildren<TMP_SubMeshUI>())
+			aText.font = fontAsset;
+			foreach (TMP_SubMeshUI subMesh in aText.GetComponentsInChildren<TMP_SubMeshUI>())
 			{
-				tmp_SubMeshUI.fontAsset = tmp_FontAsset;
-				tmp_SubMeshUI.RefreshMaterial();
+				subMesh.fontAsset = fontAsset;
+				subMesh.RefreshMaterial();
 			}
 		}
 		FontsRenderSettings.SetTextMeshCanvasShader(aText);
