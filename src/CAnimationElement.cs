@@ -71,7 +71,7 @@ public class CAnimationElement : TextElement {
     bool _delay;
 
     //imagenes que se cargaron de internet
-    int tLoaded = 0;
+    int _loadedCount = 0;
 
 
     public override bool DoneLoading
@@ -133,19 +133,19 @@ public class CAnimationElement : TextElement {
             {
                 string[] temp = att.Value.Split(',');
                 int len = Mathf.Min(temp.Length, tLengths.Length);
-                int i = DEFAULT_LENGTH;
+                int tValue = DEFAULT_LENGTH;
                 for (int j = 0; j < len; j++)
                 {
-                    if (!int.TryParse(temp[j], out i))
+                    if (!int.TryParse(temp[j], out tValue))
                     {
-                        i = DEFAULT_LENGTH;
+                        tValue = DEFAULT_LENGTH;
                     }
-                    tLengths[j] = i;
+                    tLengths[j] = tValue;
                 }
                 //si quedaron menos, se rellenan con el ultimo valor
                 for (int j = len; j < tLengths.Length; j++)
                 {
-                    tLengths[j] = i;
+                    tLengths[j] = tValue;
                 }
             }
             //arma un diccionario con los delays de cada imagen en la secuencia
@@ -155,16 +155,16 @@ public class CAnimationElement : TextElement {
             {
                 string[] temp = att.Value.Split(',');
                 int len = Mathf.Min(temp.Length, tDelays.Length);
-                int i = 0;
+                int tValue = 0;
                 for (int j = 0; j < len; j++)
                 {
-                    int.TryParse(temp[j], out i);
-                    tDelays[j] = i;
+                    int.TryParse(temp[j], out tValue);
+                    tDelays[j] = tValue;
                 }
                 //si quedaron menos, se rellenan con el ultimo valor
                 for (int j = len; j < tDelays.Length; j++)
                 {
-                    tDelays[j] = i;
+                    tDelays[j] = tValue;
                 }
             }
 
@@ -173,21 +173,21 @@ public class CAnimationElement : TextElement {
         }
 
         att = aNode.Attributes[FADE];
-        _fade = att == null || !(att.Value.ToLower() == "false");
+        _fade = att == null || att.Value.ToLower() != "false";
     }
 
-    IEnumerator GetImagesRoutine(string[] tSprites, int[] tLengths, int[] tDelays)
+    IEnumerator GetImagesRoutine(string[] aSprites, int[] aLengths, int[] aDelays)
     {
-        if (tLoaded < tSprites.Length)
+        if (_loadedCount < aSprites.Length)
         {
-            Frame tFrame = new Frame { length = tLengths[tLoaded] / 1000f, delay = tDelays[tLoaded] / 1000f };
-            _frames[tLoaded] = tFrame;
-            StartCoroutine(GlobalValues.GetImageRoutine(tSprites[tLoaded],
+            Frame tFrame = new Frame { length = aLengths[_loadedCount] / 1000f, delay = aDelays[_loadedCount] / 1000f };
+            _frames[_loadedCount] = tFrame;
+            StartCoroutine(GlobalValues.GetImageRoutine(aSprites[_loadedCount],
                 (Sprite aSprite) =>
                 {
                     tFrame.sprite = aSprite;
-                    tLoaded++;
-                    if (tLoaded == _frames.Length)
+                    _loadedCount++;
+                    if (_loadedCount == _frames.Length)
                     {
                         CurFrameNum = 0;
                         DoneLoading = true;
@@ -200,7 +200,7 @@ public class CAnimationElement : TextElement {
                     {
                         try
                         {
-                            StartCoroutine(GetImagesRoutine(tSprites, tLengths, tDelays));
+                            StartCoroutine(GetImagesRoutine(aSprites, aLengths, aDelays));
                         }
                         catch (System.NullReferenceException)
                         {
@@ -245,10 +245,10 @@ public class CAnimationElement : TextElement {
     void AdjustWidth()
     {
         //obtiene la anchura varios items diferentes
-        float aMinWWidth = _transform.rect.width;
-        if (Screen.height / _canvas.scaleFactor < aMinWWidth)
+        float tMinWidth = _transform.rect.width;
+        if (Screen.height / _canvas.scaleFactor < tMinWidth)
         {
-            aMinWWidth = Screen.height / _canvas.scaleFactor;
+            tMinWidth = Screen.height / _canvas.scaleFactor;
         }
         float tAspectRatio = -1;
         for (int i = 0; i < _frames.Length; i++)
@@ -256,9 +256,9 @@ public class CAnimationElement : TextElement {
             Sprite tSprite = _frames[i].sprite;
             if (tSprite != null)
             {
-                if (tSprite.rect.width < aMinWWidth)
+                if (tSprite.rect.width < tMinWidth)
                 {
-                    aMinWWidth = tSprite.rect.width;
+                    tMinWidth = tSprite.rect.width;
                     tAspectRatio = tSprite.rect.width / tSprite.rect.height;
                 }
                 else if (tAspectRatio < 0)
@@ -271,7 +271,7 @@ public class CAnimationElement : TextElement {
         {
             tAspectRatio = 1;
         }
-        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, aMinWWidth / tAspectRatio);
+        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinWidth / tAspectRatio);
         if (_transform.sizeDelta.y > Screen.height)
         {
             _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, _transform.sizeDelta.y - heightDifference);
