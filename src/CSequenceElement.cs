@@ -74,7 +74,7 @@ public class CSequenceElement : TextElement
     /// Index of the next image GetImagesRoutine will request; it survives between the chained
     /// coroutines and drives the sequential loading.
     /// </summary>
-    int tLoaded;
+    int _loadedCount;
 
     protected override void Start()
     {
@@ -142,17 +142,17 @@ public class CSequenceElement : TextElement
     }
 
     /// <summary>
-    /// Requests only the image at tLoaded; its callback starts a new run of this routine for the
+    /// Requests only the image at _loadedCount; its callback starts a new run of this routine for the
     /// next index, so the images load strictly one after another and keep their list order.
     /// </summary>
-    System.Collections.IEnumerator GetImagesRoutine (string[] tSprites) {
-        if (tLoaded < tSprites.Length)
+    System.Collections.IEnumerator GetImagesRoutine (string[] aSprites) {
+        if (_loadedCount < aSprites.Length)
         {
-            StartCoroutine(GlobalValues.GetImageRoutine(tSprites[tLoaded], (Sprite aSprite) =>
+            StartCoroutine(GlobalValues.GetImageRoutine(aSprites[_loadedCount], (Sprite aSprite) =>
             {
-                _sprites[tLoaded] = aSprite;
-                if (_sprites[tLoaded] == null)
-                    _sprites[tLoaded] = GlobalValues.MissingImage;
+                _sprites[_loadedCount] = aSprite;
+                if (_sprites[_loadedCount] == null)
+                    _sprites[_loadedCount] = GlobalValues.MissingImage;
 
                 Image tPointer = Instantiate(_pointerPref, _pointersRoot, false);
                 tPointer.sprite = _pointerSprite;
@@ -162,20 +162,20 @@ public class CSequenceElement : TextElement
 
                 // Spreads the markers evenly along the bar at mid height: with 5 images, index 2
                 // gets anchor (0.5, 0.5) and index 4 gets (1, 0.5).
-                Vector2 tPos = (Vector2.right * tLoaded) / (tSprites.Length - 1) + (Vector2.up / 2);
+                Vector2 tPos = (Vector2.right * _loadedCount) / (aSprites.Length - 1) + (Vector2.up / 2);
                 tRect.anchorMin = tPos;
                 tRect.anchorMax = tPos;
                 tRect.anchoredPosition = Vector2.zero;
 
-                _pointers[tLoaded] = tPointer;
+                _pointers[_loadedCount] = tPointer;
 
-                tLoaded++;
+                _loadedCount++;
 
-                if (tLoaded == tSprites.Length)
+                if (_loadedCount == aSprites.Length)
                     DoneLoadingSequence();
                 else 
                     try {
-                        StartCoroutine(GetImagesRoutine(tSprites));
+                        StartCoroutine(GetImagesRoutine(aSprites));
                     }
                     catch (NullReferenceException) {
                         StopAllCoroutines();
@@ -193,22 +193,20 @@ public class CSequenceElement : TextElement
     /// </summary>
     void AdjustHeight()
     {
-        float tVal = _transform.rect.width;
+        float tMinWidth = _transform.rect.width;
 
-        float tMinHeight = _transform.rect.width;
-
-        if (Screen.height / _canvas.scaleFactor < tMinHeight)
-            tMinHeight = Screen.height / _canvas.scaleFactor;
+        if (Screen.height / _canvas.scaleFactor < tMinWidth)
+            tMinWidth = Screen.height / _canvas.scaleFactor;
 
         float tRatio = -1;
 
-        tMinHeight -= _barHeight;
+        tMinWidth -= _barHeight;
 
         for (int i = 0; i < _sprites.Length; i++) {
             Sprite item = _sprites[i];
             if (item != null) {
-                if (item.rect.width < tMinHeight) {
-                    tMinHeight = item.rect.width;
+                if (item.rect.width < tMinWidth) {
+                    tMinWidth = item.rect.width;
                     tRatio = item.rect.width / item.rect.height;
                 }
                 else if (tRatio < 0) {
@@ -221,7 +219,7 @@ public class CSequenceElement : TextElement
         if (tRatio <= 0)
             tRatio = 1;
 
-        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinHeight/tRatio);
+        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinWidth/tRatio);
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(transform.parent as RectTransform);
     }
@@ -308,8 +306,6 @@ public class CSequenceElement : TextElement
             if (_pointers[i] != null)
                 _pointers[i].sprite = _pointerSprite;
         }
-
-        float val2 = (float)_activePointer / (_sprites.Length - 1);
     }
 
     void WheelUpdateImage () {
