@@ -112,18 +112,18 @@ public class CTabbedSpriteElement : TextElement {
         int listsSize = (_buttons.Length + 1) / 2;
         float newHeight = (_buttonsGrid.cellSize.y + _buttonsGrid.spacing.y) * (listsSize) - _buttonsGrid.spacing.y;
 
-        float tMinHeight = _transform.rect.width;
+        float tMinWidth = _transform.rect.width;
 
-        if (Screen.height / _canvas.scaleFactor < tMinHeight)
-            tMinHeight = Screen.height / _canvas.scaleFactor;
+        if (Screen.height / _canvas.scaleFactor < tMinWidth)
+            tMinWidth = Screen.height / _canvas.scaleFactor;
 
         float tRatio = -1;
 
         for (int i = 0; i < _sprites.Length; i++) {
             Sprite item = _sprites[i];
             if (item != null) {
-                if (item.rect.width < tMinHeight) {
-                    tMinHeight = item.rect.width;
+                if (item.rect.width < tMinWidth) {
+                    tMinWidth = item.rect.width;
                     tRatio = item.rect.width / item.rect.height;
                 }
                 else if (tRatio < 0) {
@@ -137,16 +137,16 @@ public class CTabbedSpriteElement : TextElement {
 
         // The image height is worked out as in the sequence element, the base image counted too, and
         // the grid height is added below it.
-        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinHeight / tRatio + newHeight);
+        _transform.sizeDelta = new Vector2(_transform.sizeDelta.x, tMinWidth / tRatio + newHeight);
 
 
-        RectTransform tTransform = _image.transform as RectTransform;
+        RectTransform tImageTransform = _image.transform as RectTransform;
         // Raises the image's bottom edge so it sits above the button grid.
-        tTransform.offsetMin = new Vector2(0, newHeight);
+        tImageTransform.offsetMin = new Vector2(0, newHeight);
 
 
-        RectTransform tTransform2 = _buttonsGrid.transform as RectTransform;
-        tTransform2.sizeDelta = new Vector2(0, newHeight);
+        RectTransform tGridTransform = _buttonsGrid.transform as RectTransform;
+        tGridTransform.sizeDelta = new Vector2(0, newHeight);
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(transform.parent as RectTransform);
 
