@@ -26,7 +26,7 @@ public class CUnitCover : MonoBehaviour {
     /// Set an Image as a cover for Unit.
     /// </summary>
     /// <param name="aSprite"></param>
-    public virtual void SetImage(Sprite aSprite, BasicContent tContent) {
+    public virtual void SetImage(Sprite aSprite, BasicContent aContent) {
         
         for (int a = 0; a < _image.Length; a++) {
             _image[a].sprite = aSprite;
@@ -34,11 +34,11 @@ public class CUnitCover : MonoBehaviour {
             _loading[a].SetActive(false);
         }
 
-        _content = tContent;
+        _content = aContent;
         _content.DoneLoadingCover();
     }
 
-    public void SetImage(List<Sprite> aSprites, BasicContent tContent) {
+    public void SetImage(List<Sprite> aSprites, BasicContent aContent) {
         for (int a = 0; a < _image.Length; a++) {
             if (a < 2) {
                 _image[a].sprite = aSprites[0];
@@ -48,7 +48,7 @@ public class CUnitCover : MonoBehaviour {
             }
             _image[a].gameObject.SetActive(true);
         }
-        _content = tContent;
+        _content = aContent;
         _content.DoneLoadingCover();
     }
 

@@ -39,11 +39,11 @@ public class ImageElement : TextElement {
         base.Start();
     }
 
-    public override void SetText(HtmlAgilityPack.HtmlNode aText, XMLInterpreter aInterpreter)
+    public override void SetText(HtmlAgilityPack.HtmlNode aNode, XMLInterpreter aInterpreter)
     {
         // The src attribute is required; the same path is stored as Content and used for loading.
         ContentType = Type.Image;
-        Content = aText.Attributes["src"].Value;
+        Content = aNode.Attributes["src"].Value;
 
         DoneLoading = false;
 		// The load starts one frame later rather than inside SetText.
@@ -51,7 +51,7 @@ public class ImageElement : TextElement {
 			StartCoroutine(GlobalValues.GetImageRoutine(Content, OnLoadImage, false));
 		}, 1);
 		
-        var tAttrib = aText.Attributes["alt"];
+        var tAttrib = aNode.Attributes["alt"];
         if (tAttrib != null)
         {
             _altText = tAttrib.Value;
