@@ -37,8 +37,7 @@ public class FitAspectToImage : MonoBehaviour
             return;
         }
 
-        var tmpAspect = _image.sprite.rect.width / _image.sprite.rect.height;
-        _fitter.aspectRatio = tmpAspect;
+        _fitter.aspectRatio = _image.sprite.rect.width / _image.sprite.rect.height;
         _cachedSprite = _image.sprite;
     }
 }
