@@ -48,9 +48,9 @@ public class NarrationPlayer : MonoBehaviour
 		buttonsUIElement.Show(false);
 	}
 
-	public void Hide(bool aBool = false)
+	public void Hide(bool aInstant = false)
 	{
-		buttonsUIElement.Hide(aBool);
+		buttonsUIElement.Hide(aInstant);
 		Stop();
 	}
 
