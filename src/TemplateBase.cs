@@ -159,9 +159,9 @@ public class TemplateBase : MonoBehaviour
         CBookMenu.Inst.Clear();
         foreach (CCourse.ExtraContent tExtra in _data.extraContents) {
             if (ActivityButtons.Inst.CanUseButton(tExtra.type)) {
-                CBookMenuButton tB = CBookMenu.Inst.GetButton(tExtra.type);
-                if(tB != null && ListUtils.Contains(CCourse.POPUPS, tExtra.type)) {
-                    tB.SetCallback(() => {
+                CBookMenuButton tButton = CBookMenu.Inst.GetButton(tExtra.type);
+                if(tButton != null && ListUtils.Contains(CCourse.POPUPS, tExtra.type)) {
+                    tButton.SetCallback(() => {
                         ActivityButtons.Inst.ShowHelp(tExtra);
                     });
                 }
