@@ -325,13 +325,13 @@ public class CSequenceElement : TextElement
         _top.sprite = _sprites[tOtherInd];
 
         float blend = tAngle * tCount - tInd;
-        Color c = _top.color;
-        c.a = blend;
-        _top.color = c;
+        Color tTopColor = _top.color;
+        tTopColor.a = blend;
+        _top.color = tTopColor;
 
-        Color d = _bottom.color;
-        d.a = 1 - blend;
-        _bottom.color = d;
+        Color tBottomColor = _bottom.color;
+        tBottomColor.a = 1 - blend;
+        _bottom.color = tBottomColor;
 
         // Updates the pointer markers every frame while the wheel is active.
         _activePointer = tInd;
