@@ -21,7 +21,7 @@ public class MovingCloud : MonoBehaviour
     {
         leftEdge = GameManager.Inst.LeftScreenEdge;
         rightEdge = GameManager.Inst.RightScreenEdge;
-        transform.position = transform.position = new Vector3(UnityEngine.Random.Range(leftEdge, rightEdge), transform.position.y, transform.position.z);
+        transform.position = new Vector3(UnityEngine.Random.Range(leftEdge, rightEdge), transform.position.y, transform.position.z);
     }
 
     // Update is called once per frame

@@ -178,7 +178,7 @@ public class NotificationElement : MonoBehaviour
                     {
                         _target = _fromPos;
                         _target.x = Mathf.Sign(_transform.position.x) * aux * 3;
-                        bool correct = _transform.position.x > 0 == _right ? true : false;
+                        bool correct = _transform.position.x > 0 == _right;
                         gameManager.Swiped(this, correct);
                         if (correct)
                         {
