@@ -109,7 +109,7 @@ public class Index : MonoBehaviour
             foreach(var course in aCourses)
             {
                 tCount = 0;
-                UnitButton tCourseButton = UnityEngine.Object.Instantiate(_courseTitlePrefab, _unitsRoot, false);
+                UnitButton tCourseButton = Instantiate(_courseTitlePrefab, _unitsRoot, false);
                 tCourseButton.Mask = _scroll.viewport;
                 tCourseButton.SetCourse(course);
                 _buttons.Add(tCourseButton);
@@ -121,7 +121,7 @@ public class Index : MonoBehaviour
                 //Unidades do curso
                 for(int i = 0; i < course.units.Length; i++)
                 {
-                    UnitButton tButton = UnityEngine.Object.Instantiate(_unitButtonPrefab, _unitsRoot, false);
+                    UnitButton tButton = Instantiate(_unitButtonPrefab, _unitsRoot, false);
                     tButton.Mask = _scroll.viewport;
                     tButton.SetUnit(tCount, course.units[i], course);
                     _buttons.Add(tButton);
@@ -145,7 +145,7 @@ public class Index : MonoBehaviour
                 tCount = 0;
                 for(int i = 0; i < tUnits.Length; i++)
                 {
-                    UnitButton tButton = UnityEngine.Object.Instantiate(_unitButtonPrefab, _extraRoot, false);
+                    UnitButton tButton = Instantiate(_unitButtonPrefab, _extraRoot, false);
                     
                     tButton.SetUnit(tCount, tUnits[i], null);
                     _buttons.Add(tButton);
@@ -159,7 +159,7 @@ public class Index : MonoBehaviour
             }
             if(CardGameButtonObject == null)
             {
-            CardGameButtonObject = UnityEngine.Object.Instantiate(_cardGameButtonPrefab, _unitsRoot, false);
+            CardGameButtonObject = Instantiate(_cardGameButtonPrefab, _unitsRoot, false);
             }
 
             CalculateIndexScale();

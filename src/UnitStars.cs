@@ -39,7 +39,7 @@ public class UnitStars : MonoBehaviour
         {
             _altText.text = n.ToString() + "/" + _max.ToString();
         }
-        _starImage.fillAmount = (float)n / (float)_max;
+        _starImage.fillAmount = (float)n / _max;
     }
 
     void Awake()
